@@ -1,0 +1,33 @@
+using UnityEngine;
+using System;
+
+[System.Serializable]
+[SerializeField]
+[DisallowMultipleComponent]
+public class ItemUsable : Item
+{
+
+    [SerializeField]
+	public Buff effect;
+    public bool passive = false;
+    public bool destroyOnUsePassive;
+    public int count = 1;
+    public AudioClip useSound;
+
+    public ItemUsable Copy(ItemUsable item, ItemUsable itemOut)
+    {
+        if (itemOut == null)
+        {
+            itemOut = new ItemUsable();
+        }
+
+        itemOut = (ItemUsable)Item.Copy(item, itemOut);
+        itemOut.effect = item.effect;
+        itemOut.passive = item.passive;
+        itemOut.destroyOnUsePassive = item.destroyOnUsePassive;
+        itemOut.count = item.count;
+        itemOut.useSound = item.useSound;
+
+        return itemOut;
+    }
+}

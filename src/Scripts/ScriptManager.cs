@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ScriptManager : MonoBehaviour
+{
+    public virtual void EndOfTutorial()
+    {
+
+    }
+}
