@@ -100,7 +100,7 @@ public class Creature : MonoBehaviour
     public float ST_reg = 3;
 
 
-    public c.Factions faction;
+    public GameEnums.Factions faction;
     public float HP_reg;
     public bool FullHP = true;
     public int mobPrice;
@@ -578,7 +578,7 @@ public class Creature : MonoBehaviour
                     && ((AIController)ctrl).continusAttack
                     && UnityEngine.Random.value < 0.3f)
             {
-                ((AIController)ctrl).UseContinusAttack();
+                ((AIController)ctrl).UseContinusAttack(0, 0);
             }
             if (UnityEngine.Random.value < 0.035f && ctrl.staing != 0)
             {
@@ -723,7 +723,7 @@ public class Creature : MonoBehaviour
                 }
                 else if (obj.GetComponent<Container>() && !ctrl.ObstacleToTarget(obj.transform.position))
                 {
-                    obj.GetComponent<Container>().SetDamage();
+                    obj.GetComponent<Container>().SetDamage(Damage * 2);
                 }
             }
         }
@@ -733,7 +733,7 @@ public class Creature : MonoBehaviour
             Mob mob = Instantiate((GameObject)Resources.Load(GetComponentInChildren<SavingObject>().path), transform.position, transform.rotation).GetComponent<Mob>();
             if (mob)
             {
-                mob.faction = c.Factions.Human;
+                mob.faction = GameEnums.Factions.Human;
                 mob.mobPrice = 0;
                 mob.XP_price = 0;
                 mob.lvl = lvl;

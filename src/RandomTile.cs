@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.Tilemaps;
+using TileTypes = Constants.TileTypes;
 
 public class RandomTile : MonoBehaviour
 {

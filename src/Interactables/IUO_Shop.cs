@@ -14,7 +14,7 @@ public class UO_Shop : IUO
     
     public override bool Condition(Creature t)
     {
-        return (npc.faction == c.Factions.Human);
+        return (npc.faction == GameEnums.Factions.Human);
     }
 
     public override void OnStay()

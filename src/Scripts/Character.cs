@@ -581,27 +581,27 @@ public class Character : Creature
 	{
 		if (item is SO_ItemUsable)
 		{
-			item = SO_ItemUsable.Copy((SO_ItemUsable)item);
+			item = SO_ItemUsable.Copy((SO_ItemUsable)item, null);
 		}
 		else if (item is SO_ItemBody)
 		{
-			item = SO_ItemBody.Copy((SO_ItemBody)item);
+			item = SO_ItemBody.Copy((SO_ItemBody)item, null);
 		}
 		else if (item is SO_ItemHead)
 		{
-			item = SO_ItemHead.Copy((SO_ItemHead)item);
+			item = SO_ItemHead.Copy((SO_ItemHead)item, null);
 		}
 		else if (item is SO_ItemWeapon)
 		{
-			item = SO_ItemWeapon.Copy((SO_ItemWeapon)item);
+			item = SO_ItemWeapon.Copy((SO_ItemWeapon)item, null);
 		}
 		else if (item is SO_ItemShield)
 		{
-			item = SO_ItemShield.Copy((SO_ItemShield)item);
+			item = SO_ItemShield.Copy((SO_ItemShield)item, null);
 		}
 		else if (item is SO_ItemTrash)
 		{
-			item = SO_ItemTrash.Copy((SO_ItemTrash)item);
+			item = SO_ItemTrash.Copy((SO_ItemTrash)item, null);
 		}
 		return item;
 	}

@@ -406,15 +406,15 @@ public class GameManager : MonoBehaviour
 
         if (screenState == ScreenStates.INVENTORY)
         {
-            if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.I, false) || Input.GetKeyDown(KeyCode.Escape))
+            if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false) || Input.GetKeyDown(KeyCode.Escape))
             {
                 ShowInventory(false);
             }
         }
         else if (screenState == ScreenStates.PAUSE)
         {
-            if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.Start, false)
-                || KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.Escape, false)
+            if (KeyBinding.GetButtonDown((int)AllButtons.Pause, false)
+                || KeyBinding.GetButtonDown((int)AllButtons.Cancel, false)
                 || Input.GetKeyDown(KeyCode.Escape))
             {
                 if (SettingsGO.activeInHierarchy)
@@ -435,7 +435,7 @@ public class GameManager : MonoBehaviour
                 else
                     ShowPauseMenu(false);
             }
-            else if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.A))
+            else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm))
             {
                 if (LeaveWarning.activeInHierarchy)
                     ButtonLeave();
@@ -448,24 +448,24 @@ public class GameManager : MonoBehaviour
         }
         else if (screenState == ScreenStates.GAME)
         {
-            if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.Start, false) || Input.GetKeyDown(KeyCode.Escape))
+            if (KeyBinding.GetButtonDown((int)AllButtons.Pause, false) || Input.GetKeyDown(KeyCode.Escape))
             {
                 ShowPauseMenu(true);
             }
-            else if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.I, false))
+            else if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false))
             {
                 ShowInventory(true);
             }
 
             if (ES.currentSelectedGameObject == null)
             {
-                if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.A, false))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, false))
                 {
                     b_press = true;
                     B_Long.fillAmount = 0;
                     b_time = 0;
                 }
-                else if (KeyBinding.GetButtonUp(KeyBinding.ButtonCodes.A, false))
+                else if (KeyBinding.GetButtonUp((int)AllButtons.Confirm, false))
                 {
                     b_press = false;
                     B_Long.fillAmount = 0;
@@ -474,8 +474,8 @@ public class GameManager : MonoBehaviour
 
                 if (b_press)
                 {
-                    Debug.Log("b_press is " + KeyBinding.GetButton(KeyBinding.ButtonCodes.A).ToString() + ", b_time: " + b_time);
-                    if (HealButton.activeInHierarchy && KeyBinding.GetButton(KeyBinding.ButtonCodes.A))
+                    Debug.Log("b_press is " + KeyBinding.GetButton((int)AllButtons.Confirm).ToString() + ", b_time: " + b_time);
+                    if (HealButton.activeInHierarchy && KeyBinding.GetButton((int)AllButtons.Confirm))
                     {
                         b_time += Time.deltaTime;
 
@@ -512,8 +512,8 @@ public class GameManager : MonoBehaviour
         {
             if (TextBox.activeInHierarchy)
             {
-                if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.Escape)
-                || KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.A))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Cancel)
+                || KeyBinding.GetButtonDown((int)AllButtons.Confirm))
                 {
                     HelpClose();
                     return;
@@ -522,8 +522,8 @@ public class GameManager : MonoBehaviour
 
             if (rightBar.MapFullscreen.gameObject.activeInHierarchy)
             {
-                if (KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.Escape)
-                || KeyBinding.GetButtonDown(KeyBinding.ButtonCodes.A))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Cancel)
+                || KeyBinding.GetButtonDown((int)AllButtons.Confirm))
                 {
                     rightBar.ShowMapScreen(false);
                     return;
@@ -565,7 +565,7 @@ public class GameManager : MonoBehaviour
     {
         curMoney = PlayerPrefs.GetInt("money", 999999888);
         curDungLvl = PlayerPrefs.GetInt("curDeep", 1);
-        curBossLvl = BossArena && FindObjectOfType<Boss>() ? FindObjectOfType<Boss>().lvl : 0;
+        curBossLvl = BossArena && FindObjectOfType<BossAI>() ? FindObjectOfType<BossAI>()._creature.lvl : 0;
         curGems = PlayerPrefs.GetInt("curGems");
         gemsDefault = PlayerPrefs.GetInt("gems");
         ChangeLang(PlayerPrefs.GetInt("lang"));
@@ -679,7 +679,7 @@ public class GameManager : MonoBehaviour
         {
             if (Social.localUser.authenticated)
             {
-                if (playerChar.inventory.Count == playerChar.invSize + playerChar.inv_mod)
+                if (playerChar.inventory.Count == (int)playerChar.invSize + playerChar.inv_mod)
                 {
                     Social.ReportProgress("PLAY_GAMES_ID_ALL_SLOTS", 100, (bool success) =>
                     {
@@ -2147,6 +2147,7 @@ public class GameManager : MonoBehaviour
         ARROWS,
         GAMEPAD,
         PC,
-        _ALL
+        _ALL,
+        TOUCHSCREEN = STICK
     }
 }

@@ -139,18 +139,18 @@ public class ChoseCharsManager : MonoBehaviour
     {
         if (HelloWorldWarrior120.activeInHierarchy)
         {
-            if (KeyBinding.GetButtonDown(KeyAction.MENU_OK)) HelloWarriorOkay();
+            if (KeyBinding.GetButtonDown((int)AllButtons.Confirm)) HelloWarriorOkay();
         }
         else
         if ((ItemsShopManager.Instance.BuyWarning.activeInHierarchy) ||
             (ItemsShopManager.Instance.BuyGoldWarning.activeInHierarchy) ||
             (ItemsShopManager.Instance.BuyGoldByGemsWarning.activeInHierarchy))
         {
-            if (Input.GetKeyDown(KeyCode.Escape) || (KeyBinding.GetButtonDown(KeyAction.MENU_BACK, false) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD))
+            if (Input.GetKeyDown(KeyCode.Escape) || (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, false) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD))
             {
                 FindObjectOfType<ItemsShopManager>().CloseWarning();
             }
-            if (KeyBinding.GetButtonDown(KeyAction.MENU_OK) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD)
+            if (KeyBinding.GetButtonDown((int)AllButtons.Confirm) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD)
             { 
                 if (ItemsShopManager.Instance.BuyGoldWarning.activeInHierarchy) ItemsShopManager.Instance.BuyGold();
                 else
@@ -158,7 +158,7 @@ public class ChoseCharsManager : MonoBehaviour
                     ItemsShopManager.Instance.WarningComplete();
             }
         }
-        else if (Input.GetKeyDown(KeyCode.Escape) || (KeyBinding.GetButtonDown(KeyAction.MENU_BACK, true) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD))
+        else if (Input.GetKeyDown(KeyCode.Escape) || (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD))
         {
             if (Help.Instance.TextBox.activeInHierarchy)
             {
@@ -174,12 +174,12 @@ public class ChoseCharsManager : MonoBehaviour
             if (GameObject.Find("ButtonBack").GetComponent<Button>().interactable) ButBack();
         }
 
-        if (KeyBinding.GetButtonDown(KeyAction.MENU_GO_NEXT) && GameObject.Find("ButtonNext").GetComponent<Button>().interactable) { LoadNext(); }
+        if (KeyBinding.GetButtonDown((int)AllButtons.Pause) && GameObject.Find("ButtonNext").GetComponent<Button>().interactable) { LoadNext(); }
 
         if (skillIndex >= 0)
         {
-            if (KeyBinding.GetButtonDown(KeyAction.MENU_OK)) BuySkillButton();
-            if (KeyBinding.GetButtonDown(KeyAction.MENU_SWITCH_SELECT)) SelectSkill();
+            if (KeyBinding.GetButtonDown((int)AllButtons.Confirm)) BuySkillButton();
+            if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spd)) SelectSkill();
         }
     }
 

@@ -165,12 +165,12 @@ public class ItemsShopManager : MonoBehaviour
 	{
 		if(ScrollContentTransform.gameObject.activeInHierarchy)
 		{
-			if(KeyBinding.GetButtonDown(KeyAction.XBOX_lb) && !Help.Instance.TextBox.activeInHierarchy){Help.Instance.HelpShow(CrystalShop.activeInHierarchy ? "tuts_shopGems" : "tuts_shopMain");}
+			if(KeyBinding.GetButtonDown((int)AllButtons.PrevSlot) && !Help.Instance.TextBox.activeInHierarchy){Help.Instance.HelpShow(CrystalShop.activeInHierarchy ? "tuts_shopGems" : "tuts_shopMain");}
 			ScrollShop.value += Input.GetAxis("StickVertical") * Time.deltaTime;
 		}
 		else if(CrystalShop.activeInHierarchy)
 		{
-			if(KeyBinding.GetButtonDown(KeyAction.XBOX_lb) && !Help.Instance.TextBox.activeInHierarchy){Help.Instance.HelpShow(CrystalShop.activeInHierarchy ? "tuts_shopGems" : "tuts_shopMain");}
+			if(KeyBinding.GetButtonDown((int)AllButtons.PrevSlot) && !Help.Instance.TextBox.activeInHierarchy){Help.Instance.HelpShow(CrystalShop.activeInHierarchy ? "tuts_shopGems" : "tuts_shopMain");}
 			ScrollGems.value += Input.GetAxis("StickVertical") * Time.deltaTime;
 		}
 	}

@@ -350,23 +350,23 @@ public class PlayerInputManager : MonoBehaviour
         if (!GM)
             return;
 
-        if (Time.time > 0 && GM.screenState == GameManager.ScreenStates.NONE)
+        if (Time.time > 0 && GM.screenState == GameManager.ScreenStates.GAME)
         {
             if (GM.inputType == GameManager.InputTypes.PC || GM.inputType == GameManager.InputTypes.GAMEPAD)
             {
-                if (KeyBinding.GetButtonDown(playerbtn.attackNormal))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spd))
                     Attack(true);
-                if (KeyBinding.GetButtonUp(playerbtn.attackNormal))
+                if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Spd))
                     Attack(false);
 
-                if (KeyBinding.GetButtonDown(playerbtn.attackStr))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str))
 					AttackStr(true);
-                if (KeyBinding.GetButtonUp(playerbtn.attackStr))
+                if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Str))
 					AttackStr(false);
 
-				if (KeyBinding.GetButtonDown(playerbtn.blockspec))
+				if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec))
                     Block(true);
-                if (KeyBinding.GetButtonUp(playerbtn.blockspec))
+                if (KeyBinding.GetButtonUp((int)AllButtons.Attack_Spec))
                     Block(false);
             }
 
@@ -467,7 +467,7 @@ public class PlayerInputManager : MonoBehaviour
                 }
             }
 
-            if (KeyBinding.GetButtonUp(playerbtn.attackTarget))
+            if (KeyBinding.GetButtonUp((int)AllButtons.GetTarget))
             {
                 PC.UpdTarget(move);
             }
@@ -476,7 +476,7 @@ public class PlayerInputManager : MonoBehaviour
             {
                 if (Input.anyKey)
                 {
-                    if (KeyBinding.GetButtonDown(playerbtn.curMenu))
+                    if (KeyBinding.GetButtonDown((int)AllButtons.Pause))
                         GM.ShowPauseMenu(true);
                     if (!DS.show)
                     {
@@ -607,7 +607,7 @@ public class PlayerInputManager : MonoBehaviour
                     mobStatsText.color = mobNameColor[(int)((Mob)PC.playerTarget).mobPriority];
 
                 mobStatsText.text = string.Empty;
-                if (PC.playerTarget is Mob && ((Mob)PC.playerTarget).upper != global::Mob.Uppers.normal)
+                if (PC.playerTarget is Mob && ((Mob)PC.playerTarget).upper != global::Mob.MobUppers.normal)
                 {
                     mobStatsText.text += SmartLocalization.LanguageManager.Instance.GetTextValue("mobUpper_" + (((Mob)PC.playerTarget)._fem ? "fem_" : string.Empty) + ((Mob)PC.playerTarget).upper.ToString());
                 }
@@ -748,7 +748,7 @@ public class PlayerInputManager : MonoBehaviour
         }
         else
         {
-            if (player.charClass == CharacterClasses.BERSERKER && PC.bersSkill_Strength == BersSkillStrength.bersStrSpinAttack)
+            if (player.charClass == CharacterClasses.BERSERKER && PC.bersSkill_Strength == BerserkerSkillsStrength.bersStrRotate)
                 PC.BersRotateAttackLoop(press);
         }
     }

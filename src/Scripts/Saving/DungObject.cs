@@ -40,3 +40,26 @@ public class DungMob : DungObject {
         this.hp_cur = hp;
     }
 }
+[System.Serializable]
+public class DungItem {
+    public string path;
+    public int count;
+
+    public DungItem() {
+
+    }
+    public DungItem(string path, int count) {
+        this.path = path;
+        this.count = count;
+    }
+}
+[System.Serializable]
+public class Dung {
+    public int location, locationGen;
+    public int hp_cur, mp_cur, xp_cur;
+    public Vector2 position;
+    public Quaternion rotation;
+    public int inv_mod;
+    public bool petAlive;
+    public DungItem head, body, weapon, shieldWeapon, shield;
+}

@@ -46,7 +46,7 @@ public class DungeonSaving : MonoBehaviour {
             Gen = FindObjectOfType<GenerationManager>();
         }
         GM.location = (Locations)dung.location;
-        Gen.mapType = (MapTypes)dung.locationGen;
+        Gen.mapType = (GameEnums.MapTypes)dung.locationGen;
 
     }
     public void LoadObjects() {
@@ -135,7 +135,7 @@ public class DungeonSaving : MonoBehaviour {
         dung.position = GM.playerChar.transform.position;
         dung.rotation = GM.playerChar.transform.rotation;
         dung.inv_mod = GM.playerChar.inv_mod;
-        dung.petAlive = GM.playerChar.ctrl.HasOwnPet();
+        dung.petAlive = ((PlayerController)GM.playerChar.ctrl).HasOwnPet();
         //Inventory
         inv = new List<DungItem>();
         //Find all object within dungeon

@@ -264,7 +264,7 @@ public class Mob : Creature
         switch (upper)
         {
             case MobUppers.ghostly:
-                if (faction == Faction.Friendly || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.NO_BODY))
+                if (faction == GameEnums.Factions.Friendly || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.NO_BODY))
                 {
                     upper = MobUppers.normal;
                     return;
@@ -323,7 +323,7 @@ public class Mob : Creature
                 break;
 
             case MobUppers.poison_2:
-                if (faction == Faction.Friendly || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK) || (!((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_MELEE) && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_PIKEMAN)))
+                if (faction == GameEnums.Factions.Friendly || ((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.POISON_ATTACK) || (!((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_MELEE) && !((AIController)ctrl).behaviorsList.Contains(AIController.BEHAVIORS.COMBAT_PIKEMAN)))
                 {
                     upper = MobUppers.normal;
                     return;
@@ -465,7 +465,7 @@ public class Mob : Creature
 
         CreateBlood();
 
-        if (faction == Faction.Friendly)
+        if (faction == GameEnums.Factions.Friendly)
         {
             GM.PetUI.OnDie(this);
             GM.playerChar.ctrl.Invoke("UpdateSpawnedMobsList", 0.1f);
@@ -496,7 +496,7 @@ public class Mob : Creature
     //Тип монстра. Есть слабые и мамлюки
     public enum MobPriority
     {
-        normal, upper, elite, hero, miniBoss, boss
+        normal, upper, elite, hero, miniBoss, boss, low
     }
 
     public enum MobClassess

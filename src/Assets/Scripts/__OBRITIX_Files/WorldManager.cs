@@ -71,17 +71,17 @@ public class WorldManager : MonoBehaviour {
 			}
 
 			//=== Gamepad Controls ======
-			if (KeyBinding.GetButtonDown(KeyAction.SCROLL_UP) && GameObject.Find("ButtonCancel").GetComponent<Button>().interactable) {
+			if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str) && GameObject.Find("ButtonCancel").GetComponent<Button>().interactable) {
 				if (SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD) {
 					ButBackWarning();
 				}
 			}
 			
-			if (KeyBinding.GetButtonDown(KeyAction.SCROLL_LEFT) && GameObject.Find("ButtonContinue").GetComponent<Button>().interactable) {
+			if (KeyBinding.GetButtonDown((int)AllButtons.Confirm) && GameObject.Find("ButtonContinue").GetComponent<Button>().interactable) {
 				ButContinue();
 			}
 		} else if (Help.Instance.TextBox.activeInHierarchy) {
-			if (Input.GetKeyDown(KeyCode.Escape) || KeyBinding.GetButtonDown(KeyAction.SCROLL_UP) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD) {
+			if (Input.GetKeyDown(KeyCode.Escape) || KeyBinding.GetButtonDown((int)AllButtons.Attack_Str) && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD) {
 				Help.Instance.HelpClose();
 			}
 		} else {
@@ -89,11 +89,11 @@ public class WorldManager : MonoBehaviour {
 				ButBack();
 			}
 			//=== Gamepad Controls ======
-			if (Input.GetKeyDown(KeyCode.Escape) || KeyBinding.GetButtonDown(KeyAction.SCROLL_UP, true) && GameObject.Find("ButtonBack").GetComponent<Button>().interactable && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD) {
+			if (Input.GetKeyDown(KeyCode.Escape) || KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true) && GameObject.Find("ButtonBack").GetComponent<Button>().interactable && SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD) {
 				ButBack();
 			}
 			
-			if (KeyBinding.GetButtonDown(KeyAction.SCROLL_DOWN, true) && GameObject.Find("ButtonNext").GetComponent<Button>().interactable) {
+			if (KeyBinding.GetButtonDown((int)AllButtons.Pause, true) && GameObject.Find("ButtonNext").GetComponent<Button>().interactable) {
 				if (SettingsManager.Instance.input_type == GameManager.InputTypes.GAMEPAD) {
 					ButStartGame();
 				}

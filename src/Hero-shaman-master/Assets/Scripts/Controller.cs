@@ -773,7 +773,7 @@ public class Controller : MonoBehaviour {
 
 	public void ArchSpecial(bool press)
 	{
-		if (archerSkill_Special == ArcherSkillsSpecial.darkness)
+		if (archerSkill_Special == ArcherSkillsSpecial.stealth)
 		{
 			if (press)
 			{
@@ -1107,7 +1107,7 @@ public class Controller : MonoBehaviour {
 				//ARCHER
 				if( ((Character) _creature).charClass == CharacterClasses.ARCHER)
 				{
-					if (archerSkill_Strength == ArcherSkillsStrength.backAttack)
+					if (archerSkill_Strength == ArcherSkillsStrength.strengthArchMain)
 					{
 						mod += 0.05f*archStrAtck1;
 					}
@@ -1156,7 +1156,7 @@ public class Controller : MonoBehaviour {
 				//ARCHER
 				if( ((Character) _creature).charClass == CharacterClasses.ARCHER)
 				{
-					if (archerSkill_Speed == ArcherSkillsSpeed.noUpgrade)
+					if (archerSkill_Speed == ArcherSkillsSpeed.speedArchMain)
 					{
 						mod += 0.05f*archSpAtck1;
 					}
@@ -1290,7 +1290,7 @@ public class Controller : MonoBehaviour {
 	{
 		if (shieldThrowTemp)
 		{
-			shieldThrowTemp.Init(Vector3.zero, c.Factions.Human, 0, 0, 0, 0, 0, 0, 0, null, false, this);
+			shieldThrowTemp.Init(Vector3.zero, GameEnums.Factions.Human, 0, 0, 0, 0, 0, 0, 0, null, false, this);
 		}
     }
 	

@@ -66,7 +66,7 @@ public class PlayerController : Controller {
         MA = FindObjectOfType<MovementArrows>();
         cam = Camera.main;
         if(cam)
-            cam.orthographicSize = _creature.FOV_normal;
+            cam.orthographicSize = ((Character)_creature).FOV_normal;
         RP = FindObjectOfType<RightPanel>();
         tC = Instantiate(targetCursor);
         tC.SetActive(false);
@@ -117,7 +117,7 @@ public class PlayerController : Controller {
             return;
 
         if(!RP.panelPress) {
-            anim.SetFloat("speedAttack", _creature.AttackSpeed * attackSpeedMod);
+            anim.SetFloat("speedAttack", ((Character)_creature).AttackSpeed * attackSpeedMod);
         }
         _direction.x = Input.GetAxis("Horizontal");
         _direction.y = Input.GetAxis("Vertical");
@@ -131,11 +131,11 @@ public class PlayerController : Controller {
 
         if(Time.timeScale > 0) { // либо на паузе, либо в меню.
             if(anim.GetBool("Block") || stealth || anim.GetBool("WizSpecial"))
-                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, _creature.FOV_mod * 1f, 0.2f);
+                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, ((Character)_creature).FOV_mod * 1f, 0.2f);
             else if(run)
-                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, _creature.FOV_normal * 1.12f, 0.2f);
+                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, ((Character)_creature).FOV_normal * 1.12f, 0.2f);
             else
-                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, _creature.FOV_normal * 1f, 0.2f);
+                cam.orthographicSize = Mathf.Lerp(cam.orthographicSize, ((Character)_creature).FOV_normal * 1f, 0.2f);
         }
 
         if(GM.inputType == GameManager.InputTypes.PC && (playerTarget == null || !GM.autoTarget)) {
@@ -150,9 +150,9 @@ public class PlayerController : Controller {
                     if((transform.position - hit.transform.position).sqrMagnitude < selectedDist) {
                         if(!ObstacleToTarget(hit.transform.position)) {
                             if(playerTarget)
-                                playerTarget.UpdateTargetProperties(false);
+                                ((Mob)playerTarget).UpdateTargetProperties(false);
                             playerTarget = hit.transform.GetComponent<Creature>();
-                            playerTarget.UpdateTargetProperties(true, _creature.torch);
+                            ((Mob)playerTarget).UpdateTargetProperties(true, _creature.torch);
                             selectedDist = (transform.position - hit.transform.position).sqrMagnitude;
                             check = true;
                             counterForResetTarget = 0;
@@ -164,7 +164,7 @@ public class PlayerController : Controller {
                 counterForResetTarget++;
                 if(counterForResetTarget >= 24) {
                     if(playerTarget)
-                        playerTarget.UpdateTargetProperties(false);
+                        ((Mob)playerTarget).UpdateTargetProperties(false);
                     playerTarget = null;
                 }
             }
@@ -177,7 +177,7 @@ public class PlayerController : Controller {
             Rotate(_direction);
 
         if(!stealth)
-            ArchSpecial();
+            ArchSpecial(false);
 
         base.Update();
     }

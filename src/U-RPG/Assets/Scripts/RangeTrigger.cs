@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class RangeTrigger : MonoBehaviour {
     public ArrowController AC;
-    Factions faction;
+    GameEnums.Factions faction;
     public List<Transform> targetsList = new List<Transform>();
 
     private void Awake() {

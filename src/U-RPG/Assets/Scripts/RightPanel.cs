@@ -14,10 +14,10 @@ public class RightPanel : MonoBehaviour, IPointerDownHandler, IPointerUpHandler 
 
     // Update is called once per frame
     void Update() {
-        if(KeyBinding.GetButtonDown(KeyBinding.KeyActions.RunButton) && !GM.UseButton.IsActive() ||
+        if(KeyBinding.GetButtonDown((int)AllButtons.Run) && !GM.UseButton.IsActive() ||
             (GM.inputType == GameManager.InputTypes.TOUCHSCREEN && UJ && (UJ.stickRun && UJ.run))) {
             panelPress = true;
-        } else if(KeyBinding.GetButtonUp(KeyBinding.KeyActions.RunButton) && !GM.UseButton.IsActive() ||
+        } else if(KeyBinding.GetButtonUp((int)AllButtons.Run) && !GM.UseButton.IsActive() ||
             (GM.inputType == GameManager.InputTypes.TOUCHSCREEN && UJ && (UJ.stickRun && !UJ.run))) {
             panelPress = false;
         }

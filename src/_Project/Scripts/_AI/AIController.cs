@@ -131,7 +131,7 @@ public class AIController : Controller {
     Vector2 startPath;
     Vector2 endPath;
     Transform particle;
-    Factions oldFaction;
+    GameEnums.Factions oldFaction;
     float shieldDownNext;
     public float shieldCD;
 
@@ -213,7 +213,7 @@ public class AIController : Controller {
             anim.speed = animSpeed;
         }
         if (_target == null) {
-            if (!firstTarget && speed_mod > 0.5f && _creature.faction != Factions.Human) {
+            if (!firstTarget && speed_mod > 0.5f && _creature.faction != GameEnums.Factions.Human) {
                 speed_mod = 0.65f;
             }
             Walk(distance);
@@ -348,7 +348,7 @@ public class AIController : Controller {
             }
         } else if (Path != null && Path.Count - 1 >= pathIndex) {
             if ((oldPos - myTransform.position).sqrMagnitude < 0.0005 && !behaviorsList.Contains(BEHAVIORS.NO_BODY) && speed_modSlowly > 0.8f && staing > 0 && ObstacleDestroyed()) {
-                Attack();
+                Attack(0);
             }
             MoveTo(Path[pathIndex]);
             if (rotateMe) {
@@ -381,7 +381,7 @@ public class AIController : Controller {
             distance = (_target.position - myTransform.position).sqrMagnitude;
         }
         if (behaviorsList.Contains(BEHAVIORS.NOT_PLAYER_KILLER) && _target.GetComponent<Character>() && _target.GetComponent<Character>().HP_cur-5 < _target.GetComponent<Character>().HP_max * (notPlayerKiller_HP*0.01)) {
-            _creature.faction = Factions.Human;
+            _creature.faction = GameEnums.Factions.Human;
             if (_creature is NPC) {
                 (_creature as NPC).atFight = false;
             }
@@ -606,7 +606,7 @@ public class AIController : Controller {
                                     if (CA_Debuffs[index].debuffType == DebuffTypes.Pertification) {
                                         colls[i].GetComponent<Creature>().AddPetrification(CA_Debuffs[index]);
                                     } else if (CA_Debuffs[index].debuffType == DebuffTypes.Poison) {
-                                        colls[i].GetComponent<Creature>().AddPoison(CA_Debuffs[index], false);
+                                        colls[i].GetComponent<Creature>().AddPoison(CA_Debuffs[index]);
                                     } else {
                                         colls[i].GetComponent<Creature>().AddEffect(CA_Debuffs[index]);
                                     }
@@ -855,7 +855,7 @@ public class AIController : Controller {
     }
 
     public void OnDeath() {
-        if (_creature.faction == Factions.Human) {
+        if (_creature.faction == GameEnums.Factions.Human) {
             _creature.GM.playerChar.CheckControlled(this);
             _creature.GM.PetUI.OnDie(_creature);
         }

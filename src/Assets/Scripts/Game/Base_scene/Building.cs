@@ -173,7 +173,7 @@ public class Building : MonoBehaviour
 		}
 		txt.transform.SetParent(iconsContainer);
 	}
-	public enum UpdTypes{auto, manual, character };
+	public enum UpdTypes{auto, manual, character, gain };
 	
 	//Бонусы к постройке
 	[System.Serializable]

@@ -25,7 +25,7 @@ public class ArrowController : MonoBehaviour
 
     //For manual input
     [Header("For manual input")]
-    public Factions parent;
+    public GameEnums.Factions parent;
     public bool returnToFather;
     [SerializeField]
     private float dmg;
@@ -45,7 +45,7 @@ public class ArrowController : MonoBehaviour
     private bool once = false;
     
 
-    public void Init(Vector2 direction, Factions parent, float dmg,float stunMod=1,int maxTargets=1,float criticalChance=1,float criticalMod = 1, float explRadius=0, int maxNeighbours = 1, SFXController sfx =null, bool strAttack = false, Object source=null)
+    public void Init(Vector2 direction, GameEnums.Factions parent, float dmg,float stunMod=1,int maxTargets=1,float criticalChance=1,float criticalMod = 1, float explRadius=0, int maxNeighbours = 1, SFXController sfx =null, bool strAttack = false, Object source=null)
     {
         if(source != null)
         {

@@ -1,0 +1,5 @@
+public class NPC : Creature
+{
+    public bool atFight;
+    public DialogueNode dialogue;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+//The mobs a depth of a location may spawn
+[System.Serializable]
+public class LevelLists
+{
+    public GameObject[] mobsList;
+}

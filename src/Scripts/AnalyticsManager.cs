@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+// No analytics service here: the events are kept and logged locally.
+public class AnalyticsManager : MonoBehaviour
+{
+    public List<string> events = new List<string>();
+    float startTime;
+
+    public void StartTimer()
+    {
+        startTime = Time.time;
+        LogEvent("dungeon_start " + PlayerPrefs.GetInt("curChar"));
+    }
+
+    public void OnKillingMob(Mob mob)
+    {
+        LogEvent("mob_killed " + mob.creatureID + " lvl " + mob.lvl + " at " + (Time.time - startTime).ToString("0.0") + "s");
+    }
+
+    void LogEvent(string e)
+    {
+        events.Add(e);
+        Debug.Log("Analytics: " + e);
+    }
+}

@@ -1,0 +1,5 @@
+public class ItemBody : ItemEquip
+{
+    public int Armor;
+    public float Speed;
+}

@@ -1,0 +1,4 @@
+public interface IItemEffect {
+    int Value { get; set; }
+    void UseEffect();
+}
