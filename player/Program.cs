@@ -1,12 +1,19 @@
-// The start: does the engine host's part (the frame loop and the scene table) and takes typed commands, one a line.
+// The start: does the engine host's part (the frame loop and the scene table) and takes typed commands, one a line;
+// after each it prints what changed (preferences, scene) besides what the game logged.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 public static class Program
 {
+    public const string Help = "call <Component>.<Method> [args] | click <object> | key <KeyCode> | axis <name> <value> | frames <n> | wait <seconds> | show | prefs [key] | scene | quit";
+
     public static void Main()
     {
         Scenes.Start();
@@ -14,41 +21,128 @@ public static class Program
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
-            if (line.Trim().Length == 0) continue;
-            try { Run(line.Trim()); }
-            catch (Exception e) { Console.WriteLine("error: " + e.Message); }
+            if (line.Trim().Length > 0) Console.WriteLine(Run(line.Trim()));
         }
         if (!Engine.QuitRequested) Application.Quit();
     }
 
-    // Runs one typed command and prints what it did.
-    public static void Run(string line)
+    // Runs one typed command; returns what it did and what changed.
+    public static string Run(string line)
     {
-        string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        Dictionary<string, string> before = Prefs();
+        string scene = SceneManager.GetActiveScene().name;
+        string said;
+        try { said = Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries)); }
+        catch (Exception e) { said = "error: " + (e is TargetInvocationException && e.InnerException != null ? e.InnerException : e).Message; }
+        var changes = new List<string>();
+        Dictionary<string, string> after = Prefs();
+        foreach (string k in after.Keys.Union(before.Keys).OrderBy(k => k, StringComparer.Ordinal))
+        {
+            string was, now;
+            before.TryGetValue(k, out was);
+            after.TryGetValue(k, out now);
+            if (was != now) changes.Add("  pref " + k + ": " + (was ?? "(none)") + " -> " + (now ?? "(none)"));
+        }
+        if (SceneManager.GetActiveScene().name != scene) changes.Add("  scene " + scene + " -> " + SceneManager.GetActiveScene().name);
+        return string.Join("\n", new[] { said }.Concat(changes));
+    }
+
+    static Dictionary<string, string> Prefs()
+    {
+        return PlayerPrefs.Keys.ToDictionary(k => k, PlayerPrefs.ValueText);
+    }
+
+    static string Command(string[] a)
+    {
         switch (a[0])
         {
+            case "call":
+                return Call(a);
+            case "click":
+                GameObject go = Find(Arg(a, 1));
+                if (go == null) return "no active object named " + a[1];
+                if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(go);
+                Button button = go.GetComponent<Button>();
+                Toggle toggle = go.GetComponent<Toggle>();
+                if (button != null && button.interactable) button.OnPointerClick(null);
+                else if (toggle != null && toggle.interactable) toggle.OnPointerClick(null);
+                else return a[1] + " is not an interactable button or toggle";
+                Frames(1);
+                return "clicked " + a[1];
+            case "key":
+                KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Arg(a, 1), true);
+                Input.PressKey(key);
+                Frames(1);
+                Input.ReleaseKey(key);
+                Frames(1);
+                return "pressed " + key;
+            case "axis":
+                Input.SetAxis(Arg(a, 1), float.Parse(Arg(a, 2), CultureInfo.InvariantCulture));
+                return "axis " + a[1] + " = " + a[2];
             case "frames":
                 int n = a.Length > 1 ? int.Parse(a[1], CultureInfo.InvariantCulture) : 1;
-                for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame();
-                Console.WriteLine("ran " + n + " frames, time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s, scene " + SceneManager.GetActiveScene().name);
-                break;
+                Frames(n);
+                return "ran " + n + " frames, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s";
+            case "wait":
+                float seconds = float.Parse(Arg(a, 1), CultureInfo.InvariantCulture);
+                Frames(Mathf.CeilToInt(seconds * 60));
+                return "waited " + seconds + " s, game time " + Time.time.ToString("0.00", CultureInfo.InvariantCulture) + " s";
+            case "show":
+                return string.Join("\n", UnityEngine.Object.FindObjectsOfType<Text>().Where(t => t.enabled && !string.IsNullOrEmpty(t.text))
+                    .Select(t => t.name + ": " + t.text.Replace("\n", " / ")));
             case "prefs":
-                foreach (string key in a.Length > 1 ? new[] { a[1] } : PlayerPrefs.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray())
-                    Console.WriteLine(key + " = " + PlayerPrefs.ValueText(key));
-                break;
+                return string.Join("\n", (a.Length > 1 ? new[] { a[1] } : PlayerPrefs.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray())
+                    .Select(k => k + " = " + PlayerPrefs.ValueText(k)));
             case "scene":
-                Console.WriteLine("scene " + SceneManager.GetActiveScene().name + ": " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.name)));
-                break;
+                return "scene " + SceneManager.GetActiveScene().name + ": " + string.Join(", ", SceneManager.GetActiveScene().GetRootGameObjects().Select(g => g.name));
             case "quit":
                 Application.Quit();
-                Console.WriteLine("quit");
-                break;
+                return "quit";
             case "help":
-                Console.WriteLine("frames <n> | prefs [key] | scene | quit");
-                break;
+                return Help;
             default:
-                Console.WriteLine("unknown command: " + a[0] + " (type help)");
-                break;
+                return "unknown command " + a[0] + "; " + Help;
         }
+    }
+
+    // call <Component>.<Method> [args]: what a button's onClick in the scene would call, on that component of the scene.
+    static string Call(string[] a)
+    {
+        string[] target = Arg(a, 1).Split('.');
+        if (target.Length != 2) return "call takes <Component>.<Method>";
+        Component c = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == target[0]);
+        if (c == null) return "no active " + target[0] + " in the scene";
+        string[] args = a.Skip(2).ToArray();
+        MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
+            .FirstOrDefault(x => x.Name == target[1] && x.GetParameters().Length >= args.Length && x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
+        if (m == null) return "no method " + target[1] + " taking " + args.Length + " arguments on " + target[0];
+        object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+        object result = m.Invoke(m.IsStatic ? null : c, values);
+        if (result is System.Collections.IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);
+        Frames(1);
+        return "called " + a[1] + (result != null && !(result is System.Collections.IEnumerator) ? " -> " + result : "");
+    }
+
+    static object Convert(string s, Type t)
+    {
+        if (t.IsEnum) return Enum.Parse(t, s, true);
+        if (t == typeof(string)) return s;
+        return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
+    }
+
+    static string Arg(string[] a, int i)
+    {
+        if (a.Length <= i) throw new ArgumentException(a[0] + " needs more arguments; " + Help);
+        return a[i];
+    }
+
+    static GameObject Find(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == name);
+    }
+
+    static void Frames(int n)
+    {
+        for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame();
     }
 }

@@ -53,6 +53,7 @@ namespace UnityEngine
                 return tr;
             }
             var c = (Component)Activator.CreateInstance(type, true);
+            Serial.Defaults(c);
             c.go = this;
             comps.Add(c);
             if (inScene && c is Behaviour b)

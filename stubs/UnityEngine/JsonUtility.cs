@@ -130,6 +130,22 @@ namespace UnityEngine
             return fields[(type, all)] = list.ToArray();
         }
 
+        // As Unity's serializer leaves them on a new component or asset of the game: strings "", arrays and lists
+        // empty, [Serializable] class fields made (to a depth of 7).
+        internal static void Defaults(object o, int depth = 0)
+        {
+            if (o.GetType().Assembly == stubs || depth > 7) return;
+            foreach (FieldInfo f in Fields(o.GetType(), false))
+            {
+                if (f.GetValue(o) != null) continue;
+                Type t = f.FieldType;
+                if (t == typeof(string)) f.SetValue(o, "");
+                else if (t.IsArray) f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                else if (IsList(t)) f.SetValue(o, Activator.CreateInstance(t));
+                else if (IsData(t) && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && (t.Assembly != stubs || t.GetConstructor(Type.EmptyTypes) != null)) { object v = New(t); Defaults(v, depth + 1); f.SetValue(o, v); }
+            }
+        }
+
         internal static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
             foreach (FieldInfo f in Fields(from.GetType(), true))

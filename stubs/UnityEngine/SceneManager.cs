@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: the host's SceneManager.Builder makes a scene's objects by name.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -8,6 +9,9 @@ namespace UnityEngine.SceneManagement
     {
         public string name { get; internal set; }
         public int buildIndex { get; internal set; } // scenes are numbered in the order they are first loaded
+
+        // The scene's root objects, inactive ones too (DontDestroyOnLoad ones are not the scene's).
+        public GameObject[] GetRootGameObjects() => Engine.objects.Where(g => !g.destroyed && !g.persistent && g.transform.parent == null).ToArray();
     }
 
     public static class SceneManager
