@@ -11,6 +11,7 @@ using UnityEngine.UI;
 public static class Kit
 {
     static readonly Assembly game = typeof(GameManager).Assembly;
+    static readonly System.Collections.Generic.HashSet<object> kept = new System.Collections.Generic.HashSet<object>();
 
     public static GameObject Obj(string name, Transform parent = null, params Type[] components)
     {
@@ -78,7 +79,14 @@ public static class Kit
         if (prefab == null) throw new ArgumentException("no prefab " + path + " in Resources");
         GameObject go = UnityEngine.Object.Instantiate(prefab, parent);
         go.name = prefab.name;
+        kept.Add(go); // a prefab's empty references stay empty, as in Unity
         return go;
+    }
+
+    // References the scene leaves empty (Unity's "None"), which Fill passes by.
+    public static void None(Component c, params string[] fields)
+    {
+        foreach (string f in fields) kept.Add((c, f));
     }
 
     // Every empty object reference of the game's components in the active scene gets the one object of its type the
@@ -88,12 +96,12 @@ public static class Kit
         GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();
         Component[] all = roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).ToArray();
         GameObject blank = null;
-        foreach (Component c in all.Where(c => c != null && c.GetType().Assembly == game))
+        foreach (Component c in all.Where(c => c != null && c.GetType().Assembly == game && !InPrefab(c)))
             foreach (FieldInfo f in Fields(c.GetType()))
             {
                 Type t = f.FieldType;
                 object value = null;
-                if (!ReferenceEquals(f.GetValue(c), null) || typeof(ScriptableObject).IsAssignableFrom(t) || t.IsAbstract) continue;
+                if (!ReferenceEquals(f.GetValue(c), null) || typeof(ScriptableObject).IsAssignableFrom(t) || t.IsAbstract || kept.Contains((c, f.Name))) continue;
                 if (typeof(Component).IsAssignableFrom(t) || t == typeof(GameObject))
                 {
                     Component[] same = t == typeof(GameObject) ? new Component[0] : all.Where(x => x != null && t.IsInstanceOfType(x)).ToArray();
@@ -113,6 +121,13 @@ public static class Kit
                 }
                 if (value != null) f.SetValue(c, value);
             }
+        kept.Clear();
+    }
+
+    static bool InPrefab(Component c)
+    {
+        for (Transform t = c.transform; t != null; t = t.parent) if (kept.Contains(t.gameObject)) return true;
+        return false;
     }
 
     // The fields Unity serializes: public or [SerializeField], not static, readonly or [NonSerialized].

@@ -755,13 +755,13 @@ public class SettingsManager : MonoBehaviour {
 				if (tempCoroutine != null) {
 					StopCoroutine (tempCoroutine);
 				}
-				warningGo.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("settings_warning_resolution");
+				warningGo.GetComponentInChildren<Text> (true).text = LanguageManager.Instance.GetTextValue ("settings_warning_resolution");
 				tempCoroutine = WarningCoroutine ();
 				StartCoroutine (tempCoroutine);
 			} else if (curWarnType == warningType.input_reset) {
-				warningGo.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("settings_warning_resetInput");
+				warningGo.GetComponentInChildren<Text> (true).text = LanguageManager.Instance.GetTextValue ("settings_warning_resetInput");
 			} else if (curWarnType == warningType.main_reset) {
-				warningGo.GetComponentInChildren<Text> ().text = LanguageManager.Instance.GetTextValue ("settings_warning_resetMain");
+				warningGo.GetComponentInChildren<Text> (true).text = LanguageManager.Instance.GetTextValue ("settings_warning_resetMain");
 			}
 		}
 	}
@@ -775,7 +775,7 @@ public class SettingsManager : MonoBehaviour {
 		int check = 10;
 		while(check > 0){
 			check--;
-			warningGo.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("settings_warning_resolution") + "\n(" + check + "...)";
+			warningGo.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("settings_warning_resolution") + "\n(" + check + "...)";
 			yield return new WaitForSecondsRealtime (1);
 		}
 

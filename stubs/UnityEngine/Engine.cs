@@ -32,12 +32,16 @@ namespace UnityEngine
             {
                 phase = 0;
                 Flush();
-                foreach (Behaviour b in behaviours.ToArray())
-                    if (b.live && !b.started)
-                    {
-                        b.started = true;
-                        if (Call(b, "Start") is IEnumerator e && b is MonoBehaviour mb) mb.StartCoroutine(e);
-                    }
+                for (bool again = true; again;) // objects made by a Start also start this frame
+                {
+                    again = false;
+                    foreach (Behaviour b in behaviours.ToArray())
+                        if (b.live && !b.started)
+                        {
+                            b.started = again = true;
+                            if (Call(b, "Start") is IEnumerator e && b is MonoBehaviour mb) mb.StartCoroutine(e);
+                        }
+                }
                 if (Time.timeScale > 0)
                 {
                     phase = 1;

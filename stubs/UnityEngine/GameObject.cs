@@ -85,14 +85,17 @@ namespace UnityEngine
         internal Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
 
-        // As in Unity, the InChildren/InParent searches skip inactive objects unless asked.
-        public T GetComponentInChildren<T>(bool includeInactive = false)
+        // As in Unity, the InChildren/InParent searches skip inactive objects unless asked (InChildren always searches
+        // the object it is called on).
+        public T GetComponentInChildren<T>(bool includeInactive = false) => InChildren<T>(includeInactive, true);
+
+        T InChildren<T>(bool includeInactive, bool self)
         {
-            if (includeInactive || activeInHierarchy)
+            if (self || includeInactive || activeInHierarchy)
                 foreach (Component c in comps) if (c is T t) return t;
             foreach (Transform k in tr.kids)
             {
-                T found = k.go.GetComponentInChildren<T>(includeInactive);
+                T found = k.go.InChildren<T>(includeInactive, false);
                 if (found != null) return found;
             }
             return default;

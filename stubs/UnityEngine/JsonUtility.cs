@@ -109,6 +109,7 @@ namespace UnityEngine
 
         static bool Serializable(Type t)
         {
+            if (t.IsArray && t.GetArrayRank() > 1) return false;
             if (IsList(t)) t = Element(t);
             return t.IsPrimitive || t.IsEnum || t == typeof(string) || t.IsValueType || typeof(Object).IsAssignableFrom(t) || IsData(t);
         }

@@ -8,7 +8,7 @@ namespace UnityEngine
         public int value;
 
         // Unity's built-in layers, then the game's own from 8 up.
-        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "MonNoBody" };
+        static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "MonNoBody", "Player", "Mobs", "Walls" };
 
         public static int NameToLayer(string name) => Array.IndexOf(names, name);
 
