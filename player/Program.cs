@@ -94,7 +94,9 @@ public static class Program
                 return string.Join("\n", (a.Length > 1 ? new[] { a[1] } : PlayerPrefs.Keys.OrderBy(k => k, StringComparer.Ordinal).ToArray())
                     .Select(k => k + " = " + PlayerPrefs.ValueText(k)));
             case "scene":
-                return "scene " + SceneManager.GetActiveScene().name + ": " + string.Join(", ", SceneManager.GetActiveScene().GetRootGameObjects().Select(g => g.name));
+                GameObject[] roots = SceneManager.GetActiveScene().GetRootGameObjects();
+                return "scene " + SceneManager.GetActiveScene().name + ": " + string.Join(", ", roots.Select(g => g.name))
+                    + "\nkept across scenes: " + string.Join(", ", UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && !roots.Contains(t.gameObject)).Select(t => t.name));
             case "quit":
                 Application.Quit();
                 return "quit";

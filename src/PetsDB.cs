@@ -59,52 +59,52 @@ public class PetsDB : MonoBehaviour {
         Mob mob = go.GetComponent<Mob>();
 
         mob.lvl = 1 +
-            PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp") +
-            PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg") +
-            PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd");
+            PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp") +
+            PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg") +
+            PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd");
 
         if (mob.lvl > 50)
         {
-            if (PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp") >=
-                PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg") &&
-                PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp") >=
-                PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd"))
+            if (PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp") >=
+                PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg") &&
+                PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp") >=
+                PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd"))
             {
                 for (int i = mob.lvl; i > 50; i--)
                 {
-                    PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"), PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp"));
-                    PlayerPrefs.SetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp", PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp") - 1);
+                    PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"), PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp"));
+                    PlayerPrefs.SetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp", PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp") - 1);
                 }
             }
             else
-            if (PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg") >=
-                PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp") &&
-                PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg") >=
-                PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd"))
+            if (PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg") >=
+                PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp") &&
+                PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg") >=
+                PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd"))
             {
                 for (int i = mob.lvl; i > 50; i--)
                 {
-                    PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"), PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg"));
-                    PlayerPrefs.SetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg", PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg") - 1);
+                    PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"), PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg"));
+                    PlayerPrefs.SetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg", PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg") - 1);
                 }
             }
             else
             {
                 for (int i = mob.lvl; i > 50; i--)
                 {
-                    PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"), PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd"));
-                    PlayerPrefs.SetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd", PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd") - 1);
+                    PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"), PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd"));
+                    PlayerPrefs.SetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd", PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd") - 1);
                 }
             }
             mob.lvl = 1 +
-            PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp") +
-            PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg") +
-            PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd");
+            PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp") +
+            PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg") +
+            PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd");
         }
 
-        mob.HP_max = _defs[(int)pet][0] + _defs[(int)pet][0] * 0.07f * PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_hp");
-        mob.attackDamage = _defs[(int)pet][1] + _defs[(int)pet][1] * 0.12f * PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_dmg");
-        mob.GetComponent<AIController>().animSpeed = _defs[(int)pet][2] + _defs[(int)pet][2] * 0.01f * PlayerPrefs.GetInt(pet + (PlayerPrefs.GetInt("curChar")) + "_spd");
+        mob.HP_max = _defs[(int)pet][0] + _defs[(int)pet][0] * 0.07f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp");
+        mob.attackDamage = _defs[(int)pet][1] + _defs[(int)pet][1] * 0.12f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg");
+        mob.GetComponent<AIController>().animSpeed = _defs[(int)pet][2] + _defs[(int)pet][2] * 0.01f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd");
 
         return go;
     }

@@ -177,43 +177,44 @@ public static class BaseScene
     // The windows: reset and exit warnings, invites, the Ultimate offer, changelog, save/load messages, lock screen.
     static void Windows(Transform canvas, BaseManager bm)
     {
-        bm.Warning = Window("ResetWarning", canvas);
+        bm.Warning = Window("ResetWarning", canvas, "Delete all progress?");
         Kit.Button("ButtonResetAll", bm.Warning.transform, bm.ButResetAll);
         Kit.Button("ButtonResetCancel", bm.Warning.transform, () => bm.ButResetWarning(false));
 
-        bm.ExitWindow = Window("ExitWindow", canvas);
+        bm.ExitWindow = Window("ExitWindow", canvas, "Quit the game?");
         Kit.Button("ButtonExitConfirm", bm.ExitWindow.transform, bm.ExitButton);
         Kit.Button("ButtonExitCancel", bm.ExitWindow.transform, bm.ExitCancel);
         Kit.Button("ButtonExit", canvas, bm.ButtonShowExitWarning);
 
         Button comunity = Kit.Button("ButtonComunity", canvas, bm.Comunity);
         bm.InviteInd = Kit.UI("InviteInd", comunity.transform);
-        bm.InviteWindow = Window("InviteWindow", canvas);
+        bm.InviteWindow = Window("InviteWindow", canvas, "Join our community: 25 gems for you!");
         Kit.Button("ButtonInviteContinue", bm.InviteWindow.transform, bm.InviteContinue);
         Kit.Button("ButtonInviteCancel", bm.InviteWindow.transform, bm.InviteCancel);
-        bm.SetComunityScreen = Window("ComunityScreen", canvas);
+        bm.SetComunityScreen = Window("ComunityScreen", canvas, "Our community");
         for (int i = 0; i < 3; i++)
         {
             int site = i;
             Kit.Button("ButtonComunity" + i, bm.SetComunityScreen.transform, () => bm.ComunityConfirm(site));
         }
         bm.def_comunClose = Kit.Button("ButtonComunityClose", bm.SetComunityScreen.transform, bm.ComunityClose).gameObject;
+        bm.SetComunityScreen.SetActive(false);
 
         Button rate = Kit.Button("ButtonRate", canvas, bm.SupportMessage);
         bm.InviteRateInd = Kit.UI("InviteRateInd", rate.transform);
-        bm.InviteRateWindow = Window("InviteRateWindow", canvas);
+        bm.InviteRateWindow = Window("InviteRateWindow", canvas, "Do you like the game? Rate it!");
         Kit.Button("ButtonRateContinue", bm.InviteRateWindow.transform, bm.InviteRateContinue);
         Kit.Button("ButtonRateCancel", bm.InviteRateWindow.transform, bm.InviteRateCancel);
 
         bm.UltimateButton = Kit.Button("ButtonUltimate", canvas, bm.ShowUltimateInvite).gameObject;
-        bm.InviteUltimate = Window("InviteUltimate", canvas);
+        bm.InviteUltimate = Window("InviteUltimate", canvas, "Get the Ultimate edition?");
         bm.scroll_ult = Kit.UI<Scrollbar>("UltimateScroll", bm.InviteUltimate.transform);
         Kit.Button("ButtonUltimateBuy", bm.InviteUltimate.transform, bm.GoToGooglePlayUltimate);
         Kit.Button("ButtonUltimateClose", bm.InviteUltimate.transform, () => { bm.CloseUltimateInvite(); bm._UpdDefGamepad(0); });
 
         BaseChangelog changelog = Kit.UI<BaseChangelog>("BaseChangelog", canvas);
         Kit.Button("ButtonChangelog", changelog.transform, changelog.ShowChangelog);
-        changelog.ChangelogOBJ = Window("Changelog", changelog.transform);
+        changelog.ChangelogOBJ = Window("Changelog", changelog.transform, "What's new");
         bm.Changelog = Kit.UI<Scrollbar>("ChangelogScroll", changelog.ChangelogOBJ.transform);
         bm.def_changelogClose = Kit.Button("ButtonChangelogOkay", changelog.ChangelogOBJ.transform,
             () => { changelog.Okay(); bm._UpdDefGamepad(0); }).gameObject;
@@ -222,18 +223,21 @@ public static class BaseScene
         bm.LoadGameWarning = Window("LoadGameWarning", canvas);
         Kit.Button("ButtonLoadConfirm", bm.LoadGameWarning.transform, bm.LoadComplete);
         Kit.Button("ButtonLoadCancel", bm.LoadGameWarning.transform, bm.CloseLoadWarning);
+        // The messages the code leaves as the scene set them: named by their language keys (translated in Awake).
         bm.LoadGameNotFoundWarning = Window("LoadGameNotFoundWarning", canvas);
+        bm.LoadGameNotFoundWarning.GetComponentInChildren<Text>().name = "cloudSave_LoadNotFound";
         Kit.Button("ButtonNotFoundClose", bm.LoadGameNotFoundWarning.transform, bm.CloseLoadWarning);
         bm.SaveGameCompleteWarning = Window("SaveGameCompleteWarning", canvas);
+        bm.SaveGameCompleteWarning.GetComponentInChildren<Text>().name = "cloudSave_SaveComplete";
         Kit.Button("ButtonSaveClose", bm.SaveGameCompleteWarning.transform, bm.CloseLoadWarning);
         bm.LockScreen = Kit.UI("LockScreen", canvas, typeof(Image));
     }
 
     // A window with its message text first (the code writes GetComponentInChildren<Text>()).
-    static GameObject Window(string name, Transform parent)
+    static GameObject Window(string name, Transform parent, string message = "")
     {
         GameObject window = Kit.UI(name, parent, typeof(Image));
-        Kit.Text(name + "Text", window.transform);
+        Kit.Text(name + "Text", window.transform, message);
         return window;
     }
 }

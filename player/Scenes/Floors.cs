@@ -345,7 +345,8 @@ public static class FloorScenes
         quests.QuestGoal = Kit.Text("QuestGoal", quests.transform);
         quests.QuestReward = Kit.Text("QuestReward", quests.transform);
         quests.QuestDescription = Kit.Text("QuestDescription", quests.transform);
-        quests.FollowButton = Labeled("FollowButton", quests.transform, quests.ButtonFollowThisQuest, "questFollowON").gameObject;
+        quests.FollowButton = Kit.Button("FollowButton", quests.transform, quests.ButtonFollowThisQuest).gameObject;
+        Kit.Text("FollowText", quests.FollowButton.transform);
         Text[] followed = new Text[3];
         for (int i = 0; i < 3; i++)
         {

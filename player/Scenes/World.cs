@@ -34,9 +34,9 @@ public static class WorldScene
         Text floorsText = Kit.Text("FloorsText", templates);
         var questItem = Kit.UI<WorldMap_QuestItem>("WorldMap_QuestItem", templates);
         questItem.icon = Kit.UI<Image>("Icon", questItem.transform);
-        questItem.title = Kit.Text("Title", questItem.transform);
-        questItem.description = Kit.Text("Description", questItem.transform);
-        questItem.reward = Kit.Text("Reward", questItem.transform);
+        questItem.title = Kit.Text("QuestTitle", questItem.transform);
+        questItem.description = Kit.Text("QuestDescription", questItem.transform);
+        questItem.reward = Kit.Text("QuestReward", questItem.transform);
 
         // the map
         Transform map = Kit.UI("Map", canvas).transform;

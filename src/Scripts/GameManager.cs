@@ -563,7 +563,7 @@ public class GameManager : MonoBehaviour
 
     private void LoadPrefs()
     {
-        curMoney = PlayerPrefs.GetInt("money", 999999888);
+        curMoney = PlayerPrefs.GetInt("money");
         curDungLvl = PlayerPrefs.GetInt("curDeep", 1);
         curBossLvl = BossArena && FindObjectOfType<BossAI>() ? FindObjectOfType<BossAI>()._creature.lvl : 0;
         curGems = PlayerPrefs.GetInt("curGems");

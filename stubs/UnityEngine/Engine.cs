@@ -248,6 +248,7 @@ namespace UnityEngine
         // Scene change: every root object not kept by DontDestroyOnLoad is destroyed now.
         internal static void Unload()
         {
+            RunDestroys(); // what was destroyed before the load goes first, as at a frame's end
             foreach (GameObject g in objects.Where(g => !g.destroyed && g.transform.parent == null && !g.persistent).ToList()) DestroyNow(g);
             Sweep();
         }

@@ -1,4 +1,5 @@
-// Stands in for UnityEngine.Events: UnityAction and UnityEvent (listeners added in code, then invoked).
+// Stands in for UnityEngine.Events: UnityAction and UnityEvent (listeners added in code, then invoked; a copied object
+// keeps them, aimed at its copies, as Unity keeps the listeners wired in the inspector).
 using System.Collections.Generic;
 
 namespace UnityEngine.Events
@@ -8,14 +9,14 @@ namespace UnityEngine.Events
 
     public class UnityEvent
     {
-        readonly List<UnityAction> calls = new List<UnityAction>();
+        List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void Invoke() { foreach (var call in calls.ToArray()) call(); }
     }
 
     public class UnityEvent<T0>
     {
-        readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
+        List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void Invoke(T0 arg0) { foreach (var call in calls.ToArray()) call(arg0); }
     }

@@ -183,6 +183,16 @@ namespace UnityEngine
             still.Clear();
             var live = Live(~0).Select(c => (c, body: c.Body)).ToList();
             Shape[] shapes = live.Select(l => Of(l.c)).ToArray();
+            for (int i = 0; i < live.Count; i++) // two solid bodies that overlap move apart, half each
+                for (int j = i + 1; j < live.Count; j++)
+                {
+                    Rigidbody2D p = live[i].body, q = live[j].body;
+                    if (p == null || q == null || p == q || live[i].c.isTrigger || live[j].c.isTrigger || !Overlap(shapes[i], shapes[j], 0, out Vector2 push)) continue;
+                    p.transform.position += (Vector3)p.Free(push / 2);
+                    q.transform.position -= (Vector3)q.Free(push / 2);
+                    shapes[i] = live[i].c.World();
+                    shapes[j] = live[j].c.World();
+                }
             for (int i = 0; i < live.Count; i++)
             {
                 var (a, body) = live[i];

@@ -16,6 +16,28 @@ public static class World
         UnityEngine.Random.InitState(1);
     }
 
+    // A fresh world with these prefs (key, value pairs: int, float or string), started in the named scene.
+    public static void Start(string scene, params object[] prefs)
+    {
+        Reset();
+        for (int i = 0; i < prefs.Length; i += 2)
+        {
+            if (prefs[i + 1] is int n) PlayerPrefs.SetInt((string)prefs[i], n);
+            else if (prefs[i + 1] is float f) PlayerPrefs.SetFloat((string)prefs[i], f);
+            else PlayerPrefs.SetString((string)prefs[i], (string)prefs[i + 1]);
+        }
+        Scenes.Start(scene);
+        Frames(2);
+    }
+
+    // A typed command of the player, as a user gives it; returns what it printed.
+    public static string Run(string line)
+    {
+        return Program.Run(line);
+    }
+
+    public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
+
     public static void Frames(int n)
     {
         for (int i = 0; i < n; i++) Engine.Frame();

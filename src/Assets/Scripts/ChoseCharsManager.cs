@@ -178,7 +178,7 @@ public class ChoseCharsManager : MonoBehaviour
 
         if (skillIndex >= 0)
         {
-            if (KeyBinding.GetButtonDown((int)AllButtons.Confirm)) BuySkillButton();
+            if (KeyBinding.GetButtonDown((int)AllButtons.Confirm) && BuyButton.gameObject.activeInHierarchy) BuySkillButton();
             if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spd)) SelectSkill();
         }
     }

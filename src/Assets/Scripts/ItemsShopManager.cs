@@ -2286,7 +2286,7 @@ public class ItemsShopManager : MonoBehaviour
 		BuyWarning.SetActive(false);
 		FindObjectOfType<ChoseCharsManager>().GemsText.text = PlayerPrefs.GetInt("gems") < 10 ? PlayerPrefs.GetInt("gems").ToString() : string.Format("{0:0,0}", PlayerPrefs.GetInt("gems"));
 
-		if(index >= SO_ItemsDB.usableItems.Length || SO_ItemsDB.usableItems[index].itemClass != ItemsClasses._ADD_XP &&
+		if(!Shop.activeInHierarchy || tab != ItemsShopManager.shopTabs.Usables || SO_ItemsDB.usableItems[index].itemClass != ItemsClasses._ADD_XP &&
 		   SO_ItemsDB.usableItems[index].itemClass != ItemsClasses._ADD_XP_GREAT)
 			ShowShop(false);
 

@@ -40,27 +40,27 @@ public class PetUI_controller : MonoBehaviour {
     }
 
     public void ResetCurrentPet() {
-        if (PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp") > 0) {
-            for (int i = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp"); i > 0; i--) {
+        if (PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp") > 0) {
+            for (int i = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp"); i > 0; i--) {
                 PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"),
                     PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + i);
             }
 
-            PlayerPrefs.SetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp", 0);
+            PlayerPrefs.SetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp", 0);
         }
-        if (PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg") > 0) {
-            for (int i = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg"); i > 0; i--) {
+        if (PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg") > 0) {
+            for (int i = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg"); i > 0; i--) {
                 PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"),
                     PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + i);
             }
-            PlayerPrefs.SetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg", 0);
+            PlayerPrefs.SetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg", 0);
         }
-        if (PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd") > 0) {
-            for (int i = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd"); i > 0; i--) {
+        if (PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd") > 0) {
+            for (int i = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd"); i > 0; i--) {
                 PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"),
                     PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) + i);
             }
-            PlayerPrefs.SetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd", 0);
+            PlayerPrefs.SetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd", 0);
         }
 
         SelectPet(curPet, PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")));
@@ -83,34 +83,34 @@ public class PetUI_controller : MonoBehaviour {
 
         stats_value [2].text = LanguageManager.Instance.GetTextValue ("skillUI_AtckSpd") + ": " + (mob_pet.GetComponent<AIController> ().animSpeed * 100).ToString ("F1") + "%";
 
-        stats_percent[0].text = "+"+(PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp")*7).ToString()+"%";
-        stats_percent[1].text = "+"+(PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg")*12).ToString()+"%";
-        stats_percent[2].text = "+"+PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd").ToString()+"%";
+        stats_percent[0].text = "+"+(PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp")*7).ToString()+"%";
+        stats_percent[1].text = "+"+(PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg")*12).ToString()+"%";
+        stats_percent[2].text = "+"+PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd").ToString()+"%";
 
-        stats_slider[0].value = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp");
-        stats_slider[1].value = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg");
-        stats_slider[2].value = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd");
+        stats_slider[0].value = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp");
+        stats_slider[1].value = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg");
+        stats_slider[2].value = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd");
 
         Debug.Log("HP STRING: " + pet + PlayerPrefs.GetInt("curChar") + "_hp");
-        Debug.Log("HP VALUE: " + PlayerPrefs.GetInt(pet + PlayerPrefs.GetInt("curChar") + "_hp").ToString());
+        Debug.Log("HP VALUE: " + PlayerPrefs.GetInt(pet + "" + PlayerPrefs.GetInt("curChar") + "_hp").ToString());
 
-        stats_price[0].text = (PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp")+1).ToString();
-        stats_price[1].text = (PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg")+1).ToString();
-        stats_price[2].text = (PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd")+1).ToString();
+        stats_price[0].text = (PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp")+1).ToString();
+        stats_price[1].text = (PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg")+1).ToString();
+        stats_price[2].text = (PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd")+1).ToString();
 
         print(curPet);
         CheckUPD();
     }
 
     public void CheckUPD() {
-        upd_buttons [0].interactable = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp") + 1 <= PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) &&
-            1 + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp") + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg") + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd") < 50;
+        upd_buttons [0].interactable = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp") + 1 <= PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) &&
+            1 + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp") + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg") + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd") < 50;
         stats_plus [0].text = upd_buttons[0].interactable ? "+" : string.Empty;
-        upd_buttons [1].interactable = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg") + 1 <= PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) &&
-            1 + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp") + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg") + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd") < 50;
+        upd_buttons [1].interactable = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg") + 1 <= PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) &&
+            1 + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp") + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg") + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd") < 50;
         stats_plus [1].text = upd_buttons[1].interactable ? "+" : string.Empty;
-        upd_buttons [2].interactable = PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd") + 1 <= PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) &&
-            1 + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp") + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg") + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd") < 50;
+        upd_buttons [2].interactable = PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd") + 1 <= PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) &&
+            1 + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp") + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg") + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd") < 50;
         stats_plus [2].text = upd_buttons[2].interactable ? "+" : string.Empty;
     }
 
@@ -119,22 +119,22 @@ public class PetUI_controller : MonoBehaviour {
         print(curPet);
         if (index == 0) {
             print("curPoints: " + PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")));
-            print("hp price: " + curPet + PlayerPrefs.GetInt("curChar") + "_hp");
-            print("value before: " + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp"));
-            PlayerPrefs.SetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp", PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp") + 1);
+            print("hp price: " + curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp");
+            print("value before: " + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp"));
+            PlayerPrefs.SetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp", PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp") + 1);
 
             PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"),
-                PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) - PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp"));
-            print("value after: " + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_hp"));
+                PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")) - PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp"));
+            print("value after: " + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_hp"));
         } else if (index == 1) {
-            print("dmg lvl: " + PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg"));
-            PlayerPrefs.SetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg", PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg") + 1);
+            print("dmg lvl: " + PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg"));
+            PlayerPrefs.SetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg", PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg") + 1);
             PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"),
-                PlayerPrefs.GetInt("curPoints" + FindObjectOfType<ChoseCharsManager>().classIndex) - PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_dmg"));
+                PlayerPrefs.GetInt("curPoints" + FindObjectOfType<ChoseCharsManager>().classIndex) - PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_dmg"));
         } else if (index == 2) {
-            PlayerPrefs.SetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd", PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd") + 1);
+            PlayerPrefs.SetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd", PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd") + 1);
             PlayerPrefs.SetInt("curPoints" + PlayerPrefs.GetInt("curChar"),
-                PlayerPrefs.GetInt("curPoints" + FindObjectOfType<ChoseCharsManager>().classIndex) - PlayerPrefs.GetInt(curPet + PlayerPrefs.GetInt("curChar") + "_spd"));
+                PlayerPrefs.GetInt("curPoints" + FindObjectOfType<ChoseCharsManager>().classIndex) - PlayerPrefs.GetInt(curPet + "" + PlayerPrefs.GetInt("curChar") + "_spd"));
         }
         SelectPet(curPet,PlayerPrefs.GetInt("curPoints" + PlayerPrefs.GetInt("curChar")));
 

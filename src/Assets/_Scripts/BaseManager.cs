@@ -192,7 +192,7 @@ public class BaseManager : MonoBehaviour
         ShowRateInvite(CheckRateInvite()&&PlayerPrefs.GetInt("maxRaids")>=8);
         CloseLoadWarning();
         UltimateButton.SetActive(PlayerPrefs.GetInt("Ultimate")==0);
-        if (!InviteWindow.activeInHierarchy && !InviteRateWindow.activeInHierarchy && !FindObjectOfType<BaseChangelog>().gameObject.activeInHierarchy
+        if (!InviteWindow.activeInHierarchy && !InviteRateWindow.activeInHierarchy && !FindObjectOfType<BaseChangelog>().ChangelogOBJ.activeInHierarchy
             && PlayerPrefs.GetInt("Ultimate") == 0 && PlayerPrefs.GetInt("CheckUltimate_disc")==0 &&PlayerPrefs.GetInt("maxRaids") >= 15)
         {
             ShowUltimateInvite();
@@ -972,9 +972,10 @@ public class BaseManager : MonoBehaviour
                 if (!authenticated)
                 {
                     LockScreen.SetActive(false);
+                    foreach (Button b in LoadGameWarning.GetComponentsInChildren<Button>()) b.interactable = true;
                     LoadGameWarning.SetActive(false);
-                    LoadGameNotFoundWarning.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("cloudSave_LoadFail");
                     LoadGameNotFoundWarning.SetActive(true);
+                    LoadGameNotFoundWarning.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("cloudSave_LoadFail");
                     haveInternet = false;
                 }
             });

@@ -488,6 +488,7 @@ public class Mob : Creature
             GM.CheckMobsOnFloor(gameObject);
         }
 
+        enabled = false; //no second death from Update before the object is gone
         Destroy(this.gameObject);
     }
 

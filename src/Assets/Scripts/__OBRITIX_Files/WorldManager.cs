@@ -148,7 +148,7 @@ public class WorldManager : MonoBehaviour {
 	void CreateChildImage(Transform parent, Sprite icon) {
 		if (icon == null) {
 			parent.GetComponent<LocationsClass>().iconImage.color = new Color(0,0,0,0);
-		} else if (locationsList[locationIndex].Opened) {
+		} else if (parent.GetComponent<LocationsClass>().Opened) {
 			parent.GetComponent<LocationsClass>().iconImage.color = new Color(0.8f,0.8f,0.8f,0.8f);
 			parent.GetComponent<LocationsClass>().iconImage.sprite = icon;
 		}

@@ -51,6 +51,7 @@ public class QuestBaseMenuButton : MonoBehaviour
         }
         PlayerPrefs.SetString("radiantToday", newRadiants);
 
+        transform.SetParent(null);
         FindObjectOfType<BaseManager>().GemsSpawn(FloatGemPREFAB, (Vector2)getRewardButton.GetComponent<RectTransform>().position, q.rewardValue);
         q.DeleteQuest();
         Destroy(gameObject);

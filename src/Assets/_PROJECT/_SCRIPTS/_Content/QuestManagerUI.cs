@@ -143,11 +143,11 @@ public class QuestManagerUI : MonoBehaviour
 
         if (FollowedContains(selected))
         {
-            FollowButton.GetComponentInChildren<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue("questFollowOFF");
+            FollowButton.GetComponentInChildren<Text>(true).text = SmartLocalization.LanguageManager.Instance.GetTextValue("questFollowOFF");
         }
         else
         {
-            FollowButton.GetComponentInChildren<Text>().text = SmartLocalization.LanguageManager.Instance.GetTextValue("questFollowON");
+            FollowButton.GetComponentInChildren<Text>(true).text = SmartLocalization.LanguageManager.Instance.GetTextValue("questFollowON");
         }
     }
 

@@ -147,7 +147,7 @@ public class InventoryManager : MonoBehaviour {
 
     public void OnSlotDown(int index)
     {
-        butEquip.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("itemEquip");
+        butEquip.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("itemEquip");
 
         DestroyWarning.SetActive(false);
 
@@ -178,7 +178,7 @@ public class InventoryManager : MonoBehaviour {
 
         DestroyWarning.SetActive(false);
         butDestroyAll.gameObject.SetActive(false);
-        butEquip.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("itemUnequip");
+        butEquip.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("itemUnequip");
     }
     #endregion
 
@@ -227,8 +227,8 @@ public class InventoryManager : MonoBehaviour {
             butDestroyAll.gameObject.SetActive(selectedIndex >= 0 && ql > 1);
             butSell.gameObject.SetActive(false);
             butUse.gameObject.SetActive(false);
-            butDestroy.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_itemDestroy");
-            butDestroyAll.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_itemDestroyAll");
+            butDestroy.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("ui_itemDestroy");
+            butDestroyAll.GetComponentInChildren<Text>(true).text = LanguageManager.Instance.GetTextValue("ui_itemDestroyAll");
 
             if (item is SO_ItemEquip) detClass.text = ((SO_ItemEquip)item).ItemPrice;
 
