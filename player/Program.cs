@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public const string Help = "call <Component>.<Method> [args] | click <object> | key <KeyCode> | axis <name> <value> | frames <n> | wait <seconds> | show | prefs [key] | scene | quit";
+    public const string Help = "call <Component>.<Method> [args] | click <object> | set <slider or dropdown> <value> | drag <object> <x> <y> | key <KeyCode> | axis <name> <value> | frames <n> | wait <seconds> | show | prefs [key] | scene | quit";
 
     public static void Main()
     {
@@ -69,6 +69,23 @@ public static class Program
                 else return a[1] + " is not an interactable button or toggle";
                 Frames(1);
                 return "clicked " + a[1];
+            case "set":
+                GameObject widget = Find(Arg(a, 1));
+                float v = float.Parse(Arg(a, 2), CultureInfo.InvariantCulture);
+                Slider slider = widget == null ? null : widget.GetComponent<Slider>();
+                Dropdown dropdown = widget == null ? null : widget.GetComponent<Dropdown>();
+                if (slider != null && slider.interactable) slider.value = v;
+                else if (dropdown != null && dropdown.interactable) dropdown.value = (int)v;
+                else return "no active slider or dropdown named " + a[1];
+                Frames(1);
+                return "set " + a[1] + " to " + v.ToString(CultureInfo.InvariantCulture);
+            case "drag":
+                GameObject dragged = Find(Arg(a, 1));
+                var at = new PointerEventData { position = new Vector2(float.Parse(Arg(a, 2), CultureInfo.InvariantCulture), float.Parse(Arg(a, 3), CultureInfo.InvariantCulture)) };
+                if (dragged == null || dragged.GetComponent<IDragHandler>() == null) return "no active draggable object named " + a[1];
+                foreach (IDragHandler h in dragged.GetComponents<IDragHandler>()) h.OnDrag(at);
+                Frames(1);
+                return "dragged " + a[1] + " to " + at.position.x.ToString(CultureInfo.InvariantCulture) + ", " + at.position.y.ToString(CultureInfo.InvariantCulture);
             case "key":
                 KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), Arg(a, 1), true);
                 Input.PressKey(key);

@@ -67,7 +67,8 @@ public static class FloorScenes
         gm.ShowLocationTitle = false;
     }
 
-    // Town (the camp with the trader, the map and the help tables), the shop and the treasury: small halls laid by hand.
+    // Town (the camp with the trader, the map and help tables, two teleports), the shop (the trader) and the treasury
+    // (two locked doors, coffins): small halls laid by hand.
     static void Camp(Locations location)
     {
         Transform level = Hall(16, 12);
@@ -78,7 +79,9 @@ public static class FloorScenes
         {
             Kit.Obj<LocationManager_Camp>("LocationManager").TraderObj = level.Find("trader").gameObject;
             Kit.Spawn("Use/mapTable", level).transform.position = new Vector3(3, 9);
-            Kit.Spawn("Use/tutorialTable", level).transform.position = new Vector3(13, 3);
+            Kit.Spawn("Use/tutorialTable", level).transform.position = new Vector3(13, 6);
+            Kit.Spawn("Use/teleport", level).transform.position = new Vector3(2, 2);
+            Kit.Spawn("Use/teleport", level).transform.position = new Vector3(14, 2);
         }
         else if (location == Locations._treasury)
         {
@@ -103,6 +106,7 @@ public static class FloorScenes
             spawner.mobs = depths[0].Select(id => Resources.Load<GameObject>("Mobs/" + id)).ToArray();
             spawner.maxSpawned = 3;
         }
+        // the boss exists before the GameManager wakes (GameManager.Awake reads its level)
         BossAI boss = null;
         if (bossPath != null)
         {
@@ -175,6 +179,7 @@ public static class FloorScenes
         root.tag = "GameController";
         GameManager gm = root.AddComponent<GameManager>();
         PlayerInputManager pim = root.AddComponent<PlayerInputManager>();
+        Kit.None(pim, "PC");
         root.AddComponent<DungeonSaving>();
         WorldGrid wg = root.AddComponent<WorldGrid>();
         root.AddComponent<PopupTextManager>();
@@ -186,10 +191,10 @@ public static class FloorScenes
         gm.CAMERA = Resources.Load<GameObject>("CAMERA");
         gm.StairsArrow = Resources.Load<GameObject>("UI/StairsArrow");
         gm.gemGo = Resources.Load<GameObject>("Drop/gem");
-        gm.ScoreSound = new[] { Asset<AudioClip>("score") };
+        gm.ScoreSound = new AudioClip[1];
         gm.defaultSkillScale = 1;
         gm.defaultSkillAlpha = 0.8f;
-        gm.MobsCounter = true;
+        // the light renderer and the screen effect the hero's poison switches
         Kit.Obj("Effects", root.transform, typeof(SFRenderer), typeof(UnityStandardAssets.ImageEffects.ContrastStretch));
 
         Generation gen = Kit.Obj<Generation>("Generation", root.transform);
@@ -274,12 +279,13 @@ public static class FloorScenes
         pim.SpeedAttackMin = Skill("Attack_Spd_min", min, pim.Attack);
         pim.StrengthAttackMin = Skill("Attack_Str_min", min, pim.AttackStr);
         pim.SpecialAttackMin = Skill("Attack_Spec_min", min, pim.Block);
-        pim.warriorSkills = Sprites("warrior");
-        pim.archerSkills = Sprites("archer");
-        pim.wizardSkills = Sprites("wizard");
-        pim.hunterSkills = Sprites("hunter");
-        pim.bersSkills = Sprites("berserker");
-        pim.necrSkills = Sprites("necromancer");
+        // nine blank icons a class: speed, strength, special skills, three of each
+        pim.warriorSkills = new Sprite[9];
+        pim.archerSkills = new Sprite[9];
+        pim.wizardSkills = new Sprite[9];
+        pim.hunterSkills = new Sprite[9];
+        pim.bersSkills = new Sprite[9];
+        pim.necrSkills = new Sprite[9];
 
         // switched by the input type: the stick, the arrows, the full and the minimal skill buttons
         gm.inputGO = new GameObject[4];
@@ -299,7 +305,9 @@ public static class FloorScenes
         Button inventory = Kit.Button("InventoryButton", hud, () => gm.ShowInventory(true));
         gm.InvNew = Kit.UI("InvNew", inventory.transform);
         Kit.Button("PauseButton", hud, () => gm.ShowPauseMenu(true));
+        // on screen all along: its label is rewritten whenever the language is applied
         gm.ButtonExitAndSave = Labeled("SaveExitButton", hud, gm.ButtonSaveAndExitWarning, "ui_exitSave");
+        gm.SaveWarning = Warning("SaveWarning", canvas, gm.ButtonSaveAndExit, gm.ButtonSaveAndExitCancel);
         Transform money = Kit.UI("Money", hud).transform;
         gm.curMoneyText = Kit.Text("MoneyText", money);
         gm.moneyModText = Kit.Text("MoneyModText", Kit.UI("MoneyMod", money).transform);
@@ -364,6 +372,7 @@ public static class FloorScenes
 
         pets.container = Kit.UI("PetsList", bar.bars[3].transform).transform;
         PetUI_stats pet = Kit.UI<PetUI_stats>("PetUI", templates);
+        Kit.None(pet, "creature");
         pet.icon = Img("Icon", pet.transform);
         pet.hp_bar = Img("HP", pet.transform);
         pet.mp_bar = Img("ST", pet.transform);
@@ -401,10 +410,10 @@ public static class FloorScenes
             int slot = i;
             im.equips[i] = Kit.Button("Equip" + i, items, () => im.OnEquipDown(slot)).image;
         }
-        im.DefaultHeadIcon = Img("DefaultHead", im.equips[1].transform.parent);
-        im.DefaultBodyIcon = Img("DefaultBody", im.equips[4].transform.parent);
-        im.DefaultLeftHandIcon = Img("DefaultLeftHand", im.equips[3].transform.parent);
-        im.DefaultRightHandIcon = Img("DefaultRightHand", im.equips[5].transform.parent);
+        im.DefaultHeadIcon = Img("DefaultHead", items);
+        im.DefaultBodyIcon = Img("DefaultBody", items);
+        im.DefaultLeftHandIcon = Img("DefaultLeftHand", items);
+        im.DefaultRightHandIcon = Img("DefaultRightHand", items);
 
         Transform details = Kit.UI("Details", items).transform;
         im.detImage = Img("DetImage", details);
@@ -440,7 +449,7 @@ public static class FloorScenes
         im.txt_Gems = Kit.Text("Txt_Gems", stats);
     }
 
-    // Pause (with the settings, the leave and save-and-exit warnings), help box, death screen, welcome panel.
+    // Pause (with the settings and the leave warning), help box, death screen, welcome panel.
     static void Panels(GameManager gm, Transform canvas)
     {
         gm.PauseGO = Kit.UI("Pause", canvas);
@@ -450,14 +459,14 @@ public static class FloorScenes
         gm.locationName = Kit.Text("LocationName", menu);
         gm.locationCleared = Kit.Text("LocationCleared", menu);
         gm.DefPause = Labeled("ContinueButton", menu, gm.Continue, "ui_continue").gameObject;
-        Labeled("InventoryButton", menu, () => gm.ShowInventory(true), "ui_inventory");
+        Labeled("PauseInventoryButton", menu, () => gm.ShowInventory(true), "ui_inventory");
         Labeled("SettingsButton", menu, () => gm.ShowSettings(true), "ui_settings");
         Labeled("LeaveButton", menu, () => gm.ButtonLeaveWarning(true), "ui_leave");
         gm.LeaveWarning = Warning("LeaveWarning", pause, gm.ButtonLeave, () => gm.ButtonLeaveWarning(false));
-        gm.SaveWarning = Warning("SaveWarning", pause, gm.ButtonSaveAndExit, gm.ButtonSaveAndExitCancel);
         gm.settings = Shared.Settings(pause);
         gm.SettingsGO = gm.settings.gameObject;
         Kit.Button("CloseSettings", gm.SettingsGO.transform, () => gm.ShowSettings(false));
+        Shared.GameSettings(gm);
 
         gm.TextBox = Kit.UI("HelpBox", canvas);
         Kit.Text("HelpText", gm.TextBox.transform);
@@ -483,6 +492,7 @@ public static class FloorScenes
     static void Dialogue(Transform canvas)
     {
         DialogueSystem ds = Kit.UI<DialogueSystem>("Dialogue", canvas);
+        Kit.None(ds, "target");
         ds.dialogueWindow = Kit.UI("DialogueWindow", ds.transform);
         ds.dialogueText = Kit.Text("DialogueText", ds.dialogueWindow.transform);
         ds.answerTexts = new Text[3];
@@ -542,15 +552,4 @@ public static class FloorScenes
     static Image Img(string name, Transform parent) => Kit.UI<Image>(name, parent);
 
     static GameObject[] Prefabs(params string[] paths) => paths.Select(p => Resources.Load<GameObject>(p)).ToArray();
-
-    // The nine skill icons of a class (speed, strength, special; three of each).
-    static Sprite[] Sprites(string name) => Enumerable.Range(0, 9).Select(i => Asset<Sprite>(name + "Skill" + i)).ToArray();
-
-    // A blank art asset with its name.
-    static T Asset<T>(string name) where T : UnityEngine.Object
-    {
-        var asset = (T)Activator.CreateInstance(typeof(T), true);
-        asset.name = name;
-        return asset;
-    }
 }

@@ -73,7 +73,7 @@ public static class Shared
         Transform video = sm.tabs_objects[2].transform;
         sm.resolutions = new[] { new Vector2(800, 480), new Vector2(1280, 720), new Vector2(1280, 800), new Vector2(1920, 1080), new Vector2(2560, 1440) };
         sm.vid_resolutions = Dropdown("Resolution", video, sm.Vid_SetResolution);
-        sm.vid_fps = Slider("FPS", video, 0, 3, sm.Vid_SetFPS);
+        sm.vid_fps = Slider("FrameRate", video, 0, 3, sm.Vid_SetFPS);
         sm.vid_fps.wholeNumbers = true;
         sm.vid_fullscreen = Toggle("Fullscreen", video, sm.Vid_SetFullscreen);
         sm.vid_light = Toggle("Light", video, sm.Vid_SetLight);
@@ -133,9 +133,94 @@ public static class Shared
         return kb;
     }
 
+    // The GameManager's own settings (the older panel, tabs MAIN, INPUT, SOUND, widgets named after its fields; on the canvas,
+    // as the settings panel's first load runs while the pause is hidden and colours the input buttons' labels), the vibration
+    // and stick toggles of PlayerInputManager, and the edit mode of the skill buttons' layout: dragged (UI_move, places kept
+    // in 1280x800 units, right half of the screen), resized and faded.
+    public static void GameSettings(GameManager gm)
+    {
+        PlayerInputManager pim = gm.GetComponent<PlayerInputManager>();
+        Transform canvas = gm.PauseGO.transform.parent;
+        Transform panel = Kit.UI("GameSettings", canvas).transform;
+        string[] tabs = Enum.GetNames(typeof(GameManager.SettingsStates));
+        gm.settinsScreens = new GameObject[tabs.Length];
+        gm.settinsButtons = new Animator[tabs.Length];
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            int tab = i;
+            gm.settinsButtons[i] = Kit.Button("SetTab_" + tabs[i], panel, () => gm.ChangeSetState(tab)).gameObject.AddComponent<Animator>();
+            gm.settinsScreens[i] = Kit.UI("SetScreen_" + tabs[i], panel);
+        }
+
+        Transform main = gm.settinsScreens[0].transform;
+        gm.ButENGLISH = Kit.Button("ButENGLISH", main, () => gm.ChangeLang(0)).image;
+        gm.ButRUSSIAN = Kit.Button("ButRUSSIAN", main, () => gm.ChangeLang(1)).image;
+        pim.togVibr = Toggle("togVibr", main, pim.OnChangeVibration);
+        gm.toggleShowFPS = Toggle("toggleShowFPS", main, gm.ChangeFPS);
+        gm.toggleFPS_limit = Toggle("toggleFPS_limit", main, gm.ChangeFPS_limit);
+        gm.togglePopups = Toggle("togglePopups", main, gm.ChangePopups);
+        gm.toggleFloats = Toggle("toggleFloats", main, gm.ChangeFloatValues);
+        gm.toggleImEffects = Toggle("toggleImEffects", main, gm.ChangeImEffects);
+        gm.toggleDirArrow = Toggle("toggleDirArrow", main, gm.ChangeDirArrow);
+        gm.toggleAutoTarget = Toggle("toggleAutoTarget", main, gm.AutoTarget);
+        gm.toggleTargetCursor = Toggle("toggleTargetCursor", main, gm.CursorTarget);
+        gm.toggleMouseTarget = Toggle("toggleMouseTarget", main, gm.MouseTarget);
+        gm.toggleCamOffset = Toggle("toggleCamOffset", main, gm.ChangeSmartCamera);
+        gm.toggleCamShake = Toggle("toggleCamShake", main, gm.ChangeCameraShake);
+        gm.sliderCamSmooth = Slider("sliderCamSmooth", main, 0, 1, gm.ChangeSmooth);
+        gm.sliderCamScroll = Slider("sliderCamScroll", main, -0.35f, 0.6f, gm.ScrollSet);
+        gm.brightnessSlider = Slider("brightnessSlider", main, 0, 2, gm.ChangeBrightness);
+
+        // input: one screen per input type (stick, arrows, gamepad, pc) and its button, whose label (a child Text) the
+        // code colours whenever the type is applied, so the buttons stay on the panel, out of the tabs' screens
+        Transform input = gm.settinsScreens[1].transform;
+        gm.inputTypesButtons = new Image[4];
+        gm.inputTypesScreens = new GameObject[4];
+        for (int i = 0; i < 4; i++)
+        {
+            int type = i;
+            string name = ((GameManager.InputTypes)i).ToString();
+            gm.inputTypesButtons[i] = Kit.Button("inputType_" + name, panel, () => gm.ChangeInputType(type)).image;
+            Kit.Text("inputTypeText_" + name, gm.inputTypesButtons[i].transform);
+            gm.inputTypesScreens[i] = Kit.UI("inputScreen_" + name, input);
+        }
+        Transform stick = gm.inputTypesScreens[0].transform, gamepad = gm.inputTypesScreens[2].transform, pc = gm.inputTypesScreens[3].transform;
+        pim.togStick = Toggle("togStick", stick, pim.OnChangeMoveVJ);
+        pim.togStickRun = Toggle("togStickRun", stick, pim.OnChangeStickRun);
+        gm.sliderSensivity = Slider("sliderSensivity", stick, 1.5f, 7f, gm.ChangeSensivity);
+        Kit.Button("StickSettingsButton", stick, () => gm.StickSettings(true));
+        gm.sliderArrowsSize = Slider("sliderArrowsSize", gm.inputTypesScreens[1].transform, 0.5f, 1.5f, gm.ChangeArrowsSize);
+        gm.toggleHideUI = Toggle("toggleHideUI", gamepad, () => gm.GamepadUI_hide(0));
+        gm.toggleMinUI = Toggle("toggleMinUI", gamepad, () => gm.GamepadUI_min(0));
+        gm.toggleHideUI2 = Toggle("toggleHideUI2", pc, () => gm.GamepadUI_hide(1));
+        gm.toggleMinUI2 = Toggle("toggleMinUI2", pc, () => gm.GamepadUI_min(1));
+
+        // the layout edit mode, over the HUD while the pause is hidden; the full skill buttons move, their icons scale
+        gm.stickSetComplete = Kit.UI("StickSettings", canvas);
+        Transform edit = gm.stickSetComplete.transform;
+        Kit.Button("StickSettingsDone", edit, () => gm.StickSettings(false));
+        Kit.Button("StickSettingsReset", edit, gm.StickSettingsReset);
+        gm.skillsButtonsSize = Slider("skillsButtonsSize", edit, 0.5f, 1.5f, gm.ButtonsSkillsChange);
+        gm.skillsButtonsAlpha = Slider("skillsButtonsAlpha", edit, 0.2f, 1, gm.ButtonsSkillsChange);
+        gm.skillsButtonsSizeText = Kit.Text("skillsButtonsSizeText", edit);
+        gm.skillsButtonsAlphaText = Kit.Text("skillsButtonsAlphaText", edit);
+        gm.skillsButtonsIcons = new[] { pim.SpeedAttack, pim.StrengthAttack, pim.SpecialAttack };
+        gm.skillsButtons = new Image[3];
+        Vector2[] places = { new Vector2(1060, 140), new Vector2(1180, 240), new Vector2(1180, 100) };
+        for (int i = 0; i < 3; i++)
+        {
+            gm.skillsButtons[i] = gm.skillsButtonsIcons[i].transform.parent.GetComponent<Image>();
+            UI_move move = gm.skillsButtons[i].gameObject.AddComponent<UI_move>();
+            move.id = "butt_" + gm.skillsButtons[i].name;
+            move.defaultPosition = places[i];
+            move.clampPositionMin = new Vector2(640, 0);
+            move.clampPositionMax = new Vector2(1280, 800);
+        }
+    }
+
     static Button KeyButton(string name, KeyContainer kc, int index)
     {
-        Button b = Kit.Button(name, kc.transform, () => kc.SetNewKey(index));
+        Button b = Kit.Button(name + "_" + kc.keyCode, kc.transform, () => kc.SetNewKey(index));
         Kit.Text(name + "Text", b.transform);
         return b;
     }

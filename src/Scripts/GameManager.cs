@@ -597,7 +597,7 @@ public class GameManager : MonoBehaviour
             GetComponent<PlayerInputManager>().OnChangeMoveVJ();
             GetComponent<PlayerInputManager>().OnChangeStickRun();
             #endregion
-            toggleShowFPS.isOn = showFPS;
+            toggleShowFPS.isOn = PlayerPrefs.GetInt("fps") == 1;
             toggleImEffects.isOn = PlayerPrefs.GetInt("imEffects", 1) == 1;
             togglePopups.isOn = PlayerPrefs.GetInt("popup", 1) == 1;
             ChangeFPS();
@@ -635,8 +635,9 @@ public class GameManager : MonoBehaviour
             sliderCamScroll.value = CC.ScrollGet();
 
             stickSetComplete.SetActive(true);
+            float skillsAlpha = PlayerPrefs.GetFloat("butSkillAlpha", defaultSkillAlpha);
             skillsButtonsSize.value = PlayerPrefs.GetFloat("butSkillScale", defaultSkillScale);
-            skillsButtonsAlpha.value = PlayerPrefs.GetFloat("butSkillAlpha", defaultSkillAlpha);
+            skillsButtonsAlpha.value = skillsAlpha;
             skillsButtonsSizeText.text = skillsButtonsSize.value.ToString();
             skillsButtonsAlphaText.text = skillsButtonsAlpha.value.ToString();
             Debug.Log("skillsButtonsAlpha.value: " + skillsButtonsAlpha.value);
@@ -1534,7 +1535,7 @@ public class GameManager : MonoBehaviour
             return;
         }
 
-        for (int i = list.Count - 1; i > 0; i--)
+        for (int i = list.Count - 1; i >= 0; i--)
         {
             if (list[i].Name == obj.Name)
             {

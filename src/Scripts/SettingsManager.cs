@@ -411,6 +411,7 @@ public class SettingsManager : MonoBehaviour {
 		if (GameManager.Instance) {
 			GameManager.Instance.showFPS = main_countFPS.isOn;
 		}
+		PlayerPrefs.SetInt ("fps", main_countFPS.isOn ? 1 : 0);
 	}
 
 	// INPUT SETTINGS
@@ -556,6 +557,7 @@ public class SettingsManager : MonoBehaviour {
 			SFXController.Instance.PlaySFX (SFXController.Instance.DefMenuSound);
 		}
 		KeyBinding.LoadDefault();
+		KeyBinding.LoadKeyBinding();
 		FindObjectOfType<KeyBinding_UI>().Initialize();
 	}
 
@@ -584,9 +586,8 @@ public class SettingsManager : MonoBehaviour {
 			fps = 60;
 		} else if (vid_fps.value == 2) {
 			fps = 144;
-		} else if(vid_fps.value == 3){
-			PlayerPrefs.SetInt ("set_fps", (int)vid_fps.value);
 		}
+		PlayerPrefs.SetInt ("set_fps", (int)vid_fps.value);
 		
 		
 
@@ -785,8 +786,8 @@ public class SettingsManager : MonoBehaviour {
 	public void WarningClose(){
 		Debug.Log ("WarningClose");
 		if (curWarnType == warningType.resolution) {
-			vid_resolutions.value = oldResolutionIndex;
 			Screen.SetResolution ((int)oldResolution.x, (int)oldResolution.y, Screen.fullScreen);
+			vid_resolutions.value = oldResolutionIndex;
 			if (tempCoroutine != null) {
 				StopCoroutine (tempCoroutine);
 			}

@@ -92,6 +92,7 @@ public class KeyContainer : MonoBehaviour
 					}
 
 					SetKey();
+					KeyBinding.LoadKeyBinding();
 
 					temp = null;
 					yield break;

@@ -91,7 +91,7 @@ public class PlayerController : Controller {
                         }
 
                     }
-                    Pets.Add(Instantiate(PetsDB.Instance.LoadPet((PetsDB.Pets)i, true)));
+                    Pets.Add(PetsDB.Instance.LoadPet((PetsDB.Pets)i, true));
                     Pets[Pets.Count - 1].GetComponent<AIController>().followTarget = transform;
                     Pets[Pets.Count - 1].GetComponent<AIController>().firstTarget = true;
                     Pets[Pets.Count - 1].GetComponent<AIController>().OverlapTargets();
