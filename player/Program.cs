@@ -94,8 +94,9 @@ public static class Program
                 Frames(1);
                 return "pressed " + key;
             case "axis":
-                Input.SetAxis(Arg(a, 1), float.Parse(Arg(a, 2), CultureInfo.InvariantCulture));
-                return "axis " + a[1] + " = " + a[2];
+                string axis = string.Join(" ", a.Skip(1).Take(a.Length - 2)); // a name may hold a space: Mouse ScrollWheel
+                Input.SetAxis(axis, float.Parse(Arg(a, Math.Max(2, a.Length - 1)), CultureInfo.InvariantCulture));
+                return "axis " + axis + " = " + a[a.Length - 1];
             case "frames":
                 int n = a.Length > 1 ? int.Parse(a[1], CultureInfo.InvariantCulture) : 1;
                 Frames(n);

@@ -55,6 +55,9 @@ public static class FloorScenes
         lm.NPC_Mentor.transform.position = new Vector3(4, 8);
         lm.NPC_Trainer = Kit.Spawn("Tutorial/trainer", level).GetComponent<NPC>();
         lm.NPC_Trainer.transform.position = new Vector3(12, 8);
+        lm.gameObject.AddComponent<Lessons>();
+        OnEnter(lm.NPC_Mentor.transform, Vector3.zero, 1.5f, lm.StartDialogue_Mentor);
+        OnEnter(lm.NPC_Trainer.transform, Vector3.zero, 1.5f, lm.StartDialogue_Trainer);
         lm.Dummies = new Creature[3];
         for (int i = 0; i < 3; i++)
         {
@@ -88,6 +91,8 @@ public static class FloorScenes
             LM_TreasuryManager tm = Kit.Obj<LM_TreasuryManager>("LocationManager");
             tm.doorLeft = Door(level, new Vector3(4, 6), true);
             tm.doorRight = Door(level, new Vector3(12, 6), true);
+            OnEnter(level, new Vector3(2, 4), 0.4f, tm.OpenDoorLeft, true);
+            OnEnter(level, new Vector3(14, 4), 0.4f, tm.OpenDoorRight, true);
             Kit.Spawn("Containers/coffin", level).transform.position = new Vector3(2, 9);
             Kit.Spawn("Containers/coffin", level).transform.position = new Vector3(14, 9);
         }
@@ -148,9 +153,44 @@ public static class FloorScenes
 
         void OnTriggerEnter2D(Collider2D coll)
         {
-            if (!boss.FightStarted && coll.CompareTag("Player"))
-                boss.InitBoss();
+            if (!coll.CompareTag("Player"))
+                return;
+            boss.InitBoss();
+            gameObject.SetActive(false); // once: the fight starts only after the intro
         }
+    }
+
+    // A spot the hero steps on and what the scene wired to it (talking to an NPC, picking up a treasury key).
+    static void OnEnter(Transform parent, Vector3 at, float radius, Action act, bool once = false)
+    {
+        CircleCollider2D area = Kit.Obj<CircleCollider2D>("Trigger", parent);
+        area.transform.localPosition = at;
+        area.radius = radius;
+        area.isTrigger = true;
+        EnterTrigger t = area.gameObject.AddComponent<EnterTrigger>();
+        t.act = act;
+        t.once = once;
+    }
+
+    class EnterTrigger : MonoBehaviour
+    {
+        public Action act;
+        public bool once;
+
+        void OnTriggerEnter2D(Collider2D coll)
+        {
+            if (!coll.CompareTag("Player"))
+                return;
+            act();
+            if (once)
+                Destroy(gameObject);
+        }
+    }
+
+    // The tutorial's first lesson, which the mentor's answer starts; LocationManager_Tutorial steps on from there.
+    class Lessons : MonoBehaviour
+    {
+        void QuickAttackLesson() => SendMessage("ChangeState", LocationManager_Tutorial.States.useQuickAttack);
     }
 
     static UO_Door Door(Transform level, Vector3 at, bool locked)
@@ -279,13 +319,13 @@ public static class FloorScenes
         pim.SpeedAttackMin = Skill("Attack_Spd_min", min, pim.Attack);
         pim.StrengthAttackMin = Skill("Attack_Str_min", min, pim.AttackStr);
         pim.SpecialAttackMin = Skill("Attack_Spec_min", min, pim.Block);
-        // nine blank icons a class: speed, strength, special skills, three of each
-        pim.warriorSkills = new Sprite[9];
-        pim.archerSkills = new Sprite[9];
-        pim.wizardSkills = new Sprite[9];
-        pim.hunterSkills = new Sprite[9];
-        pim.bersSkills = new Sprite[9];
-        pim.necrSkills = new Sprite[9];
+        // nine blank icons a class: speed, strength, special skills, three of each (e.g. "warrior_str1")
+        pim.warriorSkills = Icons("warrior");
+        pim.archerSkills = Icons("archer");
+        pim.wizardSkills = Icons("wizard");
+        pim.hunterSkills = Icons("hunter");
+        pim.bersSkills = Icons("berserker");
+        pim.necrSkills = Icons("necromancer");
 
         // switched by the input type: the stick, the arrows, the full and the minimal skill buttons
         gm.inputGO = new GameObject[4];
@@ -550,6 +590,9 @@ public static class FloorScenes
     }
 
     static Image Img(string name, Transform parent) => Kit.UI<Image>(name, parent);
+
+    static Sprite[] Icons(string hero) =>
+        Enumerable.Range(0, 9).Select(i => new Sprite { name = hero + "_" + new[] { "spd", "str", "spc" }[i / 3] + i % 3 }).ToArray();
 
     static GameObject[] Prefabs(params string[] paths) => paths.Select(p => Resources.Load<GameObject>(p)).ToArray();
 }

@@ -707,7 +707,7 @@ public class Character : Creature
 			contrStretch = FindObjectOfType<ContrastStretch>();
 			contrStretch.enabled = false;
 		}
-		if (SettingsManager.Instance.vid_efPoisn)
+		if (SettingsManager.Instance.vid_efPoisn.isOn)
 		{
 			///poison screen effect is on while there is debuff damage
 			if (debuffDamage <= 0 && contrStretch.enabled)

@@ -55,6 +55,7 @@ public class BossAI : AIController
 
         hp1.transform.parent.gameObject.SetActive(false);
         ActivateSpawners(false);
+        MusicController.Instance.ChangeState(MusicController.MUSIC_STATE.DUNGEON);
 
         // clear the floor: the boss's mobs fall with it
         foreach (GameObject go in GM.mobsGo.ToArray())

@@ -103,7 +103,6 @@ public class BossAI_Paladin : BossAI
         targetPC.SetSpawnedMobsPositions(false);
 
         
-        FightStarted = true; 
         UpdateStatsUI();
 
         yield return new WaitForSeconds(1.0f);
@@ -115,6 +114,7 @@ public class BossAI_Paladin : BossAI
         targetPC.Staing(1);
 
         _target = targetPC.transform;        
+        FightStarted = true;
 	}
 
     IEnumerator CameraClampCoroutine()

@@ -69,6 +69,7 @@ public class LocationManager_Tutorial : MonoBehaviour
 
 	void ChangeState(States s)
 	{
+		currentState = s;
 		switch(s)
 		{
 		case States.helloWorld:

@@ -82,7 +82,7 @@ public class DungeonSaving : MonoBehaviour {
         }
         foreach (DungObject p in DO) {
             if (p.drop) {
-                GameObject obj = Instantiate(Resources.Load<SO_Item>(p.path).CreateDrop(), p.position, p.rotation);
+                GameObject obj = Resources.Load<SO_Item>(p.path).CreateDrop(p.position);
                 obj.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<SO_Item>(p.path).Icon;
             }
             else {
