@@ -55,6 +55,17 @@ public static class Kit
         return b;
     }
 
+    // A hidden popup: its message text first (the code writes the first Text), then a confirm and a cancel button.
+    public static GameObject Warning(string name, Transform parent, UnityAction confirm, UnityAction cancel)
+    {
+        GameObject panel = UI(name, parent, typeof(Image));
+        Text(name + "Text", panel.transform);
+        Button(name + "Confirm", panel.transform, confirm);
+        Button(name + "Cancel", panel.transform, cancel);
+        panel.SetActive(false);
+        return panel;
+    }
+
     // The scene's main camera (tag MainCamera).
     public static Camera Camera(string name = "Main Camera")
     {

@@ -167,9 +167,9 @@ public static class CharactersScene
             Kit.Button(id, gems, () => purchase.BuyConsumable(product)).gameObject.AddComponent<PlatformTool>();
         }
 
-        shop.BuyWarning = Warning("BuyWarning", root, shop.WarningComplete, shop.CloseWarning);
-        shop.BuyGoldWarning = Warning("BuyGoldWarning", root, shop.BuyGold, shop.CloseWarning);
-        shop.BuyGoldByGemsWarning = Warning("BuyGoldByGemsWarning", root, shop.BuyGemsByGold, shop.CloseWarning);
+        shop.BuyWarning = Kit.Warning("BuyWarning", root, shop.WarningComplete, shop.CloseWarning);
+        shop.BuyGoldWarning = Kit.Warning("BuyGoldWarning", root, shop.BuyGold, shop.CloseWarning);
+        shop.BuyGoldByGemsWarning = Kit.Warning("BuyGoldByGemsWarning", root, shop.BuyGemsByGold, shop.CloseWarning);
         shop.Shop.SetActive(false);
         shop.CrystalShop.SetActive(false);
 
@@ -227,17 +227,6 @@ public static class CharactersScene
         Kit.Text("Text", help.TextBox.transform);
         Kit.Button("ButtonHelpClose", help.TextBox.transform, help.HelpClose);
         help.TextBox.SetActive(false);
-    }
-
-    // A popup: its message text first (the code writes the first Text), a confirm and a cancel button; hidden.
-    static GameObject Warning(string name, Transform parent, UnityAction confirm, UnityAction cancel)
-    {
-        GameObject w = Kit.UI(name, parent, typeof(Image));
-        Kit.Text("Text", w.transform);
-        Kit.Button(name + "Confirm", w.transform, confirm);
-        Kit.Button(name + "Cancel", w.transform, cancel);
-        w.SetActive(false);
-        return w;
     }
 
     // A button drawn by its own label (the code writes the label while the button may be hidden).

@@ -347,7 +347,7 @@ public static class FloorScenes
         Kit.Button("PauseButton", hud, () => gm.ShowPauseMenu(true));
         // on screen all along: its label is rewritten whenever the language is applied
         gm.ButtonExitAndSave = Labeled("SaveExitButton", hud, gm.ButtonSaveAndExitWarning, "ui_exitSave");
-        gm.SaveWarning = Warning("SaveWarning", canvas, gm.ButtonSaveAndExit, gm.ButtonSaveAndExitCancel);
+        gm.SaveWarning = Kit.Warning("SaveWarning", canvas, gm.ButtonSaveAndExit, gm.ButtonSaveAndExitCancel);
         Transform money = Kit.UI("Money", hud).transform;
         gm.curMoneyText = Kit.Text("MoneyText", money);
         gm.moneyModText = Kit.Text("MoneyModText", Kit.UI("MoneyMod", money).transform);
@@ -502,7 +502,7 @@ public static class FloorScenes
         Labeled("PauseInventoryButton", menu, () => gm.ShowInventory(true), "ui_inventory");
         Labeled("SettingsButton", menu, () => gm.ShowSettings(true), "ui_settings");
         Labeled("LeaveButton", menu, () => gm.ButtonLeaveWarning(true), "ui_leave");
-        gm.LeaveWarning = Warning("LeaveWarning", pause, gm.ButtonLeave, () => gm.ButtonLeaveWarning(false));
+        gm.LeaveWarning = Kit.Warning("LeaveWarning", pause, gm.ButtonLeave, () => gm.ButtonLeaveWarning(false));
         gm.settings = Shared.Settings(pause);
         gm.SettingsGO = gm.settings.gameObject;
         Kit.Button("CloseSettings", gm.SettingsGO.transform, () => gm.ShowSettings(false));
@@ -578,15 +578,6 @@ public static class FloorScenes
         Button b = Kit.Button(name, parent, onClick);
         Kit.Text(key, b.transform, key);
         return b;
-    }
-
-    static GameObject Warning(string name, Transform parent, UnityAction confirm, UnityAction cancel)
-    {
-        GameObject panel = Kit.UI(name, parent);
-        Kit.Text(name + "Text", panel.transform);
-        Kit.Button(name + "Confirm", panel.transform, confirm);
-        Kit.Button(name + "Cancel", panel.transform, cancel);
-        return panel;
     }
 
     static Image Img(string name, Transform parent) => Kit.UI<Image>(name, parent);
