@@ -12,7 +12,7 @@ using UnityEngine.UI;
 
 public static class Program
 {
-    public const string Help = "call <Component>.<Method> [args] | click <object> | set <slider or dropdown> <value> | drag <object> <x> <y> | key <KeyCode> | axis <name> <value> | frames <n> | wait <seconds> | show | prefs [key] | scene | quit";
+    public const string Help = "click <object> | set <slider or dropdown> <value> | drag <object> <x> <y> | key <KeyCode> | axis <name> <value> | frames <n> | wait <seconds> | show | prefs [key] | scene | quit";
 
     public static void Main()
     {
@@ -56,14 +56,14 @@ public static class Program
     {
         switch (a[0])
         {
-            case "call":
-                return Call(a);
             case "click":
                 GameObject go = Find(Arg(a, 1));
                 if (go == null) return "no active object named " + a[1];
                 if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(go);
                 Button button = go.GetComponent<Button>();
                 Toggle toggle = go.GetComponent<Toggle>();
+                Graphic graphic = go.GetComponent<Graphic>(); // a graphic that takes no raycast takes no tap
+                if (graphic != null && !graphic.raycastTarget) { button = null; toggle = null; }
                 if (button != null && button.interactable) button.OnPointerClick(null);
                 else if (toggle != null && toggle.interactable) toggle.OnPointerClick(null);
                 else return a[1] + " is not an interactable button or toggle";
@@ -123,31 +123,6 @@ public static class Program
             default:
                 return "unknown command " + a[0] + "; " + Help;
         }
-    }
-
-    // call <Component>.<Method> [args]: what a button's onClick in the scene would call, on that component of the scene.
-    static string Call(string[] a)
-    {
-        string[] target = Arg(a, 1).Split('.');
-        if (target.Length != 2) return "call takes <Component>.<Method>";
-        Component c = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(m => m.GetType().Name == target[0]);
-        if (c == null) return "no active " + target[0] + " in the scene";
-        string[] args = a.Skip(2).ToArray();
-        MethodInfo m = c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)
-            .FirstOrDefault(x => x.Name == target[1] && x.GetParameters().Length >= args.Length && x.GetParameters().Skip(args.Length).All(p => p.IsOptional));
-        if (m == null) return "no method " + target[1] + " taking " + args.Length + " arguments on " + target[0];
-        object[] values = m.GetParameters().Select((p, i) => i < args.Length ? Convert(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-        object result = m.Invoke(m.IsStatic ? null : c, values);
-        if (result is System.Collections.IEnumerator e) ((MonoBehaviour)c).StartCoroutine(e);
-        Frames(1);
-        return "called " + a[1] + (result != null && !(result is System.Collections.IEnumerator) ? " -> " + result : "");
-    }
-
-    static object Convert(string s, Type t)
-    {
-        if (t.IsEnum) return Enum.Parse(t, s, true);
-        if (t == typeof(string)) return s;
-        return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
     }
 
     static string Arg(string[] a, int i)

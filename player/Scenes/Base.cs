@@ -34,7 +34,7 @@ public static class BaseScene
     {
         Shared.KeyBinding();
         Transform canvas = Kit.Canvas();
-        Kit.Obj<QuestManager>("QuestManager");
+        Shared.Quests();
         Kit.UI<PopupTextManager>("PopupTextManager", canvas);
         SettingsManager settings = Shared.Settings(canvas);
         // BaseManager wakes last (its object is switched on at the end): its Awake uses the buildings and panels.
@@ -71,8 +71,10 @@ public static class BaseScene
         tutor.tuts = new[] { new Tutorial { tutID = "FirstBuild", tutTexts = new[] {
             "Золото копится в лагере, пока вас нет. Заберите его кнопкой с монетами.",
             "Выберите постройку и улучшите её: новые постройки открывают героев, навыки и лавки." } } };
+        // The tap is on the text, which takes it only while a tutorial shows.
         tutor.tutorialTextObj = Kit.Text("TutorialText", tutor.transform);
-        Kit.Button("ButtonTutorialTap", tutor.transform, tutor.TutorialTap);
+        tutor.tutorialTextObj.raycastTarget = false;
+        tutor.tutorialTextObj.gameObject.AddComponent<Button>().onClick.AddListener(tutor.TutorialTap);
         // The clips: a page turn changes the text; showing and hiding switch the tap on the text.
         tutor.GetComponent<Animator>().events = new List<AnimatorEvent> {
             new AnimatorEvent { name = "Update", function = "ChangeText", time = 0 },

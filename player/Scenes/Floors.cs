@@ -17,6 +17,7 @@ public static class FloorScenes
         new[] { "rat", "skeleton", "zombie" },
         new[] { "skeleton", "zombie", "skeleton_archer" },
     };
+    public static string[] Mobs => depths.SelectMany(d => d).Distinct().ToArray();
 
     public static void Build(Locations location)
     {
@@ -55,7 +56,6 @@ public static class FloorScenes
         lm.NPC_Mentor.transform.position = new Vector3(4, 8);
         lm.NPC_Trainer = Kit.Spawn("Tutorial/trainer", level).GetComponent<NPC>();
         lm.NPC_Trainer.transform.position = new Vector3(12, 8);
-        lm.gameObject.AddComponent<Lessons>();
         OnEnter(lm.NPC_Mentor.transform, Vector3.zero, 1.5f, lm.StartDialogue_Mentor);
         OnEnter(lm.NPC_Trainer.transform, Vector3.zero, 1.5f, lm.StartDialogue_Trainer);
         lm.Dummies = new Creature[3];
@@ -142,25 +142,14 @@ public static class FloorScenes
             area.transform.position = new Vector3(10, 8);
             area.size = new Vector2(18, 8);
             area.isTrigger = true;
-            area.gameObject.AddComponent<ArenaTrigger>().boss = paladin;
+            // the paladin's fight starts when the hero steps into the arena, once: it starts only after the intro
+            EnterTrigger t = area.gameObject.AddComponent<EnterTrigger>();
+            t.act = paladin.InitBoss;
+            t.once = true;
         }
     }
 
-    // The paladin's fight starts when the hero steps into the arena.
-    class ArenaTrigger : MonoBehaviour
-    {
-        public BossAI_Paladin boss;
-
-        void OnTriggerEnter2D(Collider2D coll)
-        {
-            if (!coll.CompareTag("Player"))
-                return;
-            boss.InitBoss();
-            gameObject.SetActive(false); // once: the fight starts only after the intro
-        }
-    }
-
-    // A spot the hero steps on and what the scene wired to it (talking to an NPC, picking up a treasury key).
+    // A spot the hero steps on and what the scene wired to it (talking to an NPC, picking up a treasury key, the arena).
     static void OnEnter(Transform parent, Vector3 at, float radius, Action act, bool once = false)
     {
         CircleCollider2D area = Kit.Obj<CircleCollider2D>("Trigger", parent);
@@ -185,12 +174,6 @@ public static class FloorScenes
             if (once)
                 Destroy(gameObject);
         }
-    }
-
-    // The tutorial's first lesson, which the mentor's answer starts; LocationManager_Tutorial steps on from there.
-    class Lessons : MonoBehaviour
-    {
-        void QuickAttackLesson() => SendMessage("ChangeState", LocationManager_Tutorial.States.useQuickAttack);
     }
 
     static UO_Door Door(Transform level, Vector3 at, bool locked)
@@ -221,7 +204,7 @@ public static class FloorScenes
         PlayerInputManager pim = root.AddComponent<PlayerInputManager>();
         Kit.None(pim, "PC");
         root.AddComponent<DungeonSaving>();
-        WorldGrid wg = root.AddComponent<WorldGrid>();
+        root.AddComponent<WorldGrid>();
         root.AddComponent<PopupTextManager>();
         root.AddComponent<QuestManager>();
         root.AddComponent<QuestList>();
@@ -256,14 +239,7 @@ public static class FloorScenes
         gen.trapsOnWalls = Prefabs("Traps/arrows");
         gen.decorations = gen.decorOnWalls = Prefabs("Tiles/decor");
         if (level != null)
-        {
-            // the passage map of a floor laid by hand: its floor cells
-            gen.sizeX = gen.sizeY = 24;
-            wg.InitGrid(gen.sizeX, gen.sizeY);
-            for (int i = 0; i < level.childCount; i++)
-                if (level.GetChild(i).name == "floor")
-                    wg.passageMap[(int)level.GetChild(i).position.x, (int)level.GetChild(i).position.y] = true;
-        }
+            gen.sizeX = gen.sizeY = 24; // a floor laid by hand: its extent
         Shared.KeyBinding(root.transform);
 
         Transform canvas = Kit.Canvas();
@@ -346,7 +322,7 @@ public static class FloorScenes
         gm.InvNew = Kit.UI("InvNew", inventory.transform);
         Kit.Button("PauseButton", hud, () => gm.ShowPauseMenu(true));
         // on screen all along: its label is rewritten whenever the language is applied
-        gm.ButtonExitAndSave = Labeled("SaveExitButton", hud, gm.ButtonSaveAndExitWarning, "ui_exitSave");
+        gm.ButtonExitAndSave = Labeled("SaveExitButton", hud, gm.ButtonSaveAndExitWarning, "ui_exitSave", "Save and exit");
         gm.SaveWarning = Kit.Warning("SaveWarning", canvas, gm.ButtonSaveAndExit, gm.ButtonSaveAndExitCancel);
         Transform money = Kit.UI("Money", hud).transform;
         gm.curMoneyText = Kit.Text("MoneyText", money);
@@ -463,12 +439,12 @@ public static class FloorScenes
         im.detStats2 = Kit.Text("DetStats2", details);
         im.detStats3 = Kit.Text("DetStats3", details);
         im.detDetails = Kit.Text("DetDetails", details);
-        im.butEquip = Labeled("ButEquip", details, im.EquipThisItemButton, "itemEquip");
-        im.butDrop = Labeled("ButDrop", details, im.DropItemButton, "itemDrop");
-        im.butSell = Labeled("ButSell", details, im.SellThisButton, "itemStats_sell");
-        im.butUse = Labeled("ButUse", details, im.UseItem, "itemUsable_use");
-        im.butDestroy = Labeled("ButDestroy", details, im.DestroyWarningButton, "ui_itemDestroy");
-        im.butDestroyAll = Labeled("ButDestroyAll", details, im.DestroyALL_WarningButton, "ui_itemDestroyAll");
+        im.butEquip = Labeled("ButEquip", details, im.EquipThisItemButton, "itemEquip", "Equip");
+        im.butDrop = Labeled("ButDrop", details, im.DropItemButton, "itemDrop", "Drop");
+        im.butSell = Labeled("ButSell", details, im.SellThisButton, "itemStats_sell", "Sell");
+        im.butUse = Labeled("ButUse", details, im.UseItem, "itemUsable_use", "Use");
+        im.butDestroy = Labeled("ButDestroy", details, im.DestroyWarningButton, "ui_itemDestroy", "Destroy");
+        im.butDestroyAll = Labeled("ButDestroyAll", details, im.DestroyALL_WarningButton, "ui_itemDestroyAll", "Destroy all");
         im.usSlots = new Button[5];
         for (int i = 0; i < 5; i++)
         {
@@ -498,10 +474,10 @@ public static class FloorScenes
         Transform menu = gm.PauseMenuContainer.transform;
         gm.locationName = Kit.Text("LocationName", menu);
         gm.locationCleared = Kit.Text("LocationCleared", menu);
-        gm.DefPause = Labeled("ContinueButton", menu, gm.Continue, "ui_continue").gameObject;
-        Labeled("PauseInventoryButton", menu, () => gm.ShowInventory(true), "ui_inventory");
-        Labeled("SettingsButton", menu, () => gm.ShowSettings(true), "ui_settings");
-        Labeled("LeaveButton", menu, () => gm.ButtonLeaveWarning(true), "ui_leave");
+        gm.DefPause = Labeled("ContinueButton", menu, gm.Continue, "ui_continue", "Continue").gameObject;
+        Labeled("PauseInventoryButton", menu, () => gm.ShowInventory(true), "ui_inventory", "Inventory");
+        Labeled("SettingsButton", menu, () => gm.ShowSettings(true), "ui_settings", "Settings");
+        Labeled("LeaveButton", menu, () => gm.ButtonLeaveWarning(true), "ui_leave", "Leave the dungeon");
         gm.LeaveWarning = Kit.Warning("LeaveWarning", pause, gm.ButtonLeave, () => gm.ButtonLeaveWarning(false));
         gm.settings = Shared.Settings(pause);
         gm.SettingsGO = gm.settings.gameObject;
@@ -520,8 +496,8 @@ public static class FloorScenes
         gm.deathResults = new Text[5];
         for (int i = 0; i < 5; i++)
             gm.deathResults[i] = Kit.Text("Result" + i, Kit.UI("DeathResult" + i, death.transform, typeof(Animator)).transform);
-        gm.ButLeave = Labeled("DeathLeave", death.transform, gm.ButtonLeave, "ui_leave");
-        gm.ButRes = Labeled("DeathResurrect", death.transform, gm.ButtonResurrect, "ui_resurrect");
+        gm.ButLeave = Labeled("DeathLeave", death.transform, gm.ButtonLeave, "ui_leave", "Leave the dungeon");
+        gm.ButRes = Labeled("DeathResurrect", death.transform, gm.ButtonResurrect, "ui_resurrect", "Resurrect");
 
         gm.HelloWorldGo = Kit.UI("HelloWorld", canvas);
         Kit.Text("HelloWorldText", gm.HelloWorldGo.transform);
@@ -572,11 +548,11 @@ public static class FloorScenes
         return Img(name + "_icon", b.transform);
     }
 
-    // A button whose label is a Text named by its localization key.
-    static Button Labeled(string name, Transform parent, UnityAction onClick, string key)
+    // A button whose label is a Text named by its localization key, with the English text the scene holds.
+    static Button Labeled(string name, Transform parent, UnityAction onClick, string key, string text)
     {
         Button b = Kit.Button(name, parent, onClick);
-        Kit.Text(key, b.transform, key);
+        Kit.Text(key, b.transform, text);
         return b;
     }
 

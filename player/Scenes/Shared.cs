@@ -1,4 +1,5 @@
-// Parts that several scenes hold: the settings panel (SettingsManager) and the key binding (KeyBinding, its screen).
+// Parts that several scenes hold: the settings panel (SettingsManager), the key binding (KeyBinding, its screen), the daily
+// quests' data (QuestManager).
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -117,6 +118,14 @@ public static class Shared
         sm.inp_keyResetButton = Kit.Button("KeyBindingReset", ui.transform, sm.Inp_ResetBindingButton).gameObject;
         Kit.Button("KeyBindingClose", ui.transform, sm.Inp_CloseKeyBinding);
         return sm;
+    }
+
+    // The daily quests' data: the mobs the floors spawn are the ones to hunt.
+    public static QuestManager Quests()
+    {
+        QuestManager qm = Kit.Obj<QuestManager>("QuestManager");
+        qm.monsters = FloorScenes.Mobs;
+        return qm;
     }
 
     // The KeyBinding object with its default keys.

@@ -95,7 +95,7 @@ public static class WorldScene
         Kit.Button("ButtonSkipTutorial", wm.TutorialWarning.transform, wm.ButtonSkipTutorial);
 
         // today's quests
-        Kit.Obj<QuestManager>("QuestManager");
+        Shared.Quests();
         var quests = Kit.UI<WorldMap_QuestList>("WorldMap_QuestList", canvas);
         quests.QuestList_Parent = Kit.UI("List", quests.transform).transform;
         quests.QuestItem_Prefab = questItem.gameObject;

@@ -1,10 +1,8 @@
-using System.Collections.Generic;
 using UnityEngine;
 
-// No analytics service here: the events are kept and logged locally.
+// No analytics service here: the events are logged locally.
 public class AnalyticsManager : MonoBehaviour
 {
-    public List<string> events = new List<string>();
     float startTime;
 
     public void StartTimer()
@@ -20,7 +18,6 @@ public class AnalyticsManager : MonoBehaviour
 
     void LogEvent(string e)
     {
-        events.Add(e);
         Debug.Log("Analytics: " + e);
     }
 }

@@ -723,6 +723,7 @@ public class GameManager : MonoBehaviour
 
         PlayerPrefs.SetInt("money",
             PlayerPrefs.GetInt("money") + itemsPrice > 0 ? PlayerPrefs.GetInt("money") + itemsPrice : 0);
+        PlayerPrefs.SetInt("FirstMoneyTime", 1);
         PlayerPrefs.SetInt("curDeep", 1);
         PlayerPrefs.SetInt("clearFloors", 0);
         PlayerPrefs.SetInt("newDungeon", 0);

@@ -65,9 +65,10 @@ namespace UnityEngine
             Time.Advance();
         }
 
-        // Everything goes (kept objects too, without messages); time, scene, assets and the stand-ins' state start over.
+        // Everything goes (kept objects too, ended as Destroy ends them); time, scene, assets and the stand-ins' state start over.
         public static void Reset()
         {
+            foreach (GameObject g in objects.Where(g => !g.destroyed && g.transform.parent == null).ToList()) DestroyNow(g);
             foreach (GameObject g in objects)
             {
                 g.destroyed = true;

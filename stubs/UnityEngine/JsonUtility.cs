@@ -46,7 +46,7 @@ namespace UnityEngine
             if (v is float f) return float.IsFinite(f) ? f : 0;
             if (v is double d) return double.IsFinite(d) ? d : 0;
             if (t.IsPrimitive) return Convert.ToInt64(v);
-            if (typeof(Object).IsAssignableFrom(t)) return new JsonObject { ["instanceID"] = v is Object o && o ? o.GetInstanceID() : 0 };
+            if (typeof(Object).IsAssignableFrom(t)) return new JsonObject { ["instanceID"] = v is Object o && o ? o.id : 0 };
             if (Serial.IsList(t))
             {
                 var a = new JsonArray();

@@ -9,11 +9,10 @@ namespace UnityEngine
     {
         static int ids;
         internal bool destroyed;
-        readonly int id = ++ids;
+        internal readonly int id = ++ids;
         string objectName = "";
 
         public virtual string name { get => objectName; set => objectName = value; }
-        public int GetInstanceID() => id;
 
         public override string ToString() => this ? $"{name} ({GetType().FullName})" : "null";
         public override bool Equals(object other) => other is Object o ? this == o : other == null && !this;

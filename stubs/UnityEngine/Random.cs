@@ -1,14 +1,17 @@
-// Stand-in for UnityEngine.Random: a seeded System.Random (fixed seed, so runs repeat; InitState reseeds).
+// Stand-in for UnityEngine.Random: a seeded System.Random; as in Unity the seed at start is random, unless the environment
+// variable GAME_RANDOM_SEED fixes it for a run that must repeat; InitState reseeds.
 using System;
 
 namespace UnityEngine
 {
     public static class Random
     {
-        static System.Random rng = new System.Random(0);
+        static System.Random rng = new System.Random(Seed());
 
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void Hook() => Engine.OnReset += () => InitState(0);
+        internal static void Hook() => Engine.OnReset += () => InitState(Seed());
+
+        static int Seed() => int.TryParse(Environment.GetEnvironmentVariable("GAME_RANDOM_SEED"), out int seed) ? seed : Environment.TickCount;
 
         public static void InitState(int seed) => rng = new System.Random(seed);
 

@@ -17,6 +17,14 @@ public class BaseTests
 
     static Button Building(string id) => GameObject.Find("Building_" + id).GetComponent<Button>();
 
+    // Chooses the building, sees its price and buys it.
+    static void Buy(string building, string price)
+    {
+        World.Run("click Building_" + building);
+        Assert.Equal(price, Text("PriceText"));
+        World.Run("click ButtonBuy");
+    }
+
     // The base of a player back from the first run (invites answered), after its Start; these prefs on top.
     static void Enter(params object[] prefs)
     {
@@ -78,7 +86,7 @@ public class BaseTests
     public void UpgradeShowsThePriceAndTakesCoinsOrGems()
     {
         Enter("money", 1000, "gems", 120);
-        World.Run("call BaseManager.ButtBuilding 1");
+        World.Run("click Building_war");
         Assert.Equal("Barracks (1 lvl)", Text("BuildingName"));
         Assert.Equal("Trains warriors.", Text("BuildingDescription"));
         Assert.Equal("800 COINS", Text("PriceText"));
@@ -88,9 +96,7 @@ public class BaseTests
         Assert.Equal(2, PlayerPrefs.GetInt("bld_war"));
         Assert.Equal("200", Text("CoinsText"));
 
-        World.Run("call BaseManager.ButtBuilding 5");
-        Assert.Equal("100 GEMS", Text("PriceText"));
-        World.Run("click ButtonBuy");
+        Buy("bers", "100 GEMS");
         Assert.Equal(20, PlayerPrefs.GetInt("gems"));
         Assert.Equal(1, PlayerPrefs.GetInt("bld_bers"));
     }
@@ -99,11 +105,10 @@ public class BaseTests
     public void TooLittleMoneyBuysNothingAndThePaidEditionBuysGemBuildingsForCoins()
     {
         Enter("money", 700, "gems", 99);
-        foreach (int building in new[] { 1, 5 })
+        foreach (string building in new[] { "war", "bers" })
         {
-            World.Run("call BaseManager.ButtBuilding " + building);
-            Assert.False(GameObject.Find("ButtonBuy").GetComponent<Button>().interactable);
-            World.Run("call BaseManager.ButBuy");
+            World.Run("click Building_" + building);
+            Assert.Contains("not an interactable", World.Run("click ButtonBuy"));
         }
         Assert.Equal(700, PlayerPrefs.GetInt("money"));
         Assert.Equal(99, PlayerPrefs.GetInt("gems"));
@@ -111,9 +116,7 @@ public class BaseTests
         Assert.Equal(0, PlayerPrefs.GetInt("bld_bers"));
 
         Enter("money", 700, "gems", 0, "Ultimate", 1);
-        World.Run("call BaseManager.ButtBuilding 5");
-        Assert.Equal("500 COINS", Text("PriceText"));
-        World.Run("click ButtonBuy");
+        Buy("bers", "500 COINS");
         Assert.Equal(200, PlayerPrefs.GetInt("money"));
         Assert.Equal(1, PlayerPrefs.GetInt("bld_bers"));
     }
@@ -146,6 +149,8 @@ public class BaseTests
         Assert.Equal("0", Text("GoldText"));
         Assert.Contains("not an interactable", World.Run("click ButtonGold"));
 
+        Enter(today.Concat(new object[] { "hour", now.Hour - 10 }).ToArray());
+        Assert.Equal("+800", Text("GoldText"));
         Enter("year", now.Year - 1, "bld_base", 2);
         Assert.Equal("+800", Text("GoldText"));
     }
@@ -155,7 +160,7 @@ public class BaseTests
     {
         Enter("maxRaids", 6, "gems", 0);
         string[] ids = PlayerPrefs.GetString("radiantToday").Split('*');
-        World.Run("call BaseManager.CompleteQuests False");
+        BM.CompleteQuests(false);
         World.Run("click ButtonQuests");
 
         World.Run("click GetReward");
@@ -289,16 +294,17 @@ public class BaseTests
     {
         Enter("money", 600);
         Assert.Equal(1f, Time.timeScale);
+        Assert.Contains("not an interactable", World.Run("click TutorialText"));
         Assert.Equal(0, PlayerPrefs.GetInt("FirstBuild"));
 
         Enter("money", 600, "FirstMoneyTime", 1);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(1, PlayerPrefs.GetInt("FirstBuild"));
         Assert.StartsWith("Gold piles up", Text("TutorialText"));
-        World.Run("click ButtonTutorialTap");
+        World.Run("click TutorialText");
         World.Frames(10);
         Assert.StartsWith("Choose a building", Text("TutorialText"));
-        World.Run("click ButtonTutorialTap");
+        World.Run("click TutorialText");
         Assert.Equal(1f, Time.timeScale);
     }
 

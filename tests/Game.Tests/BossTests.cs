@@ -32,11 +32,10 @@ public class BossTests
         for (int i = 0; i < 120 && boss && Hero.HP_cur > 0; i++)
         {
             if (Hero.HP_cur < 18)
-                World.Run("call PlayerInputManager.UseSlotButton 0");
+                World.Run("click UsableSlot0");
             if ((boss.transform.position - Hero.transform.position).magnitude < 1.6f)
             {
-                World.Run("call PlayerInputManager.Attack true");
-                World.Run("call PlayerInputManager.Attack false");
+                World.Run("click Attack_Spd");
             }
             for (int f = 0; f < 30 && boss; f++)
             {
@@ -145,15 +144,14 @@ public class BossTests
         World.Run("axis Vertical 1");
         Assert.True(Until(() => BossBar.activeSelf, 120));
         World.Run("axis Vertical 0");
-        World.Run("call PlayerInputManager.Attack true");
+        World.Run("click Attack_Spd");
         Assert.False(Hero.ctrl.anim.GetCurrentAnimatorStateInfo(0).IsName("Attack"));
-        World.Run("call PlayerInputManager.Attack false");
         body.HP_cur = half;
         World.Frames(30);
         Assert.Equal(half, body.HP_cur);
 
         Assert.True(Until(() => paladin.FightStarted, 90));
-        World.Run("call PlayerInputManager.Attack true");
+        World.Run("click Attack_Spd");
         Assert.True(Hero.ctrl.anim.GetCurrentAnimatorStateInfo(0).IsName("Attack"));
     }
 

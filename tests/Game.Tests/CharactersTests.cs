@@ -114,31 +114,19 @@ public class CharactersTests
     [Fact]
     public void PetStatsAreRaisedForPointsAndRefundedByOblivion()
     {
-        Enter("curPoints0", 10, "lynx0", 1, "pet0", "lynx0", "potion_oblivion", 1, "gems", 100);
+        Enter("curPoints0", 4, "lynx0", 1, "pet0", "lynx0", "potion_oblivion", 1, "gems", 100);
 
         Click("TabPets", "ButtonUpdHp", "ButtonUpdHp", "ButtonUpdDmg");
         Assert.Equal(2, Pref("lynx0_hp"));
         Assert.Equal(1, Pref("lynx0_dmg"));
-        Assert.Equal(6, Pref("curPoints0"));
+        Assert.Equal(0, Pref("curPoints0"));
         Assert.Equal("4", Text("PetLvl"));
+        Assert.False(Clickable("ButtonUpdHp") || Clickable("ButtonUpdDmg") || Clickable("ButtonUpdSpd"));
 
         Click("TabUsables", "Slot0", "BuyButton(Clone)~4", "BuyWarningConfirm");
         Assert.Equal(0, Pref("lynx0_hp") + Pref("lynx0_dmg"));
-        Assert.Equal(10, Pref("curPoints0"));
+        Assert.Equal(4, Pref("curPoints0"));
         Assert.Equal(70, Pref("gems"));
-    }
-
-    [Fact]
-    public void PetStatsAreKeptPerClassAndPetAndNeedPoints()
-    {
-        Enter("bld_arch", 3, "curChar", 1, "curPoints1", 3, "lynx1", 1, "pet1", "lynx1");
-
-        Click("TabPets", "ButtonUpdHp", "ButtonUpdHp");
-
-        Assert.Equal(2, Pref("lynx1_hp"));
-        Assert.Equal(0, Pref("curPoints1"));
-        Assert.DoesNotContain(PlayerPrefs.Keys, k => k.EndsWith("_hp") && k != "lynx1_hp");
-        Assert.False(Clickable("ButtonUpdHp") || Clickable("ButtonUpdDmg") || Clickable("ButtonUpdSpd"));
     }
 
     [Fact]
@@ -257,11 +245,9 @@ public class CharactersTests
     [Fact]
     public void GemPackGoesUnpaidAndNoVideoIsReady()
     {
-        // a world reset sends no OnDestroy: drop the shops of earlier tests from the store's static event
-        typeof(PurchaseManager).GetField("OnPurchaseConsumable", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
         World.Start("mainMenu", "bld_war", 1, "bld_base", 1, "tutorialCheck", 1, "HelloWorldWarrior120", 1, "invite", 1, "rate", 1, "gems", 10);
         Until("base");
-        World.Run("call BaseManager.ButNext");
+        World.Run("click ButtonNext");
         Until("characters");
 
         var log = new List<string>();

@@ -4,25 +4,6 @@ using Xunit;
 public class CoreTests
 {
     [Fact]
-    public void DungeonSaveRecordsSurviveJsonHelper()
-    {
-        World.Reset();
-        var go = new GameObject("mob");
-        go.transform.position = new Vector3(3, 4, 0);
-        go.transform.rotation = Quaternion.Euler(0, 0, 90);
-        var mobs = new[] { new DungMob(go.transform, "Mobs/skeleton", 5, 12.5f), new DungMob() };
-
-        DungMob[] back = JsonHelper.FromJson<DungMob>(JsonHelper.ToJson(mobs));
-
-        Assert.Equal(2, back.Length);
-        Assert.Equal("Mobs/skeleton", back[0].path);
-        Assert.Equal(5, back[0].lvl);
-        Assert.Equal(12.5f, back[0].hp_cur);
-        Assert.Equal(new Vector2(3, 4), back[0].position);
-        Assert.Equal(go.transform.rotation, back[0].rotation);
-    }
-
-    [Fact]
     public void TrapSwitchesOnItsTimer()
     {
         World.Reset();

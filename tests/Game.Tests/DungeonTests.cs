@@ -3,20 +3,11 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 
 // The hero's side of a floor: inventory, quick slots, traps, use-objects, pets, death, leaving, pause, right bar, locations.
 public class DungeonTests
 {
-    static GameManager GM => GameManager.Instance;
-    static Character Hero => GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
-    static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
-
-    static void Floor(string scene, params object[] prefs)
-    {
-        World.Start(scene, new object[] { "curChar", 0, "bld_war", 1, "lang", 0 }.Concat(prefs).ToArray());
-        World.Frames(60);
-    }
-
     // twice: a blow that would kill spares the hero once in a while (the "alive miracle")
     static void Kill(Creature c)
     {
@@ -183,6 +174,33 @@ public class DungeonTests
         Assert.Equal(90, GM.moneyMod);
     }
 
+    // J53
+    [Fact]
+    public void StairsTakeTheHeroWithItsRunToTheNextFloor()
+    {
+        Floor("floor_catacombs", "potion_health", 3, "maxRaids", 6, "radiantToday", "3:catacombs:2:5:2");
+        Assert.StartsWith("no active object", World.Run("click UseButton"));
+        Character hero = Hero;
+        hero.HP_cur = 7;
+        GM.moneyMod = 40;
+        Assert.Equal(2, ((SO_ItemUsable)hero.inventory[0]).count);
+        Vector3 stairs = Object.FindObjectOfType<Stairs>().transform.position;
+        StepTo(stairs.x, stairs.y);
+        World.Run("click UseButton");
+        Until("loading");
+        Until("floor_catacombs");
+        World.Run("wait 4");
+
+        Assert.Equal(2, PlayerPrefs.GetInt("curDeep"));
+        Assert.Equal(1, PlayerPrefs.GetInt("realDeep"));
+        Assert.Contains("\"deep\":2", PlayerPrefs.GetString("SeedJSON"));
+        Assert.Same(hero, Hero);
+        Assert.Equal(7, Hero.HP_cur, 0);
+        Assert.Equal(2, ((SO_ItemUsable)Hero.inventory[0]).count);
+        Assert.Equal(40, GM.curMoney + GM.moneyMod);
+        Assert.Equal(2, PlayerPrefs.GetInt("3:catacombs:2:5:2_value"));
+    }
+
     // J43
     [Fact]
     public void PetFollowsWithItsLevelIsHealedWithTheHeroAndSummonsJoinThePetsBar()
@@ -193,7 +211,7 @@ public class DungeonTests
         Assert.Equal(Hero.transform, dog.GetComponent<AIController>().followTarget);
         Assert.Equal(dog, GM.PetUI.container.GetComponentInChildren<PetUI_stats>(true).creature);
         dog.HP_cur = 1;
-        World.Run("call GameManager.HealMe");
+        GM.HealMe();
         Assert.Equal(dog.HP_max, dog.HP_cur);
 
         Floor("floor_catacombs", "curChar", 5);
@@ -248,6 +266,7 @@ public class DungeonTests
         Assert.Equal(1, PlayerPrefs.GetInt("curDeep"));
         Assert.Equal(0, PlayerPrefs.GetInt("clearFloors"));
         Assert.Equal(1, PlayerPrefs.GetInt("maxRaids"));
+        Assert.Equal(1, PlayerPrefs.GetInt("FirstMoneyTime"));
         Assert.False(PlayerPrefs.HasKey("SeedJSON"));
     }
 
@@ -289,7 +308,8 @@ public class DungeonTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Null(GameObject.Find("Pause"));
 
-        World.Run("call GameManager.HelpShow help_move");
+        GM.HelpShow("help_move");
+        World.Frames(1);
         Assert.Equal(0f, Time.timeScale);
         Assert.StartsWith("Move with the stick", Text("HelpText"));
         World.Run("key Return");

@@ -2,21 +2,15 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static World;
 
 // The fight on a dungeon floor: the floor built, the hero and its HUD, moving, each class's attacks, the mobs' chase,
 // damage, death and its pay, buffs and debuffs, picking up loot.
 public class FloorTests
 {
-    static GameManager GM => GameManager.Instance;
-    static Character Hero => GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
-    static string Text(string name) => GameObject.Find(name).GetComponent<Text>().text;
-
     // A floor of the catacombs with this hero, played with the keyboard and the auto-target.
-    static void Floor(int hero, params object[] prefs)
-    {
-        World.Start("floor_catacombs", new object[] { "curChar", hero, "bld_war", 1, "lang", 0, "input", 3, "autoTarget", 1, "set_popups", 1 }.Concat(prefs).ToArray());
-        World.Frames(60);
-    }
+    static void Floor(int hero, params object[] prefs) =>
+        World.Floor("floor_catacombs", new object[] { "curChar", hero, "input", 3, "autoTarget", 1, "set_popups", 1 }.Concat(prefs).ToArray());
 
     // The nearest mob of the floor, put beside the hero (the hero faces it).
     static Mob Foe(Vector3 offset)
@@ -260,13 +254,11 @@ public class FloorTests
         Floor(0);
         Character hero = Hero;
         Debuff poison = Resources.Load<Debuff>("Effects/poison"), stone = Resources.Load<Debuff>("Effects/petrification");
-        for (int i = 0; i < 19; i++) hero.AddPoison(poison);
-        Assert.Empty(hero.buffsList);
-        hero.AddPoison(poison);
-        Assert.Contains("PopupText: POISONED", World.Run("show"));
-        float hp = hero.HP_cur;
-        World.Run("wait 2");
-        Assert.True(hero.HP_cur < hp);
+        // a zombie's bites poison the hero within a few seconds
+        Object.Instantiate(Resources.Load<GameObject>("Mobs/zombie"), hero.transform.position + new Vector3(0, 0.6f), Quaternion.identity);
+        int frames = 0;
+        while (frames < 600 && !hero.buffsList.Any(e => e is Debuff d && d.debuffType == DebuffTypes.Poison)) { World.Frames(1); frames++; }
+        Assert.InRange(frames, 90, 300); // more than one bite, and a few are enough
 
         for (int i = 0; i < 4; i++) hero.AddPetrification(stone);
         Assert.Contains(hero.buffsList, e => e is Debuff d && d.debuffType == DebuffTypes.Pertification);

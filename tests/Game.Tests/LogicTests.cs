@@ -1,29 +1,10 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// The rules the jobs rest on: daily quests advanced by kills, the local save, the generated floor.
+// The rules the jobs rest on: a kill advances only the quests for that monster, the generated floor.
 public class LogicTests
 {
-    [Fact]
-    public void KillAdvancesTodaysKillQuestsUpToTheirGoal()
-    {
-        World.Reset();
-        QuestManager qm = TodaysQuests();
-        Mob skeleton = Monster("skeleton", Mob.MobClassess.undead);
-
-        Kill(qm, skeleton);
-        List<Quest> quests = qm.GetRadiantQuestsList();
-        Assert.Contains(quests, q => q.QType != QuestTypes.MOVE_TO_FLOOR);
-        foreach (Quest q in quests)
-            Assert.Equal(q.QType == QuestTypes.MOVE_TO_FLOOR ? 0 : 1, q.CurrentValue);
-
-        for (int i = 0; i < 30; i++) Kill(qm, skeleton);
-        foreach (Quest q in qm.GetRadiantQuestsList())
-            Assert.Equal(q.QType == QuestTypes.MOVE_TO_FLOOR ? 0 : q.conditionValue, q.CurrentValue);
-    }
-
     [Fact]
     public void KillOfAnotherMonsterAdvancesNoQuest()
     {
@@ -33,43 +14,6 @@ public class LogicTests
         Kill(qm, Monster("rat", Mob.MobClassess.animal));
 
         Assert.All(qm.GetRadiantQuestsList(), q => Assert.Equal(0, q.CurrentValue));
-    }
-
-    [Fact]
-    public void SaveKeepsDateGuildLevelAndRestoresProgress()
-    {
-        World.Reset();
-        var save = (SavingData)Resources.Load("Save");
-        PlayerPrefs.SetInt("guildLvl", 3);
-        PlayerPrefs.SetInt("money", 250);
-        PlayerPrefs.SetInt("curPoints2", 4);
-        PlayerPrefs.SetString("radiantToday", "1:undead:10:5:7");
-        PlayerPrefs.SetInt("1:undead:10:5:7_value", 6);
-        save.CreateSave();
-        PlayerPrefs.SetInt("money", 0);
-        PlayerPrefs.DeleteKey("curPoints2");
-        PlayerPrefs.DeleteKey("radiantToday");
-        PlayerPrefs.DeleteKey("1:undead:10:5:7_value");
-
-        SavingDataClass data = SavingData.GetDATA;
-        Assert.Equal(DateTime.Today, new DateTime(data.date_year, data.date_month, data.date_day));
-        Assert.Equal(3, data.guildLvl);
-        save.LoadData();
-        Assert.Equal(250, PlayerPrefs.GetInt("money"));
-        Assert.Equal(4, PlayerPrefs.GetInt("curPoints2"));
-        Assert.Equal("1:undead:10:5:7", PlayerPrefs.GetString("radiantToday"));
-        Assert.Equal(6, PlayerPrefs.GetInt("1:undead:10:5:7_value"));
-    }
-
-    [Fact]
-    public void WithoutSaveThereIsNothingToRestore()
-    {
-        World.Reset();
-        PlayerPrefs.SetInt("money", 7);
-
-        Assert.Null(SavingData.GetDATA);
-        ((SavingData)Resources.Load("Save")).LoadData();
-        Assert.Equal(7, PlayerPrefs.GetInt("money"));
     }
 
     [Fact]

@@ -121,7 +121,12 @@ public class MainMenuTests
         PlayerPrefs.SetInt("bld_war", 4);
         PlayerPrefs.SetInt("guildLvl", 7);
         PlayerPrefs.SetInt("money", 1234);
+        PlayerPrefs.SetString("radiantToday", "1:undead:10:5:7");
+        PlayerPrefs.SetInt("1:undead:10:5:7_value", 6);
         ((SavingData)Resources.Load("Save")).CreateSave();
+        // a key the game does not save (the paid edition) put into the file is not restored
+        string file = System.IO.Path.Combine(Application.persistentDataPath, "save.json");
+        System.IO.File.WriteAllText(file, System.IO.File.ReadAllText(file).Replace("\"intKeys\":[", "\"intKeys\":[\"Ultimate\",").Replace("\"intValues\":[", "\"intValues\":[1,"));
         PlayerPrefs.DeleteAll();
         Scenes.Start("mainMenu");
         World.Frames(2);
@@ -137,6 +142,8 @@ public class MainMenuTests
         World.Run("click ButtonLoadConfirm");
         Assert.Equal(4, PlayerPrefs.GetInt("bld_war"));
         Assert.Equal(1234, PlayerPrefs.GetInt("money"));
+        Assert.Equal(6, PlayerPrefs.GetInt("1:undead:10:5:7_value"));
+        Assert.Equal(0, PlayerPrefs.GetInt("Ultimate"));
         Until("base");
     }
 

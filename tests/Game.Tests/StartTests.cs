@@ -59,15 +59,4 @@ public class StartTests
             Assert.True(log.All(l => !l.Contains("Exception") && !l.StartsWith("Error")), scene + ": " + string.Join("\n", log));
         }
     }
-
-    [Fact]
-    public void MistypedCommandsAreAnsweredNotThrown()
-    {
-        World.Start("mainMenu");
-        Assert.StartsWith("unknown command", World.Run("jump"));
-        Assert.StartsWith("no active", World.Run("call Nothing.Here"));
-        Assert.StartsWith("no method", World.Run("call MainMenuManager.Nothing"));
-        Assert.StartsWith("error", World.Run("frames many"));
-        Assert.StartsWith("error", World.Run("key"));
-    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -35,6 +36,17 @@ public static class World
     {
         return Program.Run(line);
     }
+
+    // A floor with the warrior (English), these prefs on top, after its first second.
+    public static void Floor(string scene, params object[] prefs)
+    {
+        Start(scene, new object[] { "curChar", 0, "bld_war", 1, "lang", 0 }.Concat(prefs).ToArray());
+        Frames(60);
+    }
+
+    public static GameManager GM => GameManager.Instance;
+    public static Character Hero => GameObject.FindGameObjectWithTag("Player").GetComponent<Character>();
+    public static string Text(string name) => GameObject.Find(name).GetComponent<UnityEngine.UI.Text>().text;
 
     public static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 

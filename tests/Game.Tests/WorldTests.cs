@@ -128,7 +128,7 @@ public class WorldTests
         Assert.Equal("characters", PlayerPrefs.GetString("sceneName"));
 
         World.Start("world", "catacombs", 1, "Endless", 1);
-        World.Run("call WorldManager.ButtonStartTutorial");
+        Object.FindObjectOfType<WorldManager>().ButtonStartTutorial();
         Assert.Equal(0, PlayerPrefs.GetInt("Endless"));
         Assert.Equal("_tutorial_light", PlayerPrefs.GetString("sceneName"));
     }

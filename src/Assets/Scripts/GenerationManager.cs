@@ -36,6 +36,8 @@ public class GenerationManager : MonoBehaviour
         GameManager GM = GetComponentInParent<GameManager>();
         if (GM.BossArena || roomsCount == 0)
         {
+            if (!GM.BossArena) //the arena's grid is made by GameManager
+                GM.GetComponent<WorldGrid>().GenerateGrid(0, 0, GEN.sizeX, GEN.sizeY);
             GEN.CreatreCharacter(customCharacterPosition);
             return;
         }

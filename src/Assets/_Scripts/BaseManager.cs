@@ -1252,7 +1252,7 @@ public class BaseManager : MonoBehaviour
         {
             if (hourOfset > 0)
             {
-                curGold = hourOfset * perHGold;
+                curGold = Math.Min(hourOfset, maxGoldTime) * perHGold;
             }
             else
             {

@@ -111,6 +111,12 @@ public class LocationManager_Tutorial : MonoBehaviour
 		defenceGates
 	}
 
+	//the mentor's answer (Dialogues/lesson) starts the first lesson
+	public void QuickAttackLesson()
+	{
+		ChangeState(States.useQuickAttack);
+	}
+
 	public void StartDialogue_Mentor()
 	{
 		DS.target = NPC_Mentor;

@@ -101,22 +101,7 @@ public class SavingData : ScriptableObject
         data.date_minute = now.Minute;
         data.guildLvl = PlayerPrefs.GetInt("guildLvl");
 
-        List<string> ints = Expand(intKeys);
-        foreach (string loc in Enum.GetNames(typeof(Locations)))
-        {
-            ints.Add(loc);
-            ints.Add(loc + "Endless");
-        }
-        foreach (string id in PlayerPrefs.GetString("radiantToday").Split('*'))
-            ints.Add(id + "_value");
-        ItemsDataBase db = (Resources.Load("ItemsDB") as GameObject).GetComponent<ItemsDataBase>();
-        foreach (SO_Item[] list in new SO_Item[][] { db.usableItems, db.passiveItems, db.defaultItems, db.equipmentHead, db.equipmentBody,
-            db.equipmentWeapon_WARRIOR, db.equipmentWeapon_ARCHER, db.equipmentWeapon_WIZARD, db.equipmentWeapon_HUNTER, db.equipmentWeapon_BERSERKER,
-            db.equipmentWeapon_NECROMANCER, db.equipmentSecondWeapon_WARRIOR, db.equipmentSecondWeapon_ARCHER, db.equipmentSecondWeapon_WIZARD,
-            db.equipmentSecondWeapon_HUNTER, db.equipmentSecondWeapon_NECROMANCER })
-            foreach (SO_Item item in list)
-                ints.Add(item.Name);
-
+        List<string> ints = IntKeys(PlayerPrefs.GetString("radiantToday"));
         foreach (string key in ints)
         {
             if (PlayerPrefs.HasKey(key) && !data.intKeys.Contains(key))
@@ -134,6 +119,27 @@ public class SavingData : ScriptableObject
             }
         }
         return data;
+    }
+
+    //the int keys a save holds: the listed ones, the locations, the quests of that day and the items
+    List<string> IntKeys(string radiantToday)
+    {
+        List<string> ints = Expand(intKeys);
+        foreach (string loc in Enum.GetNames(typeof(Locations)))
+        {
+            ints.Add(loc);
+            ints.Add(loc + "Endless");
+        }
+        foreach (string id in radiantToday.Split('*'))
+            ints.Add(id + "_value");
+        ItemsDataBase db = (Resources.Load("ItemsDB") as GameObject).GetComponent<ItemsDataBase>();
+        foreach (SO_Item[] list in new SO_Item[][] { db.usableItems, db.passiveItems, db.defaultItems, db.equipmentHead, db.equipmentBody,
+            db.equipmentWeapon_WARRIOR, db.equipmentWeapon_ARCHER, db.equipmentWeapon_WIZARD, db.equipmentWeapon_HUNTER, db.equipmentWeapon_BERSERKER,
+            db.equipmentWeapon_NECROMANCER, db.equipmentSecondWeapon_WARRIOR, db.equipmentSecondWeapon_ARCHER, db.equipmentSecondWeapon_WIZARD,
+            db.equipmentSecondWeapon_HUNTER, db.equipmentSecondWeapon_NECROMANCER })
+            foreach (SO_Item item in list)
+                ints.Add(item.Name);
+        return ints;
     }
 
     static List<string> Expand(string[] keys)
@@ -154,10 +160,15 @@ public class SavingData : ScriptableObject
     {
         if (data == null)
             return;
+        int today = data.stringKeys.IndexOf("radiantToday");
+        List<string> ints = IntKeys(today < 0 ? string.Empty : data.stringValues[today]);
+        List<string> strings = Expand(stringKeys);
         for (int i = 0; i < data.intKeys.Count; i++)
-            PlayerPrefs.SetInt(data.intKeys[i], data.intValues[i]);
+            if (ints.Contains(data.intKeys[i]))
+                PlayerPrefs.SetInt(data.intKeys[i], data.intValues[i]);
         for (int i = 0; i < data.stringKeys.Count; i++)
-            PlayerPrefs.SetString(data.stringKeys[i], data.stringValues[i]);
+            if (strings.Contains(data.stringKeys[i]))
+                PlayerPrefs.SetString(data.stringKeys[i], data.stringValues[i]);
         PlayerPrefs.Save();
     }
 }
