@@ -217,8 +217,6 @@ public static class FloorScenes
         gm.ScoreSound = new AudioClip[1];
         gm.defaultSkillScale = 1;
         gm.defaultSkillAlpha = 0.8f;
-        // the light renderer and the screen effect the hero's poison switches
-        Kit.Obj("Effects", root.transform, typeof(SFRenderer), typeof(UnityStandardAssets.ImageEffects.ContrastStretch));
 
         Generation gen = Kit.Obj<Generation>("Generation", root.transform);
         GenerationManager genM = gen.gameObject.AddComponent<GenerationManager>();

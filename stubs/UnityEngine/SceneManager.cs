@@ -24,10 +24,10 @@ namespace UnityEngine.SceneManagement
 
         public static Scene GetActiveScene() => active;
 
-        // Takes effect at the end of the frame, or at once outside a frame.
+        // Takes effect at the end of the frame (asked between frames: of the next one), or at once for the first scene.
         public static void LoadScene(string sceneName)
         {
-            if (Engine.inFrame) next = sceneName;
+            if (Engine.inFrame || active.name != null) next = sceneName;
             else Load(sceneName);
         }
 

@@ -186,7 +186,7 @@ public class DungeonTests
         Assert.Equal(2, ((SO_ItemUsable)hero.inventory[0]).count);
         Vector3 stairs = Object.FindObjectOfType<Stairs>().transform.position;
         StepTo(stairs.x, stairs.y);
-        World.Run("click UseButton");
+        Assert.StartsWith("clicked", World.Run("click UseButton"));
         Until("loading");
         Until("floor_catacombs");
         World.Run("wait 4");
