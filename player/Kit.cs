@@ -120,7 +120,7 @@ public static class Kit
                     else
                     {
                         if (blank == null) { blank = Obj("(blank)"); blank.SetActive(false); }
-                        GameObject go = t.Namespace == "UnityEngine.UI" ? UI(f.Name, blank.transform) : Obj(f.Name, blank.transform);
+                        GameObject go = t.Namespace == "UnityEngine.UI" || t == typeof(RectTransform) ? UI(f.Name, blank.transform) : Obj(f.Name, blank.transform);
                         value = t == typeof(GameObject) ? go : t == typeof(Transform) || t == typeof(RectTransform) ? go.transform : (object)go.AddComponent(t);
                     }
                 }

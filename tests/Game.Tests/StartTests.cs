@@ -58,5 +58,12 @@ public class StartTests
             World.Frames(60);
             Assert.True(log.All(l => !l.Contains("Exception") && !l.StartsWith("Error")), scene + ": " + string.Join("\n", log));
         }
+
+        // A reference to a UI object's RectTransform that a scene leaves empty gets a blank UI object too.
+        World.Start("characters", "lang", 0, "bld_war", 1);
+        ItemsShopManager shop = UnityEngine.Object.FindObjectOfType<ItemsShopManager>();
+        shop.ScrollContentTransform = null;
+        Kit.Fill();
+        Assert.NotNull(shop.ScrollContentTransform);
     }
 }
