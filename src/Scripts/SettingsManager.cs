@@ -244,7 +244,7 @@ public class SettingsManager : MonoBehaviour {
 		PlayerPrefs.SetInt ("autoTarget", 1);
 		PlayerPrefs.SetInt ("input", 0);
 
-		PlayerPrefs.SetInt ("set_fps", 30);
+		PlayerPrefs.SetInt ("set_fps", 0);
 		PlayerPrefs.SetInt ("set_otherLight", 0);
 		PlayerPrefs.SetInt ("set_blur", 0);
 
@@ -264,7 +264,7 @@ public class SettingsManager : MonoBehaviour {
 
 		bool checkIfMobile = true;
 
-		string iosVersionString = UnityEngine.SystemInfo.operatingSystem.Remove (0, 15);
+		string iosVersionString = UnityEngine.SystemInfo.operatingSystem.Remove (0, System.Math.Min (15, UnityEngine.SystemInfo.operatingSystem.Length));
 		Debug.Log (" ~ VERSION: " + iosVersionString);
 		int iosVersion = -1;
 		if (int.TryParse (iosVersionString, out iosVersion)) {
@@ -570,8 +570,8 @@ public class SettingsManager : MonoBehaviour {
 	// VIDEO SETTINGS
 
 	public void Vid_SetResolution(){
-		oldResolution.x = Screen.currentResolution.width;
-		oldResolution.y = Screen.currentResolution.height;
+		oldResolution.x = resolutions [oldResolutionIndex].x;
+		oldResolution.y = resolutions [oldResolutionIndex].y;
 		Screen.SetResolution ((int)resolutions [vid_resolutions.value].x, (int)resolutions [vid_resolutions.value].y, Screen.fullScreen);
 		curWarnType = warningType.resolution;
 		WarningShow ();
@@ -804,8 +804,8 @@ public class SettingsManager : MonoBehaviour {
 	public void WarningConfirm(){
 		Debug.Log ("WarningConfirm");
 		if (curWarnType == warningType.resolution) {
-			PlayerPrefs.SetInt ("set_resX", Screen.currentResolution.width);
-			PlayerPrefs.SetInt ("set_resY", Screen.currentResolution.height);
+			PlayerPrefs.SetInt ("set_resX", (int)resolutions [vid_resolutions.value].x);
+			PlayerPrefs.SetInt ("set_resY", (int)resolutions [vid_resolutions.value].y);
 			if (tempCoroutine != null) {
 				StopCoroutine (tempCoroutine);
 			}

@@ -73,6 +73,7 @@ public class SettingsTests
         Run("click Tab_main", "click ResetSettings", "wait 0.2", "click SettingsWarningConfirm");
         Assert.Equal(defaults, Prefs(keys));
         Assert.Equal(30, Application.targetFrameRate);
+        Assert.Equal(0, SettingsManager.Instance.vid_fps.value);
         Assert.True(Screen.fullScreen);
         Assert.False(Shown("SettingsWarning"));
     }
@@ -161,6 +162,10 @@ public class SettingsTests
     [Fact]
     public void ButtonsMoveOnlyInTheLayoutModeWithinTheirAreaAndResetToTheirPlaces()
     {
+        // a button with no saved place stands at its own place
+        World.Start("floor_catacombs", "curChar", 0, "bld_war", 1);
+        Assert.Equal(new Vector3(1180, 240), GameObject.Find("Attack_Str").transform.position);
+
         Floor();
         World.Run("drag Attack_Str 700 500");
         Assert.Equal("butt_Attack_Str_x=1180", Prefs("butt_Attack_Str_x"));

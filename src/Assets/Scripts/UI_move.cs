@@ -9,8 +9,8 @@ public class UI_move : MonoBehaviour, IDragHandler {
     public string id = "butt_";
     void OnEnable () {
 		Debug.Log ("" + id + " pos: " + Screen.currentResolution.width * defaultPosition.x + ", " + Screen.currentResolution.height * defaultPosition.y + "(res: " + Screen.currentResolution + ")");
-        GetComponent<RectTransform> ().position = new Vector2 (Screen.currentResolution.width * PlayerPrefs.GetFloat (id + "_x", Screen.currentResolution.width * defaultPosition.x) / 1280,
-            Screen.currentResolution.height * PlayerPrefs.GetFloat (id + "_y", Screen.currentResolution.height * defaultPosition.y) / 800);
+        GetComponent<RectTransform> ().position = new Vector2 (Screen.currentResolution.width * PlayerPrefs.GetFloat (id + "_x", defaultPosition.x) / 1280,
+            Screen.currentResolution.height * PlayerPrefs.GetFloat (id + "_y", defaultPosition.y) / 800);
     }
 	public void Reset()
 	{
