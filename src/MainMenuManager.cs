@@ -248,9 +248,8 @@ public class MainMenuManager : MonoBehaviour {
         int counter = 0;
 
         yield return StartCoroutine(checkInternetConnection((isConnected) => {
-            haveInternet = true;
+            haveInternet = isConnected;
         }));
-        haveInternet = false;
 
 
         if (haveInternet)
@@ -284,6 +283,8 @@ public class MainMenuManager : MonoBehaviour {
                 Debug.Log("Try to load data... (counter = " + counter + ")");
                 yield return new WaitForSecondsRealtime(0.1f);
                 counter++;
+                if (SD.isCloudDataLoaded)
+                    data = SD.GetDATA_Cloud();
                 if (data != null)
                 {
                     break;
@@ -301,6 +302,7 @@ public class MainMenuManager : MonoBehaviour {
                     {
                         haveInternet = false;
                         TryLoadFromCloud();
+                        yield break;
                     }
                     break;
                 }

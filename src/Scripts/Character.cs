@@ -462,19 +462,22 @@ public class Character : Creature
 					if (lvl >= 50 && !PlayerPrefs.HasKey("achievement_devourer_of_hearts"))
 					{
 						Social.ReportProgress("ACHIEVEMENT_ID_LEVEL50", 100.0, delegate(bool success) {
-							PlayerPrefs.SetInt("achievement_devourer_of_hearts", 1);
+							if (success)
+								PlayerPrefs.SetInt("achievement_devourer_of_hearts", 1);
 						});
 					}
 					if (lvl >= 100 && !PlayerPrefs.HasKey("achievement_devourer_of_souls"))
 					{
 						Social.ReportProgress("ACHIEVEMENT_ID_LEVEL100", 100.0, delegate(bool success) {
-							PlayerPrefs.SetInt("achievement_devourer_of_souls", 1);
+							if (success)
+								PlayerPrefs.SetInt("achievement_devourer_of_souls", 1);
 						});
 					}
 					if (lvl >= 200 && !PlayerPrefs.HasKey("achievement_devourer_of_worlds"))
 					{
 						Social.ReportProgress("ACHIEVEMENT_ID_LEVEL200", 100.0, delegate(bool success) {
-							PlayerPrefs.SetInt("achievement_devourer_of_worlds", 1);
+							if (success)
+								PlayerPrefs.SetInt("achievement_devourer_of_worlds", 1);
 						});
 					}
 				}

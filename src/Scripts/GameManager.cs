@@ -1806,7 +1806,8 @@ public class GameManager : MonoBehaviour
 
     public void AutoTarget()
     {
-        autoTarget = !(toggleAutoTarget.isOn);
+        autoTarget = toggleAutoTarget.isOn;
+        PlayerPrefs.SetInt("autoTarget", autoTarget ? 1 : 0);
     }
 
     public void CursorTarget()

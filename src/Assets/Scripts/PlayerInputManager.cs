@@ -87,7 +87,7 @@ public class PlayerInputManager : MonoBehaviour
 
         if (player.usables.Length > 0)
         {
-            if (PlayerPrefs.GetInt("curUsableIndex") > 0 && PlayerPrefs.GetInt("curUsableIndex") < player.usables.Length - 1 && player.usables[PlayerPrefs.GetInt("curUsableIndex")] != null)
+            if (PlayerPrefs.GetInt("curUsableIndex") > 0 && PlayerPrefs.GetInt("curUsableIndex") < player.usables.Length && player.usables[PlayerPrefs.GetInt("curUsableIndex")] != null)
                 curUsableIndex = PlayerPrefs.GetInt("curUsableIndex");
             else
             {
@@ -347,7 +347,7 @@ public class PlayerInputManager : MonoBehaviour
 
     void Update()
     {
-        if (!GM)
+        if (!GM || !player)
             return;
 
         if (Time.time > 0 && GM.screenState == GameManager.ScreenStates.GAME)
@@ -425,12 +425,12 @@ public class PlayerInputManager : MonoBehaviour
 
                 if (player.usables.Length > 0 && Input.GetAxisRaw("ArrowsHorizontal") < 0 && !ar_left)
                 {
-                    if (UsableGetNeighbour(curUsableIndex, true, false) != -1)
+                    if (UsableGetNeighbour(curUsableIndex, true, false) != -1 || UsableGetNeighbour(player.usables.Length, true, false) != -1)
                     {
                         curUsableIndex = UsableGetNeighbour(curUsableIndex, true, false);
                         if (curUsableIndex < 0)
                         {
-                            curUsableIndex = player.usables.Length - 1;
+                            curUsableIndex = UsableGetNeighbour(player.usables.Length, true, false);
                         }
                         PlayerPrefs.SetInt("curUsableIndex", curUsableIndex);
                     }
@@ -444,12 +444,12 @@ public class PlayerInputManager : MonoBehaviour
 
                 if (player.usables.Length > 0 && Input.GetAxisRaw("ArrowsHorizontal") > 0 && !ar_right)
                 {
-                    if (UsableGetNeighbour(curUsableIndex, false, true) != -1)
+                    if (UsableGetNeighbour(curUsableIndex, false, true) != -1 || UsableGetNeighbour(-1, false, true) != -1)
                     {
                         curUsableIndex = UsableGetNeighbour(curUsableIndex, false, true);
-                        if (curUsableIndex > player.usables.Length - 1)
+                        if (curUsableIndex < 0)
                         {
-                            curUsableIndex = 0;
+                            curUsableIndex = UsableGetNeighbour(-1, false, true);
                         }
                         PlayerPrefs.SetInt("curUsableIndex", curUsableIndex);
                     }
@@ -518,7 +518,7 @@ public class PlayerInputManager : MonoBehaviour
             Init();
         }
 
-        if (GM.screenState == GameManager.ScreenStates.DEATHSCREEN)
+        if (player == null || GM.screenState == GameManager.ScreenStates.DEATHSCREEN)
             return;
 
         HP_bar.fillAmount = player.HP_cur / player.HP_max;

@@ -44,7 +44,7 @@ public class TutorialNew : MonoBehaviour {
             string closeString = string.Empty;
             if (GameManager.Instance.inputType == GameManager.InputTypes.PC) {
                 closeString = PlayerPrefs.GetInt("lang") == 0 ? "\n\n<color=white> -press SPACE to continue- </color>" : "\n\n<color=white> -нажмите ПРОБЕЛ чтобы продолжить- </color>";
-            } else if (GameManager.Instance.inputType == GameManager.InputTypes.PC) {
+            } else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD) {
                 closeString = PlayerPrefs.GetInt("lang") == 0 ? "\n\n<color=white> -press A to continue- </color>" : "\n\n<color=white> -нажмите A чтобы продолжить- </color>";
             } else {
                 closeString = PlayerPrefs.GetInt("lang") == 0 ? "\n\n<color=white> -press to continue- </color>" : "\n\n<color=white> -нажмите чтобы продолжить- </color>";
@@ -93,7 +93,7 @@ public class TutorialNew : MonoBehaviour {
         position.y *= Screen.currentResolution.height;
 
         Hand.GetComponent<RectTransform>().localPosition = position;
-        Hand.GetComponent<RectTransform>().Rotate(angle);
+        Hand.GetComponent<RectTransform>().localRotation = Quaternion.Euler(angle);
     }
     IEnumerator ChangeTextCoroutine() {
         for (int i = 0; i < 10; i++) {
@@ -102,7 +102,7 @@ public class TutorialNew : MonoBehaviour {
         string closeString = string.Empty;
         if (GameManager.Instance.inputType == GameManager.InputTypes.PC) {
             closeString = PlayerPrefs.GetInt("lang") == 0 ? "\n\n<color=white> -press SPACE to continue- </color>" : "\n\n<color=white> -нажмите ПРОБЕЛ чтобы продолжить- </color>";
-        } else if (GameManager.Instance.inputType == GameManager.InputTypes.PC) {
+        } else if (GameManager.Instance.inputType == GameManager.InputTypes.GAMEPAD) {
             closeString = PlayerPrefs.GetInt("lang") == 0 ? "\n\n<color=white> -press A to continue- </color>" : "\n\n<color=white> -нажмите A чтобы продолжить- </color>";
         } else {
             closeString = PlayerPrefs.GetInt("lang") == 0 ? "\n\n<color=white> -press to continue- </color>" : "\n\n<color=white> -нажмите чтобы продолжить- </color>";

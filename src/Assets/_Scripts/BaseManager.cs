@@ -1022,6 +1022,8 @@ public class BaseManager : MonoBehaviour
                 yield break;
             }
             yield return new WaitForSecondsRealtime(0.05f);
+            if (SD.isCloudDataLoaded)
+                SDC = SD.GetDATA_Cloud();
         }
         Debug.Log("Load complete; Try to update text...");
         LoadGameWarning.GetComponentInChildren<Text>().text =
@@ -1663,13 +1665,14 @@ public class BaseManager : MonoBehaviour
             GooglePlayGames.PlayGamesPlatform.Activate();
             Social.localUser.Authenticate((bool authenticated) =>
             {
-                if (authenticated && !Social.localUser.authenticated)
+                if (authenticated)
                 {
-
+                    Social.ShowAchievementsUI();
                 }
             });
         }
-        Social.ShowAchievementsUI();
+        else
+            Social.ShowAchievementsUI();
     }
     public void ShowLeadership()
     {
@@ -1683,13 +1686,14 @@ public class BaseManager : MonoBehaviour
             GooglePlayGames.PlayGamesPlatform.Activate();
             Social.localUser.Authenticate((bool authenticated) =>
             {
-                if (authenticated&&!Social.localUser.authenticated)
+                if (authenticated)
                 {
-                    
+                    Social.ShowLeaderboardUI();
                 }
             });
         }
-        Social.ShowLeaderboardUI();
+        else
+            Social.ShowLeaderboardUI();
     }
     #endregion
     #region Auxiliary func

@@ -63,7 +63,7 @@ public class KeyBinding : MonoBehaviour
 	{
 		if((int)key < buttons.Length)
         {
-			buttons[(int)key] = keyCode;
+			buttons[Instance.allButtonsLength * alternative + (int)key] = keyCode;
 			PlayerPrefs.SetInt("key_" + (alternative == 1 ? "alt_" : (alternative == 2 ? "alt2_" : String.Empty)) + key, (int)keyCode);
         }
 	}

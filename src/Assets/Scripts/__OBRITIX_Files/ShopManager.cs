@@ -57,25 +57,29 @@ public class ShopManager : MonoBehaviour
             if (PlayerPrefs.GetInt("money") > 25000 && PlayerPrefs.GetInt("achievement_pocket_money") == 0)
             {
                 Social.ReportProgress("ACHIEVEMENT_POCKET_MONEY_ID", 100.0f, (bool success) => {
-                    PlayerPrefs.SetInt("achievement_pocket_money", 1);
+                    if (success)
+                        PlayerPrefs.SetInt("achievement_pocket_money", 1);
                 });
             }
             if (PlayerPrefs.GetInt("money") > 50000 && PlayerPrefs.GetInt("achievement_banker") == 0)
             {
                 Social.ReportProgress("ACHIEVEMENT_BANKER_ID", 100.0f, (bool success) => {
-                    PlayerPrefs.SetInt("achievement_banker", 1);
+                    if (success)
+                        PlayerPrefs.SetInt("achievement_banker", 1);
                 });
             }
             if (PlayerPrefs.GetInt("money") > 200000 && PlayerPrefs.GetInt("achievement_golden_mountains") == 0)
             {
                 Social.ReportProgress("ACHIEVEMENT_GOLDEN_MOUNTAINS_ID", 100.0f, (bool success) => {
-                    PlayerPrefs.SetInt("achievement_golden_mountains", 1);
+                    if (success)
+                        PlayerPrefs.SetInt("achievement_golden_mountains", 1);
                 });
             }
             if (PlayerPrefs.GetInt("money") > 1000000 && PlayerPrefs.GetInt("achievement_underground_king") == 0)
             {
                 Social.ReportProgress("ACHIEVEMENT_UNDERGROUND_KING_ID", 100.0f, (bool success) => {
-                    PlayerPrefs.SetInt("achievement_underground_king", 1);
+                    if (success)
+                        PlayerPrefs.SetInt("achievement_underground_king", 1);
                 });
             }
         }
