@@ -114,6 +114,37 @@ public class FloorTests
         World.Run("key K");
         World.Run("frames 40");
         Assert.True(Hero.ST_cur < st);
+        if (hero == 3) Assert.Single(Object.FindObjectsOfType<ArrowController>()); // the hunter's aimed shot is one arrow
+    }
+
+    [Fact]
+    public void TheShieldBlastTakesAHundredthOfTheFoesHealthAndAHalfMoreForEachFiveLevels()
+    {
+        Floor(0, "curSkill0_str", 1, "skill_strAtckRange", 10);
+        Mob mob = Foe(new Vector3(0.8f, 0));
+        mob.HP_max = 200;
+        mob.HP_cur = 200;
+
+        World.Run("key K");
+        World.Run("frames 40");
+        Assert.InRange(mob.HP_cur, 180, 199);
+    }
+
+    [Fact]
+    public void EachArrowOfTheArchersVolleyHitsForAQuarterLessThanASingleShot()
+    {
+        float[] lost = new float[2];
+        foreach (int volley in new[] { 0, 1 })
+        {
+            Floor(1, "curSkill1_spd", 2 * volley, "skill_spdArch", 0);
+            Mob mob = Foe(new Vector3(2.5f, 0));
+            mob.HP_max = 200;
+            mob.HP_cur = 200;
+            World.Run("key J");
+            World.Run("frames 40");
+            lost[volley] = 200 - mob.HP_cur;
+        }
+        Assert.Equal(0.75f * lost[0], lost[1], 2);
     }
 
     [Theory, InlineData(0), InlineData(1), InlineData(2), InlineData(3), InlineData(4), InlineData(5)]

@@ -473,6 +473,7 @@ public class Controller : MonoBehaviour {
 			attackSpeedMod = 1;
 			attackDistanceMod = 1;
 			arrowThroughs = 1;
+			stealthDamageMod = 1;
 			stunAttack = false;
 			
 			switch (index) 
@@ -850,7 +851,7 @@ public class Controller : MonoBehaviour {
 			_creature.ST_cur-= _creature.attackSTPrice*2;
 			Destroy(Instantiate(ExplClouds, myTransform.position, Quaternion.identity), 1);
 
-			float attDamage = (0.01f + Mathf.FloorToInt(warStrAtck2/5)/2);
+			float attDamage = (0.01f + Mathf.FloorToInt(warStrAtck2/5)/200f);
             Collider2D[] coll = Physics2D.OverlapCircleAll(myTransform.position, explRadius * 1.5f);
 			
 			foreach(Collider2D c in coll)
@@ -1035,7 +1036,7 @@ public class Controller : MonoBehaviour {
 								{
 									if ((_creature.Damage + (this is PlayerController ? ((Character) _creature).WeaponDamage : 0))*attackDamageMod >= cr.HP_cur-1)
 									{
-										_creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + Mathf.CeilToInt((_creature.Damage*attackDamageMod + ((Character) _creature).WeaponDamage) * (0.05f + 0.02f * bersSpAtck3)).ToString("F1"), Color.blue);
+										_creature.Popup.CreatePopupText(Camera.main.WorldToScreenPoint(transform.position), "+" + Mathf.CeilToInt((_creature.Damage + ((Character) _creature).WeaponDamage) * attackDamageMod * (0.05f + 0.02f * bersSpAtck3)).ToString("F1"), Color.blue);
 										_creature.ST_cur += Mathf.CeilToInt((_creature.Damage + ((Character) _creature).WeaponDamage) * attackDamageMod * (0.05f + 0.02f * bersSpAtck3));
 									}
 								}
@@ -1185,7 +1186,7 @@ public class Controller : MonoBehaviour {
 		//EXTRA LOGIC
 		if (multiArch > 1)
 		{
-			attDamage*=1-(multiArch/12);
+			attDamage*=1-(multiArch/12f);
 		} 
 		Vector2 arrSpawnPoint = myTransform.position + myTransform.right/8;
 		//ONE ARROW
@@ -1215,7 +1216,7 @@ public class Controller : MonoBehaviour {
 				}
 			}
 			//WARRIOR SHIELD THROW
-			if (this is PlayerController && ((Character)_creature).charClass == CharacterClasses.WARRIOR)
+			else if (this is PlayerController && ((Character)_creature).charClass == CharacterClasses.WARRIOR)
 				{
 					//shild melee attack
                     attDamage = (_creature.Damage) + (((Character)_creature).Shield != null ? ((Character)_creature).Shield.Armor*(0.1f + 0.02f * warStrAtck3) : 0);
@@ -1744,6 +1745,8 @@ public class Controller : MonoBehaviour {
 		if (bersMoveToTargetCoroutine != null)
 		{
 			StopCoroutine(bersMoveToTargetCoroutine);
+			GetComponent<Collider2D>().enabled = true;
+			BersMoveToTargetTrail.SetActive(false);
 		}
 
 		Collider2D[] colls = Physics2D.OverlapCircleAll(transform.position, 4 * (1 + 0.05f * bersStrAtck2), targets.value);
@@ -1787,7 +1790,7 @@ public class Controller : MonoBehaviour {
 		Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
 
 		GetComponent<Collider2D>().enabled = false;
-		while ((target.position - transform.position).sqrMagnitude > 0.05f)
+		while (target && (target.position - transform.position).sqrMagnitude > 0.05f)
 		{
 			transform.position = Vector2.MoveTowards(transform.position, target.position, Time.deltaTime * 35);
 			yield return new WaitForEndOfFrame();
@@ -1816,10 +1819,13 @@ public class Controller : MonoBehaviour {
 		}
 
 		//full damage to target
-		Creature norm = target.GetComponent<Creature>();
+		Creature norm = target ? target.GetComponent<Creature>() : null;
 		float fullDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
 		bool allowAI = (this is AIController);
-		norm.SetDamage(fullDamage, 1, allowAI, this, true);
+		if (norm)
+		{
+			norm.SetDamage(fullDamage, 1, allowAI, this, true);
+		}
 
 		//make dust effect
 		Destroy(Instantiate(rollParticles, transform.position, transform.rotation), 1);
