@@ -51,7 +51,7 @@ public class ArrowController : MonoBehaviour
         {
             this.source = source;
         }
-        if (findNeighbours&&maxNeighbours == 0)
+        if ((findNeighbours&&maxNeighbours == 0) || (!findNeighbours&&returnToFather&&maxTargets <= 0))
         {
             if (returnToFather)
             {
@@ -100,7 +100,7 @@ public class ArrowController : MonoBehaviour
                     if (!once)
                     {
                         speedMod *= 1.3f;
-                        dir = findTargetTrigger.targetsList[0].position - transform.position;
+                        dir = (findTargetTrigger.targetsList[0].position - transform.position).normalized;
                         GetComponent<Rigidbody2D>().velocity = dir * 12 * speedMod;
                         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
                         transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
