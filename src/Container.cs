@@ -148,7 +148,7 @@ public class Container : MonoBehaviour
                 {
                     if (Random.value < 0.1f + itemDropMod)
                     {
-                        minus += Mathf.FloorToInt(price / 3);
+                        minus += Mathf.CeilToInt(price / 3);
                         continue;
                     }
                 }
@@ -201,13 +201,15 @@ public class Container : MonoBehaviour
                                     }
                                     else
                                     {
-                                        minus += (int)(price / 30);
+                                        minus += Mathf.CeilToInt(price / 30);
+                                        Destroy(item);
                                         continue;
                                     }
                                 }
                                 else
                                 {
-                                    minus += (int)(price / 10);
+                                    minus += Mathf.CeilToInt(price / 10);
+                                    Destroy(item);
                                     continue;
                                 }
                             }

@@ -67,6 +67,23 @@ public class DungeonTests
         World.Run("click DestroyConfirm");
         Assert.Null(hero.Body);
         Assert.Equal(0, hero.ArmorDefence);
+
+        // a berserker's shield goes back to the bag, taken off or pushed out by a second axe
+        Floor("floor_catacombs", "curChar", 4, "axe_hand", 101);
+        Found("shield_wood");
+        Found("axe_battle");
+        World.Run("click InventoryButton");
+        World.Run("click Slot0");
+        World.Run("click ButEquip");
+        World.Run("click Equip3");
+        World.Run("click ButEquip");
+        Assert.Equal(new[] { "axe_battle", "shield_wood" }, Hero.inventory.Select(i => i.Name));
+        World.Run("click Slot1");
+        World.Run("click ButEquip");
+        World.Run("click Slot0");
+        World.Run("click ButEquip");
+        Assert.Equal("shield_wood", Hero.inventory.Single().Name);
+        Assert.Equal("axe_battle", Hero.Shield.Name);
     }
 
     [Fact]
@@ -117,6 +134,19 @@ public class DungeonTests
         World.Frames(10);
         Assert.True(box == null);
         Assert.True(Object.FindObjectsOfType<ItemDrop>().Length > drops);
+
+        // a cheap container without coins fills up and breaks into its loot too
+        Container chest = Put("Containers/box", Hero.transform.position + new Vector3(0, 3)).GetComponent<Container>();
+        chest.coinsDrop.Clear();
+        chest.maxTrashDrop = 0;
+        chest.price = 2;
+        drops = Object.FindObjectsOfType<ItemDrop>().Length;
+        World.Frames(1);
+        Assert.Equal(drops, Object.FindObjectsOfType<ItemDrop>().Length); // the loot it turns down is not left lying about
+        chest.SetDamage(1);
+        chest.SetDamage(1);
+        World.Frames(10);
+        Assert.True(chest == null);
 
         Character hero = Hero;
         Put("Traps/spikes", hero.transform.position);
@@ -335,6 +365,14 @@ public class DungeonTests
         World.Run("click CloseMap");
         World.Run("click Tab_quests");
         Assert.Equal(2, PlayerPrefs.GetInt("RTB_state"));
+
+        // the small map draws each frame on a new texture and lets the last one go
+        RawImage map = new GameObject("SmallMap").AddComponent<RawImage>();
+        map.gameObject.AddComponent<Minimap>();
+        World.Frames(2);
+        Texture drawn = map.texture;
+        World.Frames(1);
+        Assert.True(drawn == null);
 
         Object.FindObjectsOfType<Mob>().First(m => m.creatureID == "rat").SetDamage(1000);
         World.Run("wait 4");

@@ -10,6 +10,7 @@ public class Minimap : MonoBehaviour
 	private RawImage image;
 	private PlayerController PC;
 	private GameManager GM;
+	private Texture2D texture2D;
 
 	private void Start()
 	{
@@ -30,7 +31,8 @@ public class Minimap : MonoBehaviour
 				width = WG.passageMap.GetLength(0);
 				height = WG.passageMap.GetLength(1);
 
-				Texture2D texture2D = new Texture2D(width, height, TextureFormat.ARGB32, false);
+				if (texture2D) Destroy(texture2D);
+				texture2D = new Texture2D(width, height, TextureFormat.ARGB32, false);
 				
 				for (int i = 0; i < height; i++)
 				{

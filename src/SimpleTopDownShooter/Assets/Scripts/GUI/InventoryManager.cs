@@ -564,7 +564,7 @@ public class InventoryManager : MonoBehaviour {
             {
                 for (int i = 0; i < character.usables.Length; i++)
                 {
-                    if (character.usables[i] == item && character.usables[i].count <= 1) character.usables[i] = null;
+                    if (character.usables[i] == item && !has) character.usables[i] = null;
                 }
             }
         }
@@ -744,7 +744,7 @@ public class InventoryManager : MonoBehaviour {
                             }
                             if (character.Shield)
                             {
-                                var k = character.ShieldWeapon;
+                                var k = character.Shield == character.ShieldTemp ? character.ShieldWeapon : (SO_ItemEquip)character.Shield;
                                 character.ShieldWeapon = (SO_ItemWeapon)character.inventory[selectedIndex];
                                 character.ShieldTemp.Init((SO_ItemWeapon)character.inventory[selectedIndex]);
                                 character.Shield = character.ShieldTemp;
@@ -850,7 +850,7 @@ public class InventoryManager : MonoBehaviour {
                     {
                         if (character.charClass == CharacterClasses.BERSERKER)
                         {
-                            character.inventory.Add(character.ItemCopy(character.ShieldWeapon));
+                            character.inventory.Add(character.ItemCopy(character.Shield == character.ShieldTemp ? character.ShieldWeapon : (SO_ItemEquip)character.Shield));
                             character.equiped.Remove(character.Shield);
                             character.ShieldWeapon = null;
                             character.Shield = null;
