@@ -33,6 +33,7 @@ public class RandomMob : MonoBehaviour
                 location = GameEnums.MapTypes.TOMB;
                 break;
             case "floor_waterDung":
+            case "floor_waterDungBoss":
                 location = GameEnums.MapTypes.WATERDUNG;
                 break;
             case "floor_ruins":

@@ -41,6 +41,10 @@ public class FloorTests
         Assert.NotEmpty(Object.FindObjectsOfType<TrapSpikesTrigger>().Cast<Component>().Concat(Object.FindObjectsOfType<PoisonTrigger>()));
         Assert.Equal("floor_catacombs", PlayerPrefs.GetString("loc"));
         Assert.StartsWith("{\"loc\":\"floor_catacombs\",\"deep\":1,\"seed\":", PlayerPrefs.GetString("SeedJSON"));
+
+        // laid out at random, the stairs keep away from the hero too
+        Object.FindObjectOfType<Generation>().RandomGen();
+        Assert.True(Vector2.Distance(Hero.transform.position, Object.FindObjectsOfType<Stairs>().Last().transform.position) >= 15);
     }
 
     [Fact]
@@ -52,6 +56,14 @@ public class FloorTests
         Floor(0, "curDeep", 6);
         Assert.All(GM.mobsGo, m => Assert.Contains(m.GetComponent<Mob>().creatureID, new[] { "skeleton", "zombie", "skeleton_archer" }));
         Assert.Contains("\"deep\":6", PlayerPrefs.GetString("SeedJSON"));
+
+        // a random mob on the water dungeon's boss floor comes from the water dungeon's list
+        RandomMob spawner = new GameObject("spawner").AddComponent<RandomMob>();
+        spawner.catacombsMobs = new() { Resources.Load<GameObject>("Mobs/rat") };
+        spawner.waterDungMobs = new() { Resources.Load<GameObject>("Mobs/zombie") };
+        spawner.next = "floor_waterDungBoss";
+        spawner.Init();
+        Assert.Equal("zombie", GM.mobsGo.Last().GetComponent<Mob>().creatureID);
     }
 
     // J32
@@ -228,6 +240,18 @@ public class FloorTests
         Assert.Equal(1, PlayerPrefs.GetInt("clearFloors"));
         Assert.Equal("FLOOR CLEARED", Text("MessageText"));
         Assert.NotNull(Object.FindObjectOfType<UIArrowToTarget>());
+
+        // a mob worth less than a silver coin's threshold still drops silver now and then
+        GameObject silver = Object.Instantiate(Resources.Load<GameObject>("Drop/coin"));
+        silver.name = "silver";
+        silver.SetActive(false);
+        Mob rat = Object.Instantiate(Resources.Load<GameObject>("Mobs/rat"), hero.transform.position + new Vector3(0, 4), Quaternion.identity).GetComponent<Mob>();
+        rat.Coin2 = silver;
+        rat.mobPrice = 100;
+        World.Frames(1);
+        rat.SetDamage(1000, 0, false, hero.ctrl);
+        World.Run("frames 30");
+        Assert.Contains(Object.FindObjectsOfType<ItemDrop>(), d => d.name.StartsWith("silver"));
     }
 
     [Fact]

@@ -245,7 +245,7 @@ public class Generation : MonoBehaviour {
                     continue;
                 }
             }
-        } while (floor.GetTile((int)pos.x, (int)pos.y) != Constants.TileTypes.floor || occupieds[(int)pos.x, (int)pos.y]);
+        } while (floor.GetTile((int)pos.x, (int)pos.y) != Constants.TileTypes.floor || occupieds[(int)pos.x, (int)pos.y] || (!character && Vector2.Distance(charPos, pos) < curCharRange && maxTries < 1000));
         if (character)
         {
             CreatreCharacter(new Vector2((int)pos.x, (int)pos.y));

@@ -145,22 +145,22 @@ public class Mob : Creature
                 {
                     //Итем - деньги
                     float fl = UnityEngine.Random.value;
-                    if (fl < mobPrice / 600 && Coin5 != null)
+                    if (fl < mobPrice / 600f && Coin5 != null)
                     {
                         loot += Coin5.GetComponent<ItemDrop>().PricePerUnit * Coin5.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin5, transform.position, Quaternion.identity));
                     }
-                    else if (fl < mobPrice / 400 && Coin4 != null)
+                    else if (fl < mobPrice / 400f && Coin4 != null)
                     {
                         loot += Coin4.GetComponent<ItemDrop>().PricePerUnit * Coin4.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin4, transform.position, Quaternion.identity));
                     }
-                    else if (fl < mobPrice / 240 && Coin3 != null)
+                    else if (fl < mobPrice / 240f && Coin3 != null)
                     {
                         loot += Coin3.GetComponent<ItemDrop>().PricePerUnit * Coin3.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin3, transform.position, Quaternion.identity));
                     }
-                    else if (fl < mobPrice / 115 && Coin2 != null)
+                    else if (fl < mobPrice / 115f && Coin2 != null)
                     {
                         loot += Coin2.GetComponent<ItemDrop>().PricePerUnit * Coin2.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin2, transform.position, Quaternion.identity));
@@ -217,7 +217,7 @@ public class Mob : Creature
                         GM.ListContainsItem(playerchar.inventory, dropItems[currItem]) ||
                         (dropItems[currItem] is SO_ItemEquip && GM.ListContainsItem(playerchar.equiped, dropItems[currItem])));
 
-                if (count > 30) //dropped bad item
+                if (count > 50) //dropped bad item
                 {
                     continue;
                 }
