@@ -19,5 +19,13 @@ public class CoreTests
         Assert.True(spikes.activeSelf);
         World.Frames(60);
         Assert.False(spikes.activeSelf);
+
+        // a trap made later keeps the same rhythm from its start
+        var late = new GameObject("late").AddComponent<TrapEnableDisable>();
+        late.ActivatedGo = new GameObject("lateSpikes");
+        late.timeEnabled = 1f;
+        late.timeDisabled = 0.5f;
+        World.Frames(2);
+        Assert.False(late.ActivatedGo.activeSelf);
     }
 }

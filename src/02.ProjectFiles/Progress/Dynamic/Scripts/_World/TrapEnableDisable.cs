@@ -6,6 +6,10 @@ public class TrapEnableDisable : MonoBehaviour
     public float timeDisabled;
     float time;
     public GameObject ActivatedGo;
+    void Start()
+    {
+        time = Time.time;
+    }
     void FixedUpdate()
     {
         if (Time.time > time)
