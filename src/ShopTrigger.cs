@@ -4,10 +4,19 @@ using UnityEngine.UI;
 public class ShopTrigger : MonoBehaviour
 {
     public GameObject ShopButton;
+    bool playerInside;
 
     void FixedUpdate()
     {
         
+    }
+
+    void Update()
+    {
+        if (playerInside && Time.timeScale > 0 && Input.GetKeyDown(KeyCode.JoystickButton3))
+        {
+            FindObjectOfType<GameManager>().DisplaySell();
+        }
     }
 
     public void OnTriggerStay2D(Collider2D coll)
@@ -16,10 +25,7 @@ public class ShopTrigger : MonoBehaviour
         {
             ShopButton.SetActive(true);
             GetComponentInParent<Controller>().Rotate(coll.transform.position - transform.parent.position, false);
-            if (Input.GetKeyDown(KeyCode.JoystickButton3))
-            {
-                FindObjectOfType<GameManager>().DisplaySell();
-            }
+            playerInside = true;
         }
     }
 
@@ -28,6 +34,7 @@ public class ShopTrigger : MonoBehaviour
         if(coll.tag == "Player")
         {
             ShopButton.SetActive(false);
+            playerInside = false;
         }
     }
 }
