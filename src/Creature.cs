@@ -48,7 +48,7 @@ public class Creature : MonoBehaviour
         }
         set
         {
-            stMax = value;
+            stMax += value - ST_max;
         }
     }
     public float ST_cur
@@ -1330,15 +1330,18 @@ public class Creature : MonoBehaviour
                     break;
                 case BuffTypes.Rage:
                     rageDamageMod = false;
-                    defenceMod = 0;
-                    damageMod = 0;
+                    defenceMod -= 0.1f + effect.value;
+                    damageMod -= 0.1f + effect.value + 0.01f * rageKilledCount;
                     rageKilledCount = 0;
-                    ST_max += 15;
+                    if (!effect.OnUseGo)
+                    {
+                        ST_max += 15;
+                    }
                     break;
                 case BuffTypes.BattleMad:
                     combatMadness = false;
-                    damageMod = 0;
-                    debuffGetDamageMod = 0;
+                    damageMod -= 0.2f + effect.value;
+                    debuffGetDamageMod -= 0.2f + 0.01f * combatMadKilledCount;
                     combatMadKilledCount = 0;
                     ST_max += 15;
                     break;
@@ -1487,6 +1490,14 @@ public class Creature : MonoBehaviour
                 }
                 break;
             case DebuffTypes.Stun:
+                if (BuffsContainsType(DebuffTypes.Stun))
+                {
+                    ctrl.Staing(1);
+                }
+                if (stuningParticles)
+                {
+                    stuningParticles.SetActive(false);
+                }
                 ctrl.anim.SetBool("stun", false);
                 break;
             case DebuffTypes.HunterSign:

@@ -301,6 +301,30 @@ public class FloorTests
         Assert.Empty(hero.buffsList);
         Assert.Equal(damage, hero.Damage);
         Assert.Equal(0, Icons());
+
+        // rage ends: a lasting stamina bonus keeps the cap where it was, a damage buff still running keeps its part
+        Buff stamina = ScriptableObject.CreateInstance<Buff>();
+        stamina.buffType = BuffTypes.ST_mod;
+        stamina.value = 20;
+        hero.AddEffect(stamina, false);
+        float st = hero.ST_max;
+        hero.AddEffect(Resources.Load<Buff>("Effects/rage"));
+        World.Run("wait 2");
+        hero.AddEffect(Resources.Load<Buff>("Effects/shield_damage"));
+        World.Run("wait 4.5");
+        Assert.Equal(st, hero.ST_max);
+        Assert.Equal(damage * 1.03f, hero.Damage, 3);
+
+        // a rage shown by its own effect leaves the cap as it found it
+        hero.AddEffect(new Buff(Resources.Load<Buff>("Effects/rage")) { OnUseGo = new GameObject("rage_fx") });
+        World.Run("wait 7");
+        Assert.Equal(st, hero.ST_max);
+
+        // an antidote frees a stunned hero
+        hero.AddEffect(Resources.Load<Debuff>("Effects/stun"));
+        Assert.Equal(0, hero.ctrl.staing);
+        hero.AddEffect(Resources.Load<Buff>("Effects/antidote"));
+        Assert.Equal(1, hero.ctrl.staing);
     }
 
     [Fact]
