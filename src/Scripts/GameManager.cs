@@ -1427,6 +1427,7 @@ public class GameManager : MonoBehaviour
         DeathScreenAnim.gameObject.SetActive(false);
         playerChar.HP_cur = playerChar.HP_max;
         Time.timeScale = 1f;
+        deathOnce = false;
         StartCoroutine(playerChar.ImmortalCoroutine());
     }
 
@@ -2062,10 +2063,12 @@ public class GameManager : MonoBehaviour
     #endregion
 
     #region SuperCheats
+    Coroutine killThemAll;
     public void KillThemAll()
     {
-        StopCoroutine(KillThemAllCoroutine(this));
-        StartCoroutine(KillThemAllCoroutine(this));
+        if (killThemAll != null)
+            StopCoroutine(killThemAll);
+        killThemAll = StartCoroutine(KillThemAllCoroutine(this));
     }
 
     IEnumerator KillThemAllCoroutine(GameManager myTarget)

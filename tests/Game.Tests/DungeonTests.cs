@@ -280,6 +280,16 @@ public class DungeonTests
         Assert.Equal(hero.HP_max, hero.HP_cur);
         Assert.Empty(hero.inventory);
         Assert.Null(GameObject.Find("DeathScreen"));
+
+        // revived by a watched video (the test's call stands for the video's end), the hero can die again
+        Kill(hero);
+        World.Run("wait 8");
+        GM.onRewardedVideoFinished(1, "revive");
+        Assert.True(hero.gameObject.activeSelf);
+        World.Run("wait 1");
+        Kill(hero);
+        World.Run("wait 3");
+        Assert.False(hero.gameObject.activeSelf);
     }
 
     // J45
