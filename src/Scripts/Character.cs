@@ -392,7 +392,7 @@ public class Character : Creature
 
 	void UpdateXPmax()
 	{
-		xp_cur = 0f;
+		xp_cur = xp_cur > xp_max ? xp_cur - xp_max : 0f;
 		xp_max = xp_max_normal + 50 * lvl;
 	}
 

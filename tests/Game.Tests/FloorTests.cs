@@ -207,6 +207,10 @@ public class FloorTests
         Assert.InRange(Vector2.Distance(mob.transform.position, Hero.transform.position), 0, 1);
         Assert.True(Hero.HP_cur < hp);
 
+        // taken under control with no one named to follow, the mob goes over to the hero's side
+        mob.GetComponent<AIController>().Control(new GameObject("control").transform, 1);
+        Assert.Equal(Hero.faction, mob.faction);
+
         Floor(0, "pet0", "dog0");
         Mob pet = Object.FindObjectsOfType<Mob>().Single(m => m.creatureID == "dog");
         World.Run("axis Vertical 1");

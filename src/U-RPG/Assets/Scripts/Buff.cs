@@ -35,5 +35,7 @@ public class Buff : ScriptableObject, IEffect {
 		timeReal = time;
 		value = buff.value;
 		OnUseGo = buff.OnUseGo;
+		Passive = buff.Passive;
+		_debuffEffect = buff._debuffEffect;
 	}
 }

@@ -321,7 +321,7 @@ public class AIController : Controller {
     }
 
     public void MoveMain(Vector2 target, float distance, bool rotateMe = true) {
-        if (behaviorsList.Contains(BEHAVIORS.NO_BODY) && distance > Mathf.Sqrt(_creature.attackDistance+_creature.attackRange*0.5f)) {
+        if (behaviorsList.Contains(BEHAVIORS.NO_BODY) && Mathf.Sqrt(distance) > _creature.attackDistance+_creature.attackRange*0.5f) {
             MoveTo(target);
             if (rotateMe) {
                 Rotate(target - (Vector2)myTransform.position);
@@ -342,7 +342,7 @@ public class AIController : Controller {
                 pathIndex++;
             }
         }
-        if (distance < Mathf.Sqrt(_creature.attackDistance+_creature.attackRange*0.5f) && !ObstacleToTarget(target)) {
+        if (Mathf.Sqrt(distance) < _creature.attackDistance+_creature.attackRange*0.5f && !ObstacleToTarget(target)) {
             if (!Physics2D.Raycast(transform.position, transform.right, 0.1f, targets)) {
                 MoveTo(target);
             }
@@ -475,7 +475,7 @@ public class AIController : Controller {
             UpdateSpawnedList();
             if (UnityEngine.Random.value < 0.05f && spawnList.Count < 3 && Time.time > spawnNext) {
                 GameObject spawned = Instantiate(spawnedGo, myTransform.position + new Vector3(UnityEngine.Random.Range(-0.5f, 0.5f), UnityEngine.Random.Range(-0.5f, 0.5f)), myTransform.rotation);
-                spawned.GetComponent<Mob>().lvl = Mathf.CeilToInt(_creature.lvl / 2);
+                spawned.GetComponent<Mob>().lvl = Mathf.CeilToInt(_creature.lvl / 2f);
                 spawned.GetComponent<Mob>().Init();
                 Destroy(Instantiate(_creature.bloodParticle, spawned.transform.position, Quaternion.identity), 1f);
                 spawnList.Add(spawned);
@@ -592,7 +592,7 @@ public class AIController : Controller {
                 colls = new List<Collider2D>(collsx);
             }         
             if (colls.Count > 0) {
-                for (int i = colls.Count-1; i > 0; i--) {
+                for (int i = colls.Count-1; i >= 0; i--) {
                     if (!ObstacleToTarget(colls[i].transform.position)) {
                         if (CA_setDamage && colls[i].GetComponent<Container>()) {
                             colls[i].GetComponent<Container>().SetDamage(1f);
@@ -708,7 +708,6 @@ public class AIController : Controller {
                 }
                 yield break;
             }
-            speed_rotate = rotateSpeedOld;
             UpdateAnimator();
             oldPosition = myTransform.position;
             yield return new WaitForFixedUpdate();
@@ -846,7 +845,7 @@ public class AIController : Controller {
     IEnumerator controlTime(Transform particle, float time, Transform wizard) {
         followTarget = wizard;
         oldFaction = _creature.faction;
-        _creature.faction = followTarget.GetComponent<Creature>().faction;
+        _creature.faction = followTarget ? followTarget.GetComponent<Creature>().faction : GameEnums.Factions.Human;
         _target = null;
         targetPos = Vector2.zero;
         OverlapTargets();

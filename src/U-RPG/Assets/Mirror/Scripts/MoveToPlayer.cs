@@ -6,8 +6,10 @@ public class MoveToPlayer : MonoBehaviour {
     Transform target;
 
     void FixedUpdate() {
-        if(!target)
+        if(!target && FindObjectOfType<PlayerController>())
             target = FindObjectOfType<PlayerController>().transform;
+        if(!target)
+            return;
         distance = (target.transform.position - transform.position).sqrMagnitude;
         if(distance < 4)
             transform.parent.Translate((target.transform.position - transform.position) * Time.deltaTime);
