@@ -708,6 +708,7 @@ public class AIController : Controller {
                 }
                 yield break;
             }
+            speed_rotate = rotateSpeedOld;
             UpdateAnimator();
             oldPosition = myTransform.position;
             yield return new WaitForFixedUpdate();
