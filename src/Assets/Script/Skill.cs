@@ -34,7 +34,7 @@ public class Skill : MonoBehaviour
                 res += SmartLocalization.LanguageManager.Instance.GetTextValue("skillUI_lvlNext") + ":";
             foreach (UpgradeClass u in upgrades)
             {
-                if (u.Custom_RU != null && u.Custom_RU.Length >= lvl && lvl > 0)
+                if (u.Custom_RU != null && u.Custom_RU.Length > (lvl < 25 ? lvl + 1 : lvl) && lvl > 0)
                 {
                     res += "\n";
                     //First strings
@@ -78,7 +78,7 @@ public class Skill : MonoBehaviour
                     res += "\n";
                     if (u.percents)
                     {
-                        res += u.valueDefault + u.valuePerLvl < 0 ? string.Empty : "+";
+                        res += u.valueDefault + u.valuePerLvl * (lvl + 1) < 0 ? string.Empty : "+";
                         res += (u.valueDefault + u.valuePerLvl * (lvl + 1)).ToString();
                         res += "%";
                     }
@@ -140,7 +140,7 @@ public class Skill : MonoBehaviour
                                 res += " (" + SmartLocalization.LanguageManager.Instance.GetTextValue("skillUI_now") + " ";
                             else
                             {
-                                res += "\n" + (u.valueDefault + u.valuePerLvl < 0 ? string.Empty : "+");
+                                res += "\n" + (u.valueDefault + u.valuePerLvl * lvl < 0 ? string.Empty : "+");
                             }
                             res += (u.valueDefault + u.valuePerLvl * lvl).ToString() + "%";
                             if (lvl < 25)

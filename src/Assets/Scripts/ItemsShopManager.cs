@@ -1215,7 +1215,7 @@ public class ItemsShopManager : MonoBehaviour
 							{
 								foreach(var j in SO_ItemsDB.items)
 								{
-									if(j is SO_ItemUsable && ((SO_ItemUsable)j).effect.buffType == i.effect.buffType)
+									if(j is SO_ItemUsable && ((SO_ItemUsable)j).effect && ((SO_ItemUsable)j).effect.buffType == i.effect.buffType)
 									{
 										canBuy = false;
 									}
@@ -1262,7 +1262,7 @@ public class ItemsShopManager : MonoBehaviour
 			//PETS
 			case shopTabs.Pets:
 			{
-				Title.text = LanguageManager.Instance.GetTextValue("ui_shopEquipment");
+				Title.text = LanguageManager.Instance.GetTextValue("ui_shopPets");
 				PetStatsScreen.SetActive(true);
 				CrystalShop.SetActive(false);
 				InventorySlotsScreen.SetActive(false);

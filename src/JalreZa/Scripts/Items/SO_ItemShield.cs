@@ -20,7 +20,7 @@ public class SO_ItemShield : SO_ItemEquip
     public void Init(SO_ItemWeapon item)
     {
         Name = item.Name;
-        Price = item.Price;
+        Price = item.PriceNormal;
         Icon = item.Icon;
         Quality = item.Quality;
 

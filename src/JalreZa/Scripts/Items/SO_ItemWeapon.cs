@@ -18,6 +18,9 @@ public class SO_ItemWeapon : SO_ItemEquip {
         set
         {
             _damage = (int)value;
+            float scale = value * 2f / (_damageMin + _damageMax);
+            _damageMin *= scale;
+            _damageMax *= scale;
         }
     }
 

@@ -19,6 +19,9 @@ public class ItemWeapon : ItemEquip
         set
         {
             _damage = (int)value;
+            float scale = value * 2f / (_damageMin + _damageMax);
+            _damageMin *= scale;
+            _damageMax *= scale;
         }
     }
 

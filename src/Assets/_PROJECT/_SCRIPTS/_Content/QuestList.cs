@@ -48,8 +48,15 @@ public class QuestList : MonoBehaviour
         {
             if(PlayerPrefs.GetInt(quest.questID) > 0)
             {
-                quest.conditionValue = PlayerPrefs.GetInt(quest.questID);
                 main.Add(quest);
+            }
+        }
+        foreach (var quest in questsRadiant)
+        {
+            if(PlayerPrefs.GetInt(quest.questID) > 0)
+            {
+                quest.conditionValue = PlayerPrefs.GetInt(quest.questID);
+                radiant.Add(quest);
             }
         }
     }
