@@ -590,6 +590,7 @@ public class ChoseCharsManager : MonoBehaviour
 
     public void ResetSkills(AudioClip AudioPotion, bool returnPoints)
     {
+        SaveAll();
         if (returnPoints)
         {
             foreach (Skill skill in skillsDB[classIndex])

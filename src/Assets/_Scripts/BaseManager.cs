@@ -689,6 +689,7 @@ public class BaseManager : MonoBehaviour
                             {
                                 nav.selectOnDown = def_dailyQuestClose.GetComponent<Button>();
                             }
+                            QuestsContainer.GetChild(i).GetComponentInChildren<Button>().navigation = nav;
                         }
                     }
                 }
@@ -714,6 +715,7 @@ public class BaseManager : MonoBehaviour
             {
                 nav2.selectOnUp = null;
             }
+            def_dailyQuestClose.GetComponent<Button>().navigation = nav2;
             NewQuestGo.GetComponentInChildren<Text>().text = list.Count.ToString();
             CompleteGo.SetActive(false);
         }
@@ -724,6 +726,7 @@ public class BaseManager : MonoBehaviour
             CompleteGo.SetActive(true);
             Navigation nav = def_dailyQuestClose.GetComponent<Button>().navigation;
             nav.selectOnUp = null;
+            def_dailyQuestClose.GetComponent<Button>().navigation = nav;
         }
     }
 
@@ -1332,7 +1335,7 @@ public class BaseManager : MonoBehaviour
             case 12:
                 return 31;
             case 2:
-                return 28;
+                return DateTime.IsLeapYear(DateTime.Now.Year) ? 29 : 28;
             default:
                 return 30;
         }

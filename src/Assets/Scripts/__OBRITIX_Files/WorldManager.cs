@@ -107,7 +107,7 @@ public class WorldManager : MonoBehaviour {
 	}
 
 	System.Collections.IEnumerator VerticalLerp(float yPos) {
-		while (VerticalMap.value != yPos) {
+		while (Mathf.Abs(VerticalMap.value - Mathf.Clamp01(yPos)) > 0.001f) {
 			VerticalMap.value = Mathf.Lerp(VerticalMap.value, yPos, Time.deltaTime*5);
 			yield return new WaitForEndOfFrame();
 		}

@@ -44,7 +44,7 @@ public class QuestBaseMenuButton : MonoBehaviour
 
         foreach (string st in ids)
         {
-            if (st != q.questID)
+            if (st != q.questID && st != string.Empty)
             {
                 newRadiants += st + "*";
             }

@@ -73,8 +73,8 @@ public class BaseCoinsUpper : MonoBehaviour
                 PlayerPrefs.SetInt("gems", PlayerPrefs.GetInt("gems") + value);
                 AdManager.PlayGamesSendEvent("YOUR_PLAY_GAMES_GEMS_EVENT_ID", (uint)value);
             }
-            SM.UpdateMoneyText();
-            anim.SetTrigger("Up");
+            if (SM) SM.UpdateMoneyText();
+            if (anim) anim.SetTrigger("Up");
             if (SFX)
             {                
                 SFX.PlaySFX(goldSFX, SFX.transform.position);
