@@ -91,8 +91,8 @@ public class Generation : MonoBehaviour {
 
         if (x + width + GM.roomsOffset >= sizeX || y + height + GM.roomsOffset >= sizeY) return false;
 
-        for (int i = x - (int)GM.roomsOffset; i < x + width + GM.roomsOffset; i++)
-            for (int j = y - (int)GM.roomsOffset; j < y + height + GM.roomsOffset; j++)
+        for (int i = x - GM.roomsOffset; i < x + width + GM.roomsOffset; i++)
+            for (int j = y - GM.roomsOffset; j < y + height + GM.roomsOffset; j++)
                 if (floor.GetTile(i, j) == Constants.TileTypes.floor)
                     return false;
 
@@ -138,8 +138,8 @@ public class Generation : MonoBehaviour {
 
     public void GenerateWalls()
     {
-        sizeX = (int)GM.width + 8;
-        sizeY = (int)GM.height + 8;
+        sizeX = GM.width + 8;
+        sizeY = GM.height + 8;
         if (GManager.WG == null)
             GManager.WG = GManager.GetComponent<WorldGrid>();
         GManager.WG.InitGrid(sizeX, sizeY);
@@ -254,7 +254,7 @@ public class Generation : MonoBehaviour {
             
         else
         {
-            GameObject st = Instantiate(stairs, (Vector2)(new Vector2((int)pos.x, (int)pos.y)), Quaternion.identity);
+            Instantiate(stairs, new Vector2((int)pos.x, (int)pos.y), Quaternion.identity);
         }
             
         occupieds[(int)pos.x, (int)pos.y] = true;
@@ -443,7 +443,7 @@ public class Generation : MonoBehaviour {
         if (Altars.Length > 0)
         {
             int alt = Altars.Length == 1 ? 0 : Random.Range(0, Altars.Length);
-            Instantiate(Altars[alt], (Vector2)room.Center, Quaternion.identity);
+            Instantiate(Altars[alt], room.Center, Quaternion.identity);
 
             for (int x = (int)room.centerX - 1; x <= room.centerX + 1; x++)
                 for (int y = (int)room.centerY - 1; y <= room.centerY + 1; y++)
@@ -543,7 +543,7 @@ public class Generation : MonoBehaviour {
         if (array.Length > 0)
         {
             int ind = array.Length > 1 ? Random.Range(0, array.Length) : 0;
-            Instantiate(array[ind], (Vector2)position, rotation);
+            Instantiate(array[ind], position, rotation);
         }
     }
 
@@ -694,7 +694,7 @@ public class Generation : MonoBehaviour {
         {
             int charInd = PlayerPrefs.GetInt("curChar");
             Debug.Log("curChar: " + charInd);
-            GameObject a = Instantiate(characters[charInd], (Vector2)position, Quaternion.identity);
+            GameObject a = Instantiate(characters[charInd], position, Quaternion.identity);
             a.GetComponent<Creature>().Init();
         }
     }
