@@ -39,7 +39,7 @@ public class Generation : MonoBehaviour {
     public int sizeX;
     public int sizeY;
 
-    protected GenerationManager GM;
+    protected GenerationManager GenM;
     protected GameManager GManager;
     protected List<Room> rooms = new List<Room>();
 
@@ -55,17 +55,17 @@ public class Generation : MonoBehaviour {
         public int price = 0;
         public Room neighbour;
 
-        public Room (int x1, int x2, int y1, int y2) //x2,y2 - размер
+        public Room (int x1, int width, int y1, int height)
         {
             this.x1 = x1;
-            this.x2 = x1 + x2;
+            this.x2 = x1 + width;
             this.y1 = y1;
-            this.y2 = y1 + y2;
-            this.map = new bool[x2, y2];
+            this.y2 = y1 + height;
+            this.map = new bool[width, height];
             neighbour = null;
         }
 
-        public int S
+        public int Area
         {
             get { return (x2 - x1) * (y2 - y1); }
         }
@@ -77,22 +77,22 @@ public class Generation : MonoBehaviour {
 
     public void Init() //For call from Startup
     {
-        GM = GetComponent<GenerationManager>();
+        GenM = GetComponent<GenerationManager>();
         GManager = GetComponentInParent<GameManager>();
     }
 
     protected bool GenerateRoom()
     {
-        int x = Random.Range(4 + GM.roomsOffset, sizeX - sizeX / 3);
-        int y = Random.Range(4 + GM.roomsOffset, sizeY - sizeY / 3);
+        int x = Random.Range(4 + GenM.roomsOffset, sizeX - sizeX / 3);
+        int y = Random.Range(4 + GenM.roomsOffset, sizeY - sizeY / 3);
 
         int width = Random.Range(sizeX / 8, sizeX / 5);
         int height = Random.Range(sizeY / 8, sizeY / 5);
 
-        if (x + width + GM.roomsOffset >= sizeX || y + height + GM.roomsOffset >= sizeY) return false;
+        if (x + width + GenM.roomsOffset >= sizeX || y + height + GenM.roomsOffset >= sizeY) return false;
 
-        for (int i = x - GM.roomsOffset; i < x + width + GM.roomsOffset; i++)
-            for (int j = y - GM.roomsOffset; j < y + height + GM.roomsOffset; j++)
+        for (int i = x - GenM.roomsOffset; i < x + width + GenM.roomsOffset; i++)
+            for (int j = y - GenM.roomsOffset; j < y + height + GenM.roomsOffset; j++)
                 if (floor.GetTile(i, j) == Constants.TileTypes.floor)
                     return false;
 
@@ -138,15 +138,15 @@ public class Generation : MonoBehaviour {
 
     public void GenerateWalls()
     {
-        sizeX = GM.width + 8;
-        sizeY = GM.height + 8;
+        sizeX = GenM.width + 8;
+        sizeY = GenM.height + 8;
         if (GManager.WG == null)
             GManager.WG = GManager.GetComponent<WorldGrid>();
         GManager.WG.InitGrid(sizeX, sizeY);
         floor = new Floor(sizeX, sizeY);
         floor.ClearMap();
         rooms.Clear();
-        for (int i = 0, j = 0; j < GM.roomsCount && i < GM.failsMax; j++)
+        for (int i = 0, j = 0; j < GenM.roomsCount && i < GenM.failsMax; j++)
         {
             if (!GenerateRoom())
             {
@@ -195,12 +195,12 @@ public class Generation : MonoBehaviour {
 
         if (Random.value < 0.24f)
         {
-            int maxS = 0;
+            int maxArea = 0;
             int maxInd = -1;
             for (int i = 0; i < rooms.Count; i++)
-                if (rooms[i].S > maxS && i != 0 && i != maxDInd && !occupieds[(int)rooms[i].centerX ,(int)rooms[i].centerY]) //самая большая комната, не 1, не самая отдаленная и где нет других объектов
+                if (rooms[i].Area > maxArea && i != 0 && i != maxDInd && !occupieds[(int)rooms[i].centerX ,(int)rooms[i].centerY]) //самая большая комната, не 1, не самая отдаленная и где нет других объектов
                 {
-                    maxS = rooms[i].S;
+                    maxArea = rooms[i].Area;
                     maxInd = i;
                 }
             if (maxInd != -1)
@@ -216,8 +216,8 @@ public class Generation : MonoBehaviour {
 
     public void RandomGen()
     {
-        Gen2(true);
-        Gen2(false);
+        PlaceOnRandomFloor(true);
+        PlaceOnRandomFloor(false);
         
         RandomEnemies();
         RandomEnvironment();
@@ -225,7 +225,7 @@ public class Generation : MonoBehaviour {
         
 
     }
-    void Gen2(bool character)
+    void PlaceOnRandomFloor(bool character)
     {
         if(!character)
             charPos = GameObject.FindObjectOfType<Character>().transform.position;
@@ -248,7 +248,7 @@ public class Generation : MonoBehaviour {
         } while (floor.GetTile((int)pos.x, (int)pos.y) != Constants.TileTypes.floor || occupieds[(int)pos.x, (int)pos.y] || (!character && Vector2.Distance(charPos, pos) < curCharRange && maxTries < 1000));
         if (character)
         {
-            CreatreCharacter(new Vector2((int)pos.x, (int)pos.y));
+            CreateCharacter(new Vector2((int)pos.x, (int)pos.y));
             
         }
             
@@ -567,7 +567,7 @@ public class Generation : MonoBehaviour {
                     }
                     else if (character)
                     {
-                        CreatreCharacter(new Vector2(x, y));
+                        CreateCharacter(new Vector2(x, y));
                         occupieds[x, y] = true;
                     }
                 }
@@ -609,8 +609,8 @@ public class Generation : MonoBehaviour {
                     }
                     else if (Random.value < (0.06f + Mathf.Clamp(0.005f * (PlayerPrefs.GetInt("curDeep") - 1), 0, 0.2f)) + (mobCounts < 3 ? 0.15f : 0f) + (GManager.mobsGo.Count < 10 ? 0.015f : 0f) && !character) //шанс спавна маонстра на доступной плитке 6
                     {
-                        if (mobCounts >= GM.maxMobsDefault / rooms.Count) continue;
-                        if (GManager.mobsGo.Count > GM.maxMobsDefault + PlayerPrefs.GetInt("curDeep") / 3) continue;
+                        if (mobCounts >= GenM.maxMobsDefault / rooms.Count) continue;
+                        if (GManager.mobsGo.Count > GenM.maxMobsDefault + PlayerPrefs.GetInt("curDeep") / 3) continue;
                         if (GenerateOnAnyFloor != null && GenerateOnAnyFloor.mobsList != null && GenerateOnAnyFloor.mobsList.Length > 0 && Random.value < 0.05f)
                         {
                             obj = Instantiate(GenerateOnAnyFloor.mobsList[UnityEngine.Random.Range(0, GenerateOnAnyFloor.mobsList.Length)], new Vector3(x, y), Quaternion.identity);
@@ -682,7 +682,7 @@ public class Generation : MonoBehaviour {
             }
     }
 
-    public void CreatreCharacter(Vector2 position)
+    public void CreateCharacter(Vector2 position)
     {
         if (GameObject.FindGameObjectWithTag("Player"))
         {
@@ -730,7 +730,7 @@ public class Generation : MonoBehaviour {
     void OnDrawGizmos()
     {
         if (floor != null)
-            if (GM.drawGizmos)
+            if (GenM.drawGizmos)
                 for (int x = 0; x < sizeX; x++)
                 {
                     for (int y = 0; y < sizeY; y++)

@@ -38,7 +38,7 @@ public class GenerationManager : MonoBehaviour
         {
             if (!GM.BossArena) //the arena's grid is made by GameManager
                 GM.GetComponent<WorldGrid>().GenerateGrid(0, 0, GEN.sizeX, GEN.sizeY);
-            GEN.CreatreCharacter(customCharacterPosition);
+            GEN.CreateCharacter(customCharacterPosition);
             return;
         }
 
@@ -62,7 +62,7 @@ public class GenerationManager : MonoBehaviour
         if (resume)
         {
             DS.LoadFloor();
-            GEN.CreatreCharacter(Vector2.zero);
+            GEN.CreateCharacter(Vector2.zero);
             DS.LoadObjects();
         }
         else
