@@ -116,17 +116,17 @@ public class Container : MonoBehaviour
     {
         if (itemsList.Count > 0 || coinsDrop.Count > 0)
         {
-            int minus = 0;
+            int spent = 0;
 
-            int trasCount = 0;
+            int trashCount = 0;
             int otherCount = 0;
-            while (minus < price)
+            while (spent < price)
             {
                 if (coinsDrop.Count > 0)
                 {
                     if (Random.value < 0.45f - itemDropMod)
                     {
-                        minus += Mathf.FloorToInt(price / 15);
+                        spent += Mathf.FloorToInt(price / 15);
 
                         if (coinsDrop.Count > 0)
                         {
@@ -138,7 +138,7 @@ public class Container : MonoBehaviour
 
                                 droped[droped.Count - 1].SetActive(false);
 
-                                minus += coinsDrop[coinIndex].GetComponent<ItemDrop>().PricePerUnit * coinsDrop[coinIndex].GetComponent<ItemDrop>().Value;
+                                spent += coinsDrop[coinIndex].GetComponent<ItemDrop>().PricePerUnit * coinsDrop[coinIndex].GetComponent<ItemDrop>().Value;
                             }
                         }
                         continue;
@@ -148,7 +148,7 @@ public class Container : MonoBehaviour
                 {
                     if (Random.value < 0.1f + itemDropMod)
                     {
-                        minus += Mathf.CeilToInt(price / 3);
+                        spent += Mathf.CeilToInt(price / 3);
                         continue;
                     }
                 }
@@ -157,13 +157,13 @@ public class Container : MonoBehaviour
                 if (itemsList.Count > 0)
                 {
                     int itemIndex = 0;
-                    int k = 0;
+                    int tries = 0;
 
                     do
                     {
                         itemIndex = itemsList.Count == 1 ? 0 : Random.Range(0, itemsList.Count);
-                        k++;
-                        if (k > 30)
+                        tries++;
+                        if (tries > 30)
                         {
                             break;
                         }
@@ -171,19 +171,19 @@ public class Container : MonoBehaviour
 
                     try
                     {
-                        if (k <= 30)
+                        if (tries <= 30)
                         {
                             GameObject item = itemsList[itemIndex].CreateDrop();
                             GM.RemoveItemFromList(ref itemsList, itemsList[itemIndex], true);
 
-                            if (item.GetComponent<ItemDrop>().effect != ItemDrop.dropEffect.ITEM_EQUIP && trasCount < maxTrashDrop)
+                            if (item.GetComponent<ItemDrop>().effect != ItemDrop.dropEffect.ITEM_EQUIP && trashCount < maxTrashDrop)
                             {
-                                minus += item.GetComponent<ItemDrop>().item.Price;
+                                spent += item.GetComponent<ItemDrop>().item.Price;
                                 droped.Add(item);
                                 droped[droped.Count - 1].GetComponent<ItemDrop>().DefInit();
 
                                 droped[droped.Count - 1].SetActive(false);
-                                trasCount++;
+                                trashCount++;
                             }
                             else
                             {
@@ -191,7 +191,7 @@ public class Container : MonoBehaviour
                                 {
                                     if (otherCount < maxOtherDrop && item.GetComponent<ItemDrop>().item.CanGenerateItem())
                                     {
-                                        minus += item.GetComponent<ItemDrop>().item.Price;
+                                        spent += item.GetComponent<ItemDrop>().item.Price;
                                         droped.Add(item);
                                         droped[droped.Count - 1].GetComponent<ItemDrop>().DefInit();
 
@@ -201,14 +201,14 @@ public class Container : MonoBehaviour
                                     }
                                     else
                                     {
-                                        minus += Mathf.CeilToInt(price / 30);
+                                        spent += Mathf.CeilToInt(price / 30);
                                         Destroy(item);
                                         continue;
                                     }
                                 }
                                 else
                                 {
-                                    minus += Mathf.CeilToInt(price / 10);
+                                    spent += Mathf.CeilToInt(price / 10);
                                     Destroy(item);
                                     continue;
                                 }
