@@ -96,7 +96,7 @@ public class InventoryManager : MonoBehaviour {
 
         int i = ((int)character.invSize + character.inv_mod) / 4;
         VerticalBar.value = 1 - (float)v / i;
-        if (v + 1 == (int)((int)character.invSize + character.inv_mod) / 4) VerticalBar.value = 0;
+        if (v + 1 == ((int)character.invSize + character.inv_mod) / 4) VerticalBar.value = 0;
     }
 
     public void UpdateStats()
@@ -132,10 +132,7 @@ public class InventoryManager : MonoBehaviour {
         {
             if (itemsList.Count > i && itemsList[i] != null)
             {
-                var t = inventoryMain[i].transform;
-                var a = itemsList[i].Icon;
-                var d = itemsList[i] is SO_ItemUsable ? (SO_ItemUsable)itemsList[i] : null;
-                CreateChildImage(t, a, false, d);
+                CreateChildImage(inventoryMain[i].transform, itemsList[i].Icon, false, itemsList[i] as SO_ItemUsable);
             }
             else
             {
@@ -523,7 +520,7 @@ public class InventoryManager : MonoBehaviour {
             if (character.inventory.Count > selectedIndex)
             {
                 if (character.inventory[selectedIndex] is SO_ItemTrash) GM.AddMoney(character.inventory[selectedIndex].Price / 2);
-                else if (character.inventory[selectedIndex] is SO_ItemEquip) GM.AddMoney((int)(character.inventory[selectedIndex].Price / 10));
+                else if (character.inventory[selectedIndex] is SO_ItemEquip) GM.AddMoney(character.inventory[selectedIndex].Price / 10);
 
                 if (character.inventory[selectedIndex] is SO_ItemUsable) ((SO_ItemUsable)character.inventory[selectedIndex]).count--;
                 if (!(character.inventory[selectedIndex] is SO_ItemUsable) || ((SO_ItemUsable)character.inventory[selectedIndex]).count == 0)
