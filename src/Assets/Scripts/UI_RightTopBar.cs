@@ -21,14 +21,14 @@ public class UI_RightTopBar : MonoBehaviour {
 		if (GM.BossArena)
 			canShowMapIndex = 0;
         if (canShowMapIndex == 0) {
-            buttons[1].interactable = false;
+            buttons[(int)States.minimap].interactable = false;
             FOW_go.SetActive(false);
             if (cur_state == States.minimap) {
                 cur_state = States.disabled;
             }
         }
         if (PlayerPrefs.GetInt("maxRaids") <= 5) {
-            buttons[2].interactable = false;
+            buttons[(int)States.quests].interactable = false;
             if (cur_state == States.quests) {
                 cur_state = States.disabled;
             }
@@ -40,7 +40,7 @@ public class UI_RightTopBar : MonoBehaviour {
 
     public void HasPets(bool has) {
         if (has) {
-            buttons[3].interactable = true;
+            buttons[(int)States.pets].interactable = true;
             if (PlayerPrefs.GetInt("OldPetsTab")==1 && cur_state == States.disabled) {
                 cur_state = States.pets;
                 UpdateTabs();
@@ -48,7 +48,7 @@ public class UI_RightTopBar : MonoBehaviour {
                 PlayerPrefs.SetInt("OldPetsTab", 0);
             }
         } else {
-            buttons[3].interactable = false;
+            buttons[(int)States.pets].interactable = false;
             if (cur_state == States.pets) {
                 cur_state = States.disabled;
                 UpdateTabs();
@@ -62,14 +62,14 @@ public class UI_RightTopBar : MonoBehaviour {
             return;
         
         if (index >= System.Enum.GetValues(typeof(States)).Length) {
-            index = 0;
+            index = (int)States.disabled;
         }
 
-        if (index == 1 && canShowMapIndex == 0) {
+        if (index == (int)States.minimap && canShowMapIndex == 0) {
             if (cur_state == States.disabled) {
-                index = 2;
+                index = (int)States.quests;
             } else {
-                index = 0;
+                index = (int)States.disabled;
             }
         }
 
