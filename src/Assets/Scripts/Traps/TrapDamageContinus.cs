@@ -2,23 +2,23 @@ using UnityEngine;
 
 public class TrapDamageContinus : MonoBehaviour
 {
-    float currentTime;
+    float nextDamageTime;
     public float timeCD= 0.2f;
     public float damage = 0.3f;
     private void OnEnable()
     {
-        currentTime = 0;
+        nextDamageTime = 0;
     }
     private void OnTriggerStay2D(Collider2D collision)
     {
-        if (Time.time > currentTime)
+        if (Time.time > nextDamageTime)
         {
             if (collision.GetComponent<Creature>())
                 collision.GetComponent<Creature>().SetDamage(damage, 1, true, null, false, false);
             else
             if (collision.GetComponent<Container>())
                 collision.GetComponent<Container>().SetDamage(damage < 1 ? damage : damage / 3, true);
-            currentTime = Time.time + timeCD;
+            nextDamageTime = Time.time + timeCD;
         }
     }
 }
