@@ -19,7 +19,7 @@ public class CameraController : MonoBehaviour
     public bool dialogueOffset = false;
     public bool useBossArenaOffset = true;
     Vector2 targetPosition = new Vector2();
-    GenerationManager GM;
+    GenerationManager generationManager;
     bool clampFounded;
     GameManager gameManager;
     Camera cam;
@@ -94,7 +94,7 @@ public class CameraController : MonoBehaviour
                 return;
             }
             PIM = FindObjectOfType<PlayerInputManager>();
-            GM = FindObjectOfType<GenerationManager>();
+            generationManager = FindObjectOfType<GenerationManager>();
             if (gameManager.BossArena)
             {
                 foreach (CameraCustomSettings arena in cameraDefaults)
@@ -123,8 +123,8 @@ public class CameraController : MonoBehaviour
         {
             minPosition.x = cam.orthographicSize * 1.5f + 1;
             minPosition.y = cam.orthographicSize + 1;
-            maxPosition.x = GM.GEN.sizeX - 1 - cam.orthographicSize * 1.5f - 1f;
-            maxPosition.y = GM.GEN.sizeY - 1 - cam.orthographicSize - 1;
+            maxPosition.x = generationManager.GEN.sizeX - 1 - cam.orthographicSize * 1.5f - 1f;
+            maxPosition.y = generationManager.GEN.sizeY - 1 - cam.orthographicSize - 1;
         }
         if (gameManager.screenState == GameManager.ScreenStates.DEATHSCREEN) return;
         if (target == null)
@@ -133,7 +133,7 @@ public class CameraController : MonoBehaviour
             {
                 target = GameObject.FindGameObjectWithTag("Player").transform;
                 gameManager = FindObjectOfType<GameManager>();
-                GM = FindObjectOfType<GenerationManager>();
+                generationManager = FindObjectOfType<GenerationManager>();
                 PC = target.GetComponent<PlayerController>();
                 if(!gameManager.BossArena || !useBossArenaOffset)
                     transform.position = target.position;
