@@ -161,7 +161,7 @@ public class GameManager : MonoBehaviour
 
         if (FindObjectOfType<MusicController>() == null)
             Instantiate(CAMERA);
-        if (FindObjectOfType<MusicController>().MusicState == 0)
+        if (FindObjectOfType<MusicController>().MusicState == MusicController.MUSIC_STATE.MAIN_MENU)
         {
             switch (location)
             {

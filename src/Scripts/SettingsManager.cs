@@ -791,7 +791,7 @@ public class SettingsManager : MonoBehaviour {
 			if (tempCoroutine != null) {
 				StopCoroutine (tempCoroutine);
 			}
-			ES.SetSelectedGameObject (tabs_buttons [2].gameObject);
+			ES.SetSelectedGameObject (tabs_buttons [(int)tabs.video].gameObject);
 		} else if (curWarnType == warningType.input_reset) {
 			ES.SetSelectedGameObject (inp_keyResetButton);
 		} else {
@@ -810,7 +810,7 @@ public class SettingsManager : MonoBehaviour {
 				StopCoroutine (tempCoroutine);
 			}
 			oldResolutionIndex = vid_resolutions.value;
-			ES.SetSelectedGameObject (tabs_buttons [2].gameObject);
+			ES.SetSelectedGameObject (tabs_buttons [(int)tabs.video].gameObject);
 		} else if (curWarnType == warningType.input_reset) {
 			Inp_ResetKeyBinding ();
 			ES.SetSelectedGameObject (inp_keyResetButton);

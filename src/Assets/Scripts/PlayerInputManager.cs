@@ -291,7 +291,7 @@ public class PlayerInputManager : MonoBehaviour
             {
                 if (player.usables[i] != null)
                 {
-                    if (curUsableIndex == i && PlayerPrefs.GetInt("input") == 2)
+                    if (curUsableIndex == i && PlayerPrefs.GetInt("input") == (int)GameManager.InputTypes.GAMEPAD)
                     {
                         usSlots[i].transform.GetChild(3).GetComponentInChildren<Image>().color = Color.white;
                     }
