@@ -23,7 +23,7 @@ public class SettingsManager : MonoBehaviour {
 	private Vector2 oldResolution;
 	private int oldResolutionIndex;
 	bool closed = true;
-	IEnumerator tempCoroutine;
+	IEnumerator warningCoroutine;
 	bool initialized;
 
 
@@ -753,12 +753,12 @@ public class SettingsManager : MonoBehaviour {
 
 
 			if (curWarnType == warningType.resolution) {
-				if (tempCoroutine != null) {
-					StopCoroutine (tempCoroutine);
+				if (warningCoroutine != null) {
+					StopCoroutine (warningCoroutine);
 				}
 				warningGo.GetComponentInChildren<Text> (true).text = LanguageManager.Instance.GetTextValue ("settings_warning_resolution");
-				tempCoroutine = WarningCoroutine ();
-				StartCoroutine (tempCoroutine);
+				warningCoroutine = WarningCoroutine ();
+				StartCoroutine (warningCoroutine);
 			} else if (curWarnType == warningType.input_reset) {
 				warningGo.GetComponentInChildren<Text> (true).text = LanguageManager.Instance.GetTextValue ("settings_warning_resetInput");
 			} else if (curWarnType == warningType.main_reset) {
@@ -788,8 +788,8 @@ public class SettingsManager : MonoBehaviour {
 		if (curWarnType == warningType.resolution) {
 			Screen.SetResolution ((int)oldResolution.x, (int)oldResolution.y, Screen.fullScreen);
 			vid_resolutions.value = oldResolutionIndex;
-			if (tempCoroutine != null) {
-				StopCoroutine (tempCoroutine);
+			if (warningCoroutine != null) {
+				StopCoroutine (warningCoroutine);
 			}
 			ES.SetSelectedGameObject (tabs_buttons [(int)tabs.video].gameObject);
 		} else if (curWarnType == warningType.input_reset) {
@@ -806,8 +806,8 @@ public class SettingsManager : MonoBehaviour {
 		if (curWarnType == warningType.resolution) {
 			PlayerPrefs.SetInt ("set_resX", (int)resolutions [vid_resolutions.value].x);
 			PlayerPrefs.SetInt ("set_resY", (int)resolutions [vid_resolutions.value].y);
-			if (tempCoroutine != null) {
-				StopCoroutine (tempCoroutine);
+			if (warningCoroutine != null) {
+				StopCoroutine (warningCoroutine);
 			}
 			oldResolutionIndex = vid_resolutions.value;
 			ES.SetSelectedGameObject (tabs_buttons [(int)tabs.video].gameObject);

@@ -11,7 +11,7 @@ public class KeyBinding_UI : MonoBehaviour
 	public Scrollbar VerticalScroll;
 	private int containerSize;
 	private Navigation nav;
-	private IEnumerator tempCoroutine;
+	private IEnumerator scrollCoroutine;
 
 	public void Awake ()
 	{
@@ -60,16 +60,16 @@ public class KeyBinding_UI : MonoBehaviour
 	public void SelectVertical (GameObject go)
 	{
 
-		if (float.TryParse(go.name, out float fl))
+		if (float.TryParse(go.name, out float row))
 		{
-			if (tempCoroutine != null) StopCoroutine(tempCoroutine);
+			if (scrollCoroutine != null) StopCoroutine(scrollCoroutine);
 
-			if (fl < 5f)
-				tempCoroutine = VerticalLerp((containerSize - fl) / containerSize);
+			if (row < 5f)
+				scrollCoroutine = VerticalLerp((containerSize - row) / containerSize);
 			else
-				tempCoroutine = VerticalLerp((containerSize - fl - 1f) / containerSize);
+				scrollCoroutine = VerticalLerp((containerSize - row - 1f) / containerSize);
 
-			StartCoroutine(tempCoroutine);
+			StartCoroutine(scrollCoroutine);
 
 		}
 	}

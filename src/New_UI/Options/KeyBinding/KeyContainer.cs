@@ -10,14 +10,14 @@ public class KeyContainer : MonoBehaviour
 	public Text title;
 	public Button but1, but2, but3;
     private int index;
-    private KeyBinding_UI KB;
-    private IEnumerator temp;
+    private KeyBinding_UI keyBindingUI;
+    private IEnumerator newKeyCoroutine;
 	
 
 	public void OnEnable ()
     {
 		SetKey();
-		KB = FindObjectOfType<KeyBinding_UI>();
+		keyBindingUI = FindObjectOfType<KeyBinding_UI>();
 	}
 
 	public void SetKey (AllButtons keyCode)
@@ -59,9 +59,9 @@ public class KeyContainer : MonoBehaviour
 		}
 		this.index = index;
 
-		if(temp != null) StopCoroutine(temp);
-		temp = SetNewKeyCoroutine();
-		StartCoroutine(temp);
+		if(newKeyCoroutine != null) StopCoroutine(newKeyCoroutine);
+		newKeyCoroutine = SetNewKeyCoroutine();
+		StartCoroutine(newKeyCoroutine);
     }
 
 	IEnumerator SetNewKeyCoroutine ()
@@ -94,7 +94,7 @@ public class KeyContainer : MonoBehaviour
 					SetKey();
 					KeyBinding.LoadKeyBinding();
 
-					temp = null;
+					newKeyCoroutine = null;
 					yield break;
 				}
 			}
@@ -104,6 +104,6 @@ public class KeyContainer : MonoBehaviour
 
 	public void SelectVertical ()
     {
-		KB.SelectVertical(this.gameObject) ;
+		keyBindingUI.SelectVertical(this.gameObject) ;
 	}
 }
