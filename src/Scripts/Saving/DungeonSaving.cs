@@ -139,10 +139,10 @@ public class DungeonSaving : MonoBehaviour {
         //Inventory
         inv = new List<DungItem>();
         //Find all object within dungeon
-        SavingObject[] go = FindObjectsOfType<SavingObject>();
+        SavingObject[] savingObjects = FindObjectsOfType<SavingObject>();
         DO = new List<DungObject>();
         DO_mob = new List<DungMob>();
-        foreach (SavingObject g in go) {
+        foreach (SavingObject g in savingObjects) {
             if (g.GetComponent<Creature>()) {
                 DO_mob.Add(new DungMob(g.transform, g.path, g.GetComponent<Creature>().lvl, g.GetComponent<Creature>().HP_cur));
             }
@@ -172,20 +172,20 @@ public class DungeonSaving : MonoBehaviour {
         dung.weapon = (GM.playerChar.Weapon != null) ? new DungItem(GM.playerChar.Weapon.savingObjectPath, 1) : null;
         dung.shieldWeapon = (GM.playerChar.ShieldWeapon != null) ? new DungItem(GM.playerChar.ShieldWeapon.savingObjectPath, 1) : null;
         dung.shield = (GM.playerChar.Shield != null) ? new DungItem(GM.playerChar.Shield.savingObjectPath, 1) : null;
-        string json1 = JsonHelper.ToJson<DungObject>(DO.ToArray());
-        string json2 = JsonHelper.ToJson<DungItem>(inv.ToArray());
-        string json3 = JsonHelper.ToJson<DungMob>(DO_mob.ToArray());
-        string json0 = JsonUtility.ToJson(dung);
+        string objectsJson = JsonHelper.ToJson<DungObject>(DO.ToArray());
+        string inventoryJson = JsonHelper.ToJson<DungItem>(inv.ToArray());
+        string mobsJson = JsonHelper.ToJson<DungMob>(DO_mob.ToArray());
+        string dungJson = JsonUtility.ToJson(dung);
         string filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data1.json");
         if (!Directory.Exists(Application.persistentDataPath + "/data/"))
             Directory.CreateDirectory(Application.persistentDataPath + "/data/");
-        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(json1));
+        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(objectsJson));
         filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data2.json");
-        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(json3));
+        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(mobsJson));
         filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data3.json");
-        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(json2));
+        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(inventoryJson));
         filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data0.json");
-        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(json0));
+        File.WriteAllBytes(filePath, Encoding.UTF8.GetBytes(dungJson));
         Debug.Log("Path: " + filePath);
     }
 }
