@@ -819,7 +819,7 @@ public class PlayerInputManager : MonoBehaviour
 
     public void UpdateBuffsList()
     {
-        List<IEffect> temp = new List<IEffect>();
+        List<IEffect> shownEffects = new List<IEffect>();
         if (buffsObjects.Count > 0)
         {
             for (int i = buffsObjects.Count - 1; i >= 0; i--)
@@ -832,7 +832,7 @@ public class PlayerInputManager : MonoBehaviour
                 }
                 else
                 {
-                    temp.Add(buffsObjects[i].effect);
+                    shownEffects.Add(buffsObjects[i].effect);
                 }
             }
         }
@@ -841,7 +841,7 @@ public class PlayerInputManager : MonoBehaviour
         {
             foreach (IEffect item in player.buffsList)
             {
-                if (!temp.Contains(item))
+                if (!shownEffects.Contains(item))
                 {
                     EffectIcon buff = Instantiate(Buff, buffsParent).GetComponent<EffectIcon>();
                     buff.Init(item);
