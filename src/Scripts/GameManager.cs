@@ -132,7 +132,6 @@ public class GameManager : MonoBehaviour
 
     [Header("Other")]
     public float fps;
-    private string format;
     public bool deathOnce;
     MovementArrows MA;
     public CameraController CC;
@@ -326,8 +325,7 @@ public class GameManager : MonoBehaviour
                 fps = accum / frames;
                 if (showFPS)
                 {
-                    format = System.String.Format("{0:F0}", fps);
-                    fpsText.text = format;
+                    fpsText.text = System.String.Format("{0:F0}", fps);
                     if (fps < 10)
                         fpsText.color = Color.red;
                     else if (fps < 25)
