@@ -10,8 +10,8 @@ public class DungeonSaving : MonoBehaviour {
     public Dung dung;
     public List<DungItem> inv;
 
-    List<DungObject> DO;
-    List<DungMob> DO_mob;
+    List<DungObject> objects;
+    List<DungMob> mobs;
 
     //FOR SAVE
     public bool HaveSave() {
@@ -29,11 +29,11 @@ public class DungeonSaving : MonoBehaviour {
         //Items
         filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data1.json");
         rawdata = Encoding.UTF8.GetString(File.ReadAllBytes(filePath));
-        DO = new List<DungObject>(JsonHelper.FromJson<DungObject>(rawdata));
+        objects = new List<DungObject>(JsonHelper.FromJson<DungObject>(rawdata));
         //Mobs
         filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data2.json");
         rawdata = Encoding.UTF8.GetString(File.ReadAllBytes(filePath));
-        DO_mob = new List<DungMob>(JsonHelper.FromJson<DungMob>(rawdata));
+        mobs = new List<DungMob>(JsonHelper.FromJson<DungMob>(rawdata));
         //Inventory
         filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data3.json");
         rawdata = Encoding.UTF8.GetString(File.ReadAllBytes(filePath));
@@ -80,7 +80,7 @@ public class DungeonSaving : MonoBehaviour {
         if (!string.IsNullOrEmpty(dung.shield.path) && GM.playerChar.charClass != CharacterClasses.BERSERKER) {
             GM.Inventory.EquipItem(Resources.Load<SO_ItemShield>(dung.shield.path));
         }
-        foreach (DungObject p in DO) {
+        foreach (DungObject p in objects) {
             if (p.drop) {
                 GameObject obj = Resources.Load<SO_Item>(p.path).CreateDrop(p.position);
                 obj.GetComponentInChildren<SpriteRenderer>().sprite = Resources.Load<SO_Item>(p.path).Icon;
@@ -89,7 +89,7 @@ public class DungeonSaving : MonoBehaviour {
                 Instantiate(Resources.Load(p.path), p.position, p.rotation);
             }
         }
-        foreach (DungMob pm in DO_mob) {
+        foreach (DungMob pm in mobs) {
             GameObject obj = Instantiate(Resources.Load(pm.path), pm.position, pm.rotation) as GameObject;
             obj.GetComponent<Creature>().lvl = pm.lvl;
             obj.GetComponent<Creature>().FullHP = false;
@@ -140,18 +140,18 @@ public class DungeonSaving : MonoBehaviour {
         inv = new List<DungItem>();
         //Find all object within dungeon
         SavingObject[] savingObjects = FindObjectsOfType<SavingObject>();
-        DO = new List<DungObject>();
-        DO_mob = new List<DungMob>();
+        objects = new List<DungObject>();
+        mobs = new List<DungMob>();
         foreach (SavingObject g in savingObjects) {
             if (g.GetComponent<Creature>()) {
-                DO_mob.Add(new DungMob(g.transform, g.path, g.GetComponent<Creature>().lvl, g.GetComponent<Creature>().HP_cur));
+                mobs.Add(new DungMob(g.transform, g.path, g.GetComponent<Creature>().lvl, g.GetComponent<Creature>().HP_cur));
             }
             else {
                 if (g.GetComponent<ItemDrop>() && g.GetComponent<ItemDrop>().item) {
-                    DO.Add(new DungObject(g.transform, g.GetComponent<ItemDrop>().item.savingObjectPath, true));
+                    objects.Add(new DungObject(g.transform, g.GetComponent<ItemDrop>().item.savingObjectPath, true));
                 }
                 else {
-                    DO.Add(new DungObject(g.transform, g.path));
+                    objects.Add(new DungObject(g.transform, g.path));
                 }
             }
         }
@@ -172,9 +172,9 @@ public class DungeonSaving : MonoBehaviour {
         dung.weapon = (GM.playerChar.Weapon != null) ? new DungItem(GM.playerChar.Weapon.savingObjectPath, 1) : null;
         dung.shieldWeapon = (GM.playerChar.ShieldWeapon != null) ? new DungItem(GM.playerChar.ShieldWeapon.savingObjectPath, 1) : null;
         dung.shield = (GM.playerChar.Shield != null) ? new DungItem(GM.playerChar.Shield.savingObjectPath, 1) : null;
-        string objectsJson = JsonHelper.ToJson<DungObject>(DO.ToArray());
+        string objectsJson = JsonHelper.ToJson<DungObject>(objects.ToArray());
         string inventoryJson = JsonHelper.ToJson<DungItem>(inv.ToArray());
-        string mobsJson = JsonHelper.ToJson<DungMob>(DO_mob.ToArray());
+        string mobsJson = JsonHelper.ToJson<DungMob>(mobs.ToArray());
         string dungJson = JsonUtility.ToJson(dung);
         string filePath = Path.Combine(Application.persistentDataPath + "/data/", "_data1.json");
         if (!Directory.Exists(Application.persistentDataPath + "/data/"))
