@@ -1232,14 +1232,14 @@ public class GameManager : MonoBehaviour
             {
                 if (InputPress)
                 {
-                    deathResults[index].text = "+" + lvl + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + charClass(classIndex);
+                    deathResults[index].text = "+" + lvl + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + ClassName(classIndex);
                     InputPress = false;
                     break;
                 }
                 SFX.PlaySFX(ScoreSound[UnityEngine.Random.Range(0, ScoreSound.Length)], SFX.transform.position);
                 deathResults[index].GetComponentInParent<Animator>().SetTrigger("Up");
                 value++;
-                deathResults[index].text = "+" + value + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + charClass(classIndex);
+                deathResults[index].text = "+" + value + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + ClassName(classIndex);
                 yield return new WaitForEndOfFrame();
             }
             index++;
@@ -1400,7 +1400,7 @@ public class GameManager : MonoBehaviour
 
 
     #region Char Class
-    private string charClass(int index)
+    private string ClassName(int index)
     {
         if (index == 0) { return SmartLocalization.LanguageManager.Instance.GetTextValue("WARRIOR"); }
         if (index == 1) { return SmartLocalization.LanguageManager.Instance.GetTextValue("ARCHER"); }
