@@ -132,7 +132,6 @@ public class GameManager : MonoBehaviour
 
     [Header("Other")]
     public float fps;
-    private string format;
     public bool deathOnce;
     MovementArrows MA;
     public CameraController CC;
@@ -161,7 +160,7 @@ public class GameManager : MonoBehaviour
 
         if (FindObjectOfType<MusicController>() == null)
             Instantiate(CAMERA);
-        if (FindObjectOfType<MusicController>().MusicState == 0)
+        if (FindObjectOfType<MusicController>().MusicState == MusicController.MUSIC_STATE.MAIN_MENU)
         {
             switch (location)
             {
@@ -326,8 +325,7 @@ public class GameManager : MonoBehaviour
                 fps = accum / frames;
                 if (showFPS)
                 {
-                    format = System.String.Format("{0:F0}", fps);
-                    fpsText.text = format;
+                    fpsText.text = System.String.Format("{0:F0}", fps);
                     if (fps < 10)
                         fpsText.color = Color.red;
                     else if (fps < 25)
@@ -1234,14 +1232,14 @@ public class GameManager : MonoBehaviour
             {
                 if (InputPress)
                 {
-                    deathResults[index].text = "+" + lvl + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + charClass(classIndex);
+                    deathResults[index].text = "+" + lvl + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + ClassName(classIndex);
                     InputPress = false;
                     break;
                 }
                 SFX.PlaySFX(ScoreSound[UnityEngine.Random.Range(0, ScoreSound.Length)], SFX.transform.position);
                 deathResults[index].GetComponentInParent<Animator>().SetTrigger("Up");
                 value++;
-                deathResults[index].text = "+" + value + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + charClass(classIndex);
+                deathResults[index].text = "+" + value + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_skills_points") + " " + ClassName(classIndex);
                 yield return new WaitForEndOfFrame();
             }
             index++;
@@ -1402,7 +1400,7 @@ public class GameManager : MonoBehaviour
 
 
     #region Char Class
-    private string charClass(int index)
+    private string ClassName(int index)
     {
         if (index == 0) { return SmartLocalization.LanguageManager.Instance.GetTextValue("WARRIOR"); }
         if (index == 1) { return SmartLocalization.LanguageManager.Instance.GetTextValue("ARCHER"); }
