@@ -144,23 +144,23 @@ public class Mob : Creature
                 if (UnityEngine.Random.value < 0.7f)
                 {
                     //Итем - деньги
-                    float fl = UnityEngine.Random.value;
-                    if (fl < mobPrice / 600f && Coin5 != null)
+                    float coinRand = UnityEngine.Random.value;
+                    if (coinRand < mobPrice / 600f && Coin5 != null)
                     {
                         loot += Coin5.GetComponent<ItemDrop>().PricePerUnit * Coin5.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin5, transform.position, Quaternion.identity));
                     }
-                    else if (fl < mobPrice / 400f && Coin4 != null)
+                    else if (coinRand < mobPrice / 400f && Coin4 != null)
                     {
                         loot += Coin4.GetComponent<ItemDrop>().PricePerUnit * Coin4.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin4, transform.position, Quaternion.identity));
                     }
-                    else if (fl < mobPrice / 240f && Coin3 != null)
+                    else if (coinRand < mobPrice / 240f && Coin3 != null)
                     {
                         loot += Coin3.GetComponent<ItemDrop>().PricePerUnit * Coin3.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin3, transform.position, Quaternion.identity));
                     }
-                    else if (fl < mobPrice / 115f && Coin2 != null)
+                    else if (coinRand < mobPrice / 115f && Coin2 != null)
                     {
                         loot += Coin2.GetComponent<ItemDrop>().PricePerUnit * Coin2.GetComponent<ItemDrop>().Value;
                         dropedGo.Add(Instantiate(Coin2, transform.position, Quaternion.identity));

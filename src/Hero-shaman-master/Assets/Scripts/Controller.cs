@@ -2082,9 +2082,9 @@ public class Controller : MonoBehaviour {
 						{
 							if ((b.transform.position-myTransform.position).sqrMagnitude < range && b.GetComponent<PoisonTrigger>())
 							{
-								float sss = Random.Range(0,0.5f);
-								float sss2 = Random.Range(0, 0.2f);
-								b.GetComponent<SpriteRenderer>().color = new Color(sss2,1-sss,sss2,Random.Range(0.75f,1f));
+								float g = Random.Range(0,0.5f);
+								float rand = Random.Range(0, 0.2f);
+								b.GetComponent<SpriteRenderer>().color = new Color(rand,1-g,rand,Random.Range(0.75f,1f));
 								b.GetComponent<CircleCollider2D>().enabled = true;
 							}
 						}
@@ -2658,10 +2658,10 @@ public class Controller : MonoBehaviour {
 
 	public static bool ListContainsMob(List<GameObject> list, Mob mob)
 	{
-		foreach (GameObject mobnn in list)
+		foreach (GameObject mobGo in list)
 		{
 			//CHECK CREATURE AND TAG
-			if (mobnn.GetComponent<Creature>() && mobnn.GetComponent<Creature>().creatureID == mob.creatureID)
+			if (mobGo.GetComponent<Creature>() && mobGo.GetComponent<Creature>().creatureID == mob.creatureID)
 			{
 				return true;
 			}

@@ -282,16 +282,16 @@ public class AIController : Controller {
                 Rotate(followTarget.position - myTransform.position, false);
             }
         } else {
-            bool posAtSpirit = true;
-            bool rotAtSpirit = true;
+            bool posAtHome = true;
+            bool rotAtHome = true;
             float distanceToHome = 0;
             if (behaviorsList.Contains(BEHAVIORS.RETURN_HOME)) {
                 distanceToHome = ((Vector2)transform.position - startPosition).sqrMagnitude;
-                posAtSpirit = distanceToHome < startPosDistance;
-                rotAtSpirit = transform.rotation == startRotation;
+                posAtHome = distanceToHome < startPosDistance;
+                rotAtHome = transform.rotation == startRotation;
             }
-            if (behaviorsList.Contains(BEHAVIORS.RETURN_HOME) && (!posAtSpirit || !rotAtSpirit)) {
-                if (!posAtSpirit) {
+            if (behaviorsList.Contains(BEHAVIORS.RETURN_HOME) && (!posAtHome || !rotAtHome)) {
+                if (!posAtHome) {
                     MoveMain(startPosition, distanceToHome);
                 } else {
                     transform.rotation = Quaternion.Lerp(transform.rotation, startRotation, speed_rotate);
@@ -299,11 +299,11 @@ public class AIController : Controller {
                 return;
             } 
             if (behaviorsList.Contains(BEHAVIORS.WALKABLE) && targetPos == Vector2.zero && UnityEngine.Random.value < 0.02) {
-                int emRandoodleTryingCount = 0;
+                int tries = 0;
                 do {
                     targetPos = (Vector2)transform.position + new Vector2(UnityEngine.Random.Range(-4, 4), UnityEngine.Random.Range(-4, 4));
-                    emRandoodleTryingCount++;
-                    if (emRandoodleTryingCount > 3) {
+                    tries++;
+                    if (tries > 3) {
                         targetPos = Vector2.zero;
                         break;
                     }
