@@ -2919,7 +2919,7 @@ public class Controller : MonoBehaviour {
 		if (rotate && target)
 		{
 			direction = (target.position - myTransform.position).normalized;
-			myTransform.rotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * 57.29578F, Vector3.forward);
+			myTransform.rotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg, Vector3.forward);
 		}
 	}
 	
@@ -2984,7 +2984,7 @@ public class Controller : MonoBehaviour {
 		}
 		if (direction != Vector2.zero && canRotate)
 		{
-			float angle = Mathf.Atan2(direction.y, direction.x)*57.29578F;
+			float angle = Mathf.Atan2(direction.y, direction.x)*Mathf.Rad2Deg;
 			myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.AngleAxis(angle, Vector3.forward), staing*speed_rotate*0.05f);
 		}
 	}
