@@ -930,7 +930,7 @@ public class Creature : MonoBehaviour
         {
             ST_cur--;
             ctrl.anim.SetTrigger("GetDamage");
-            ((GameObject)Instantiate(effect.OnUseGo, transform.position + transform.right * 0.3f, Quaternion.identity)).GetComponent<ArrowController>()
+            Instantiate(effect.OnUseGo, transform.position + transform.right * 0.3f, Quaternion.identity).GetComponent<ArrowController>()
                 .Init(transform.right, faction, effect.value, 1, 1, 1, 1, 0, 1, GM.SFX, false, ctrl);
         }
         else

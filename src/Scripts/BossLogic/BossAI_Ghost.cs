@@ -141,7 +141,7 @@ public class BossAI_Ghost : BossAI
     {
         circleOrbsTime = Time.time + circleOrbsTimeNext * Random.Range(0.6f,1.4f);
         
-        GameObject fire = (GameObject)Instantiate(fireExpl, transform.position, Quaternion.identity);
+        GameObject fire = Instantiate(fireExpl, transform.position, Quaternion.identity);
         fire.transform.SetParent(transform);
         Destroy(fire, 2);
     }    
