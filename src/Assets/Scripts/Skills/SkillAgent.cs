@@ -1,4 +1,3 @@
-using Models;
 public enum ArcherSkillsSpeed{
 	speedArchMain, speedArchNoStunAttack, MultiArchAttack
 }
@@ -53,4 +52,3 @@ public enum NecromSkillStrength{
 public enum NecromSkillSpecial{
 	necrSkeleton, necrSkeletonArcher, necrSkeletonZombie
 }
-namespace Models{}
