@@ -41,8 +41,8 @@ public class ArrowController : MonoBehaviour
     private SFXController SFX;
     
     private Object source;
-    private Transform par;
-    private bool once = false;
+    private Transform thrower;
+    private bool aimedAtTarget = false;
     
 
     public void Init(Vector2 direction, GameEnums.Factions parent, float dmg,float stunMod=1,int maxTargets=1,float criticalChance=1,float criticalMod = 1, float explRadius=0, int maxNeighbours = 1, SFXController sfx =null, bool strAttack = false, Object source=null)
@@ -57,13 +57,13 @@ public class ArrowController : MonoBehaviour
             {
                 if(source is Transform)
                 {
-                    par = (Transform)source;
+                    thrower = (Transform)source;
                 }
                 else
                 {
-                    par = ((MonoBehaviour)source).transform;  
+                    thrower = ((MonoBehaviour)source).transform;  
                 }
-                direction = (par.position- transform.position).normalized*1.5f;
+                direction = (thrower.position- transform.position).normalized*1.5f;
             }
             else
             {
@@ -97,25 +97,25 @@ public class ArrowController : MonoBehaviour
             {
                 if(findTargetTrigger.targetsList[0] != null)
                 {
-                    if (!once)
+                    if (!aimedAtTarget)
                     {
                         speedMod *= 1.3f;
                         dir = (findTargetTrigger.targetsList[0].position - transform.position).normalized;
                         GetComponent<Rigidbody2D>().velocity = dir * 12 * speedMod;
                         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
                         transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
-                        once = true;
+                        aimedAtTarget = true;
                     }
                 }
             }
         }
-        if (returnToFather && par)
+        if (returnToFather && thrower)
         {
-            if((par.transform.position-transform.position).sqrMagnitude < 0.15f)
+            if((thrower.position-transform.position).sqrMagnitude < 0.15f)
             {
-                par.GetComponent<Controller>().ShieldThrowGet();
+                thrower.GetComponent<Controller>().ShieldThrowGet();
             }
-            else GetComponent<Rigidbody2D>().velocity = (par.transform.position - transform.position).normalized * 12;
+            else GetComponent<Rigidbody2D>().velocity = (thrower.position - transform.position).normalized * 12;
         }
     }
     private void OnTriggerEnter2D(Collider2D coll)
