@@ -1054,9 +1054,9 @@ public class Controller : MonoBehaviour {
 								}
 								else if (warriorSkill_Speed == WarriorSkillsSpeed.spd3_Blood && Random.value < 0.15f + 0.01f*warSpAtck3)
 								{
-									Debuff dem = new Debuff(BloodDebuff);
-									dem.value = _creature.Damage*0.25f;
-									cr.AddEffect(dem);
+									Debuff bleeding = new Debuff(BloodDebuff);
+									bleeding.value = _creature.Damage*0.25f;
+									cr.AddEffect(bleeding);
 								}
 							}
 						}
@@ -1200,12 +1200,12 @@ public class Controller : MonoBehaviour {
 				{
 					attDamage *= 1+0.025f*huntStrAtck3;
 					GameObject arr = Instantiate(arrowGoSlowly, arrSpawnPoint, Quaternion.identity);
-					var ctrl = arr.GetComponent<ArrowController>();
-					ctrl.Init(myTransform.right, _creature.faction, attDamage*attackDamageMod, attackStunningMod, arrowThroughs, _creature is Character ? ((Character) _creature).CriticalChance : 1, stealthDamageMod, 0, 1, GM.SFX, power, this);
+					var arrow = arr.GetComponent<ArrowController>();
+					arrow.Init(myTransform.right, _creature.faction, attDamage*attackDamageMod, attackStunningMod, arrowThroughs, _creature is Character ? ((Character) _creature).CriticalChance : 1, stealthDamageMod, 0, 1, GM.SFX, power, this);
 					//ARROW EFFECT DESCEND
-					ctrl.debuff = new  Debuff(ctrl.debuff);
-					ctrl.debuffChance += huntStrAtck3;
-					ctrl.debuff.value -= huntStrAtck3 * 0.01f;
+					arrow.debuff = new  Debuff(arrow.debuff);
+					arrow.debuffChance += huntStrAtck3;
+					arrow.debuff.value -= huntStrAtck3 * 0.01f;
 				}
                 //DAMAGE
 				else if (hunterSkill_Strength == HunterSkillsStrength.huntArchDamage)

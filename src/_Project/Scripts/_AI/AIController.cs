@@ -583,9 +583,9 @@ public class AIController : Controller {
             Rotate(_target.position - myTransform.position);
             List<Collider2D> colls = new List<Collider2D>();
             if (CA_range == 0) {
-                RaycastHit2D[] colls1 = Physics2D.RaycastAll(transform.position, myTransform.right, CA_distance, targets);
-                for (int k = 0; k < colls1.Length; k++) {
-                    colls.Add(colls1[k].collider);
+                RaycastHit2D[] hits = Physics2D.RaycastAll(transform.position, myTransform.right, CA_distance, targets);
+                for (int k = 0; k < hits.Length; k++) {
+                    colls.Add(hits[k].collider);
                 }
             } else {
                 Collider2D[] collsx = Physics2D.OverlapCircleAll(transform.position + myTransform.right * CA_distance, CA_range, targets);
