@@ -588,8 +588,7 @@ public class AIController : Controller {
                     colls.Add(hits[k].collider);
                 }
             } else {
-                Collider2D[] collsx = Physics2D.OverlapCircleAll(transform.position + myTransform.right * CA_distance, CA_range, targets);
-                colls = new List<Collider2D>(collsx);
+                colls = new List<Collider2D>(Physics2D.OverlapCircleAll(transform.position + myTransform.right * CA_distance, CA_range, targets));
             }         
             if (colls.Count > 0) {
                 for (int i = colls.Count-1; i >= 0; i--) {
