@@ -1710,8 +1710,7 @@ public class Controller : MonoBehaviour {
 				{
 					Creature cr = coll.GetComponent<Creature>();
 					float localDamage = _creature.Damage * attackDamageMod * (0.3f + 0.05f * bersStrAtck1);
-					bool allow = (this is AIController);
-					cr.SetDamage(localDamage, 1, allow, this);
+					cr.SetDamage(localDamage, 1, this is AIController, this);
 				}
 				//CHECK CONTAINER
 				else if (coll.GetComponent<Container>())
@@ -1812,8 +1811,7 @@ public class Controller : MonoBehaviour {
 					//damage to hit
 					Creature cr = hit.transform.GetComponent<Creature>();
 					float localDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
-					bool allow = (this is AIController);
-					cr.SetDamage(localDamage, 1, allow, this);
+					cr.SetDamage(localDamage, 1, this is AIController, this);
 				}
 			}
 		}
@@ -1821,10 +1819,9 @@ public class Controller : MonoBehaviour {
 		//full damage to target
 		Creature norm = target ? target.GetComponent<Creature>() : null;
 		float fullDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
-		bool allowAI = (this is AIController);
 		if (norm)
 		{
-			norm.SetDamage(fullDamage, 1, allowAI, this, true);
+			norm.SetDamage(fullDamage, 1, this is AIController, this, true);
 		}
 
 		//make dust effect
