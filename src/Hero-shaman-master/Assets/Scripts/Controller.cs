@@ -1054,9 +1054,9 @@ public class Controller : MonoBehaviour {
 								}
 								else if (warriorSkill_Speed == WarriorSkillsSpeed.spd3_Blood && Random.value < 0.15f + 0.01f*warSpAtck3)
 								{
-									Debuff dem = new Debuff(BloodDebuff);
-									dem.value = _creature.Damage*0.25f;
-									cr.AddEffect(dem);
+									Debuff bleeding = new Debuff(BloodDebuff);
+									bleeding.value = _creature.Damage*0.25f;
+									cr.AddEffect(bleeding);
 								}
 							}
 						}
@@ -1200,12 +1200,12 @@ public class Controller : MonoBehaviour {
 				{
 					attDamage *= 1+0.025f*huntStrAtck3;
 					GameObject arr = Instantiate(arrowGoSlowly, arrSpawnPoint, Quaternion.identity);
-					var ctrl = arr.GetComponent<ArrowController>();
-					ctrl.Init(myTransform.right, _creature.faction, attDamage*attackDamageMod, attackStunningMod, arrowThroughs, _creature is Character ? ((Character) _creature).CriticalChance : 1, stealthDamageMod, 0, 1, GM.SFX, power, this);
+					var arrow = arr.GetComponent<ArrowController>();
+					arrow.Init(myTransform.right, _creature.faction, attDamage*attackDamageMod, attackStunningMod, arrowThroughs, _creature is Character ? ((Character) _creature).CriticalChance : 1, stealthDamageMod, 0, 1, GM.SFX, power, this);
 					//ARROW EFFECT DESCEND
-					ctrl.debuff = new  Debuff(ctrl.debuff);
-					ctrl.debuffChance += huntStrAtck3;
-					ctrl.debuff.value -= huntStrAtck3 * 0.01f;
+					arrow.debuff = new  Debuff(arrow.debuff);
+					arrow.debuffChance += huntStrAtck3;
+					arrow.debuff.value -= huntStrAtck3 * 0.01f;
 				}
                 //DAMAGE
 				else if (hunterSkill_Strength == HunterSkillsStrength.huntArchDamage)
@@ -1710,8 +1710,7 @@ public class Controller : MonoBehaviour {
 				{
 					Creature cr = coll.GetComponent<Creature>();
 					float localDamage = _creature.Damage * attackDamageMod * (0.3f + 0.05f * bersStrAtck1);
-					bool allow = (this is AIController);
-					cr.SetDamage(localDamage, 1, allow, this);
+					cr.SetDamage(localDamage, 1, this is AIController, this);
 				}
 				//CHECK CONTAINER
 				else if (coll.GetComponent<Container>())
@@ -1812,8 +1811,7 @@ public class Controller : MonoBehaviour {
 					//damage to hit
 					Creature cr = hit.transform.GetComponent<Creature>();
 					float localDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (0.5f + 0.03f * bersStrAtck2);
-					bool allow = (this is AIController);
-					cr.SetDamage(localDamage, 1, allow, this);
+					cr.SetDamage(localDamage, 1, this is AIController, this);
 				}
 			}
 		}
@@ -1821,10 +1819,9 @@ public class Controller : MonoBehaviour {
 		//full damage to target
 		Creature norm = target ? target.GetComponent<Creature>() : null;
 		float fullDamage = (_creature.Damage * attackDamageMod + (this is PlayerController ? ((Character)_creature).WeaponDamage : 0)) * (1 + 0.05f * bersStrAtck2);
-		bool allowAI = (this is AIController);
 		if (norm)
 		{
-			norm.SetDamage(fullDamage, 1, allowAI, this, true);
+			norm.SetDamage(fullDamage, 1, this is AIController, this, true);
 		}
 
 		//make dust effect
@@ -2082,9 +2079,9 @@ public class Controller : MonoBehaviour {
 						{
 							if ((b.transform.position-myTransform.position).sqrMagnitude < range && b.GetComponent<PoisonTrigger>())
 							{
-								float sss = Random.Range(0,0.5f);
-								float sss2 = Random.Range(0, 0.2f);
-								b.GetComponent<SpriteRenderer>().color = new Color(sss2,1-sss,sss2,Random.Range(0.75f,1f));
+								float g = Random.Range(0,0.5f);
+								float rand = Random.Range(0, 0.2f);
+								b.GetComponent<SpriteRenderer>().color = new Color(rand,1-g,rand,Random.Range(0.75f,1f));
 								b.GetComponent<CircleCollider2D>().enabled = true;
 							}
 						}
@@ -2658,10 +2655,10 @@ public class Controller : MonoBehaviour {
 
 	public static bool ListContainsMob(List<GameObject> list, Mob mob)
 	{
-		foreach (GameObject mobnn in list)
+		foreach (GameObject mobGo in list)
 		{
 			//CHECK CREATURE AND TAG
-			if (mobnn.GetComponent<Creature>() && mobnn.GetComponent<Creature>().creatureID == mob.creatureID)
+			if (mobGo.GetComponent<Creature>() && mobGo.GetComponent<Creature>().creatureID == mob.creatureID)
 			{
 				return true;
 			}
@@ -2919,7 +2916,7 @@ public class Controller : MonoBehaviour {
 		if (rotate && target)
 		{
 			direction = (target.position - myTransform.position).normalized;
-			myTransform.rotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * 57.29578F, Vector3.forward);
+			myTransform.rotation = Quaternion.AngleAxis(Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg, Vector3.forward);
 		}
 	}
 	
@@ -2984,7 +2981,7 @@ public class Controller : MonoBehaviour {
 		}
 		if (direction != Vector2.zero && canRotate)
 		{
-			float angle = Mathf.Atan2(direction.y, direction.x)*57.29578F;
+			float angle = Mathf.Atan2(direction.y, direction.x)*Mathf.Rad2Deg;
 			myTransform.rotation = Quaternion.Slerp(myTransform.rotation, Quaternion.AngleAxis(angle, Vector3.forward), staing*speed_rotate*0.05f);
 		}
 	}
