@@ -369,11 +369,11 @@ public class BaseManager : MonoBehaviour
         {
             // ULTIMATE EDITION
             case ScreenStates.ult:
-                if (KeyBinding.GetButtonDown(7,true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // ULTIMATE EDITION BUTTON
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // ULTIMATE EDITION BUTTON
                 {
                     GoToGooglePlayUltimate();
                     UpdateDefGamepad(ScreenStates._default);
@@ -382,18 +382,18 @@ public class BaseManager : MonoBehaviour
                 break;
             // QUESTS
             case ScreenStates.quests:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
                 break;
             // GPlay Rate
             case ScreenStates.invGP:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // RateInvite Otzovu
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // RateInvite Otzovu
                 {
                     InviteRateContinue();
                     UpdateDefGamepad(ScreenStates._default);
@@ -401,11 +401,11 @@ public class BaseManager : MonoBehaviour
                 break;
             // VK 
             case ScreenStates.invVK:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // COMMUNITY Question Otzovu !!!
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // COMMUNITY Question Otzovu !!!
                 {
                     InviteContinue();
                     UpdateDefGamepad(ScreenStates._default);
@@ -413,7 +413,7 @@ public class BaseManager : MonoBehaviour
                 break;
             // CHANGELOG
             case ScreenStates.changelog:
-                if (KeyBinding.GetButtonDown(7, true)|| KeyBinding.GetButtonDown(0, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true)|| KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))
                 {
                     UpdateDefGamepad(ScreenStates._default, true);
                 }
@@ -421,7 +421,7 @@ public class BaseManager : MonoBehaviour
                 break;
             // SETTINGS
             case ScreenStates.settings:
-                if (KeyBinding.GetButtonDown(7, true))           // CLOSE WARNING / MENU
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))           // CLOSE WARNING / MENU
                 {
                     if(SettingsManager.Instance.warningGo.activeInHierarchy)
                     {
@@ -432,14 +432,14 @@ public class BaseManager : MonoBehaviour
                         UpdateDefGamepad(ScreenStates._default);
                     }
                 }
-                else if (KeyBinding.GetButtonDown(8, true))      // RESET SETTINGS IN WARNING WINDOW
+                else if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec, true))      // RESET SETTINGS IN WARNING WINDOW
                 {
                     if (SettingsManager.Instance.warningGo.activeInHierarchy)
                     {
                         SettingsManager.Instance.ResetAllSettings();
                     }
                 }
-                else if (KeyBinding.GetButtonDown(0,true))
+                else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))
                 {
                     if (SettingsManager.Instance.warningGo.activeInHierarchy)
                     {
@@ -449,11 +449,11 @@ public class BaseManager : MonoBehaviour
                 break;
             // COMUNITY
             case ScreenStates.comun:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // GO TO SITE
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // GO TO SITE
                 {
                     ComunityConfirm(-1);
                     UpdateDefGamepad(ScreenStates._default);
@@ -461,18 +461,18 @@ public class BaseManager : MonoBehaviour
                 break;
             // HELP
             case ScreenStates.help:
-                if (KeyBinding.GetButtonDown(7, true) || KeyBinding.GetButtonDown(0, false))           // CLOSE WARNING / MENU
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true) || KeyBinding.GetButtonDown((int)AllButtons.Confirm, false))           // CLOSE WARNING / MENU
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
                 break;
             // EXIT
             case ScreenStates.exit:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     ExitCancel();
                 }
-                if (KeyBinding.GetButtonDown(0, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))
                 {
                     ExitButton();
                 }
@@ -480,22 +480,22 @@ public class BaseManager : MonoBehaviour
             // DEFAULT
             case ScreenStates._default:
             default:
-                if (KeyBinding.GetButtonDown(10, true)) // keyboard for testing - G
+                if (KeyBinding.GetButtonDown((int)AllButtons.Pause, true)) // keyboard for testing - G
                 {
                     ButNext();
                 }
 
-                if (KeyBinding.GetButtonDown(6, true) && butBuyText.transform.parent.gameObject.activeInHierarchy && (butBuyText.transform.parent.gameObject.GetComponent<Button>().interactable)) // X on gamepad
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spd, true) && butBuyText.transform.parent.gameObject.activeInHierarchy && (butBuyText.transform.parent.gameObject.GetComponent<Button>().interactable)) // X on gamepad
                 {
                     ButBuy();
                 }
 
-                if (KeyBinding.GetButtonDown(8, false) && btnGold.interactable)
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec, false) && btnGold.interactable)
                 {
                     GetCurGold();
                 }
 
-                if (KeyBinding.GetButtonDown(11, false))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false))
                 {
                     FindObjectOfType<BaseChangelog>().ShowChangelog();
                 }
