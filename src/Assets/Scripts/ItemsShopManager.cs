@@ -1444,14 +1444,9 @@ public class ItemsShopManager : MonoBehaviour
 
 	public void BuyItemButton()
 	{
-		char[] buttonName = EventSystem.current.currentSelectedGameObject.name.ToCharArray();
-		string stringName = new string(buttonName);
+		string[] nameParts = EventSystem.current.currentSelectedGameObject.name.Split('~');
 		
-		string[] invertedName = stringName.Split('~');
-
-		int tabNameVOne = int.Parse(((string)invertedName[invertedName.Length - 1]).ToString());
-
-		index = tabNameVOne;
+		index = int.Parse(nameParts[nameParts.Length - 1]);
 
 		if (tab == ItemsShopManager.shopTabs.Usables)
 		{
@@ -1466,29 +1461,24 @@ public class ItemsShopManager : MonoBehaviour
 			else if (SO_ItemsDB.usableItems[index].itemClass == ItemsClasses._ADD_XP_GREAT)
 				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buySkillGreat") + " " + charClass() + " " + LanguageManager.Instance.GetTextValue("ui_buyBy") + " " + SO_ItemsDB.usableItems[index].PriceNormal + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 			else if (SO_ItemsDB.usableItems[index].unique)
-				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.usableItems[tabNameVOne].PriceNormal + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.usableItems[index].PriceNormal + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 			else
-				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.usableItems[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.usableItems[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 		}
 		else if (tab == ItemsShopManager.shopTabs.Passives)
 		{
 			if (SO_ItemsDB.passiveItems[index].unique)
-				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.passiveItems[tabNameVOne].PriceNormal + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.passiveItems[index].PriceNormal + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 			else
-				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.passiveItems[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.passiveItems[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 		}
 	}
 
 	public void BuyPetButton()
 	{
-		char[] buttonName = EventSystem.current.currentSelectedGameObject.name.ToCharArray();
-		string stringName = new string(buttonName);
+		string[] nameParts = EventSystem.current.currentSelectedGameObject.name.Split('~');
 		
-		string[] invertedName = stringName.Split('~');
-		
-		int tabNameVOne = int.Parse(((string)invertedName[invertedName.Length - 1]).ToString());
-		
-		index = tabNameVOne;
+		index = int.Parse(nameParts[nameParts.Length - 1]);
 
 		Mob petMob = PetsDB.Instance.GetPet((PetsDB.Pets)index).GetComponent<Mob>();
 
@@ -1516,14 +1506,9 @@ public class ItemsShopManager : MonoBehaviour
 
 	public void BuyEquipmentButton()
 	{
-		char[] buttonName = EventSystem.current.currentSelectedGameObject.name.ToCharArray();
-		string stringName = new string(buttonName);
+		string[] nameParts = EventSystem.current.currentSelectedGameObject.name.Split('~');
 
-		string[] invertedName = stringName.Split('~');
-
-		int tabNameVOne = int.Parse(((string)invertedName[invertedName.Length - 1]).ToString());
-
-		index = tabNameVOne;
+		index = int.Parse(nameParts[nameParts.Length - 1]);
 		
 		//equipment		
 		switch(equipmentTab)
@@ -1531,7 +1516,7 @@ public class ItemsShopManager : MonoBehaviour
 		case equipmentTypes.Head:
 		default:
 		{
-			if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentHead[tabNameVOne].Name) < 0)
+			if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentHead[index].Name) < 0)
 			{
 				if(Head != null)
 				{
@@ -1539,24 +1524,24 @@ public class ItemsShopManager : MonoBehaviour
 					PlayerPrefs.SetInt(Head.Name, -(PlayerPrefs.GetInt(Head.Name) - 100));
 				}
 				
-				Head = SO_ItemsDB.equipmentHead[tabNameVOne];
+				Head = SO_ItemsDB.equipmentHead[index];
 				
 				print("New head: " + (Mathf.Abs(PlayerPrefs.GetInt(Head.Name)) + 100));
 				PlayerPrefs.SetInt(Head.Name, Mathf.Abs(PlayerPrefs.GetInt(Head.Name)) + 100);
 				UpdateShopDisplay();
-			} else if(SO_ItemsDB.equipmentHead[tabNameVOne] == Head)
+			} else if(SO_ItemsDB.equipmentHead[index] == Head)
 			{
 				PlayerPrefs.SetInt(Head.Name, -(PlayerPrefs.GetInt(Head.Name) - 100));
 				Head = null;
 				UpdateShopDisplay();
 			} else
 			{
-				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentHead[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentHead[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 			}
 		}break;
 		case equipmentTypes.Body:
 		{
-			if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentBody[tabNameVOne].Name) < 0)
+			if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentBody[index].Name) < 0)
 			{
 				if(Body != null)
 				{
@@ -1564,19 +1549,19 @@ public class ItemsShopManager : MonoBehaviour
 					PlayerPrefs.SetInt(Body.Name, -(PlayerPrefs.GetInt(Body.Name) - 100));
 				}
 				
-				Body = SO_ItemsDB.equipmentBody[tabNameVOne];
+				Body = SO_ItemsDB.equipmentBody[index];
 				
 				print("New body: " + (Mathf.Abs(PlayerPrefs.GetInt(Body.Name)) + 100));
 				PlayerPrefs.SetInt(Body.Name, Mathf.Abs(PlayerPrefs.GetInt(Body.Name)) + 100);
 				UpdateShopDisplay();
-			} else if(SO_ItemsDB.equipmentBody[tabNameVOne] == Body)
+			} else if(SO_ItemsDB.equipmentBody[index] == Body)
 			{
 				PlayerPrefs.SetInt(Body.Name, -(PlayerPrefs.GetInt(Body.Name) - 100));
 				Body = null;
 				UpdateShopDisplay();
 			} else
 			{
-				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentBody[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+				ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentBody[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 			}
 		}break;
 		case equipmentTypes.Weapon:
@@ -1585,7 +1570,7 @@ public class ItemsShopManager : MonoBehaviour
 			{
 			case 0:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_WARRIOR[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_WARRIOR[index].Name) < 0)
 				{
 					if(Weapon_WARRIOR != null)
 					{
@@ -1593,24 +1578,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(Weapon_WARRIOR.Name, -(PlayerPrefs.GetInt(Weapon_WARRIOR.Name) - 100));
 					}
 					
-					Weapon_WARRIOR = SO_ItemsDB.equipmentWeapon_WARRIOR[tabNameVOne];
+					Weapon_WARRIOR = SO_ItemsDB.equipmentWeapon_WARRIOR[index];
 					
 					print("New Weapon: " + (Mathf.Abs(PlayerPrefs.GetInt(Weapon_WARRIOR.Name)) + 100));
 					PlayerPrefs.SetInt(Weapon_WARRIOR.Name, Mathf.Abs(PlayerPrefs.GetInt(Weapon_WARRIOR.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentWeapon_WARRIOR[tabNameVOne] == Weapon_WARRIOR)
+				} else if(SO_ItemsDB.equipmentWeapon_WARRIOR[index] == Weapon_WARRIOR)
 				{
 					PlayerPrefs.SetInt(Weapon_WARRIOR.Name, -(PlayerPrefs.GetInt(Weapon_WARRIOR.Name) - 100));
 					Weapon_WARRIOR = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_WARRIOR[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_WARRIOR[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 1:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_ARCHER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_ARCHER[index].Name) < 0)
 				{
 					if(Weapon_ARCHER != null)
 					{
@@ -1618,24 +1603,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(Weapon_ARCHER.Name, -(PlayerPrefs.GetInt(Weapon_ARCHER.Name) - 100));
 					}
 					
-					Weapon_ARCHER = SO_ItemsDB.equipmentWeapon_ARCHER[tabNameVOne];
+					Weapon_ARCHER = SO_ItemsDB.equipmentWeapon_ARCHER[index];
 					
 					print("New Weapon: " + (Mathf.Abs(PlayerPrefs.GetInt(Weapon_ARCHER.Name)) + 100));
 					PlayerPrefs.SetInt(Weapon_ARCHER.Name, Mathf.Abs(PlayerPrefs.GetInt(Weapon_ARCHER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentWeapon_ARCHER[tabNameVOne] == Weapon_ARCHER)
+				} else if(SO_ItemsDB.equipmentWeapon_ARCHER[index] == Weapon_ARCHER)
 				{
 					PlayerPrefs.SetInt(Weapon_ARCHER.Name, -(PlayerPrefs.GetInt(Weapon_ARCHER.Name) - 100));
 					Weapon_ARCHER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_ARCHER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_ARCHER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 2:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_WIZARD[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_WIZARD[index].Name) < 0)
 				{
 					if(Weapon_WIZARD != null)
 					{
@@ -1643,24 +1628,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(Weapon_WIZARD.Name, -(PlayerPrefs.GetInt(Weapon_WIZARD.Name) - 100));
 					}
 					
-					Weapon_WIZARD = SO_ItemsDB.equipmentWeapon_WIZARD[tabNameVOne];
+					Weapon_WIZARD = SO_ItemsDB.equipmentWeapon_WIZARD[index];
 					
 					print("New Weapon: " + (Mathf.Abs(PlayerPrefs.GetInt(Weapon_WIZARD.Name)) + 100));
 					PlayerPrefs.SetInt(Weapon_WIZARD.Name, Mathf.Abs(PlayerPrefs.GetInt(Weapon_WIZARD.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentWeapon_WIZARD[tabNameVOne] == Weapon_WIZARD)
+				} else if(SO_ItemsDB.equipmentWeapon_WIZARD[index] == Weapon_WIZARD)
 				{
 					PlayerPrefs.SetInt(Weapon_WIZARD.Name, -(PlayerPrefs.GetInt(Weapon_WIZARD.Name) - 100));
 					Weapon_WIZARD = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_WIZARD[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_WIZARD[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 3:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_HUNTER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_HUNTER[index].Name) < 0)
 				{
 					if(Weapon_HUNTER != null)
 					{
@@ -1668,24 +1653,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(Weapon_HUNTER.Name, -(PlayerPrefs.GetInt(Weapon_HUNTER.Name) - 100));
 					}
 					
-					Weapon_HUNTER = SO_ItemsDB.equipmentWeapon_HUNTER[tabNameVOne];
+					Weapon_HUNTER = SO_ItemsDB.equipmentWeapon_HUNTER[index];
 					
 					print("New Weapon: " + (Mathf.Abs(PlayerPrefs.GetInt(Weapon_HUNTER.Name)) + 100));
 					PlayerPrefs.SetInt(Weapon_HUNTER.Name, Mathf.Abs(PlayerPrefs.GetInt(Weapon_HUNTER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentWeapon_HUNTER[tabNameVOne] == Weapon_HUNTER)
+				} else if(SO_ItemsDB.equipmentWeapon_HUNTER[index] == Weapon_HUNTER)
 				{
 					PlayerPrefs.SetInt(Weapon_HUNTER.Name, -(PlayerPrefs.GetInt(Weapon_HUNTER.Name) - 100));
 					Weapon_HUNTER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_HUNTER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_HUNTER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 4:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_BERSERKER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_BERSERKER[index].Name) < 0)
 				{
 					if(Weapon_BERSERKER != null)
 					{
@@ -1693,24 +1678,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(Weapon_BERSERKER.Name, -(PlayerPrefs.GetInt(Weapon_BERSERKER.Name) - 100));
 					}
 					
-					Weapon_BERSERKER = SO_ItemsDB.equipmentWeapon_BERSERKER[tabNameVOne];
+					Weapon_BERSERKER = SO_ItemsDB.equipmentWeapon_BERSERKER[index];
 					
 					print("New Weapon: " + (Mathf.Abs(PlayerPrefs.GetInt(Weapon_BERSERKER.Name)) + 100));
 					PlayerPrefs.SetInt(Weapon_BERSERKER.Name, Mathf.Abs(PlayerPrefs.GetInt(Weapon_BERSERKER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentWeapon_BERSERKER[tabNameVOne] == Weapon_BERSERKER)
+				} else if(SO_ItemsDB.equipmentWeapon_BERSERKER[index] == Weapon_BERSERKER)
 				{
 					PlayerPrefs.SetInt(Weapon_BERSERKER.Name, -(PlayerPrefs.GetInt(Weapon_BERSERKER.Name) - 100));
 					Weapon_BERSERKER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_BERSERKER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_BERSERKER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 5:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_NECROMANCER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentWeapon_NECROMANCER[index].Name) < 0)
 				{
 					if(Weapon_NECROMANCER != null)
 					{
@@ -1718,19 +1703,19 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(Weapon_NECROMANCER.Name, -(PlayerPrefs.GetInt(Weapon_NECROMANCER.Name) - 100));
 					}
 					
-					Weapon_NECROMANCER = SO_ItemsDB.equipmentWeapon_NECROMANCER[tabNameVOne];
+					Weapon_NECROMANCER = SO_ItemsDB.equipmentWeapon_NECROMANCER[index];
 					
 					print("New Weapon: " + (Mathf.Abs(PlayerPrefs.GetInt(Weapon_NECROMANCER.Name)) + 100));
 					PlayerPrefs.SetInt(Weapon_NECROMANCER.Name, Mathf.Abs(PlayerPrefs.GetInt(Weapon_NECROMANCER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentWeapon_NECROMANCER[tabNameVOne] == Weapon_NECROMANCER)
+				} else if(SO_ItemsDB.equipmentWeapon_NECROMANCER[index] == Weapon_NECROMANCER)
 				{
 					PlayerPrefs.SetInt(Weapon_NECROMANCER.Name, -(PlayerPrefs.GetInt(Weapon_NECROMANCER.Name) - 100));
 					Weapon_NECROMANCER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_NECROMANCER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentWeapon_NECROMANCER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			}
@@ -1741,7 +1726,7 @@ public class ItemsShopManager : MonoBehaviour
 			{
 			case 0:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_WARRIOR[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_WARRIOR[index].Name) < 0)
 				{
 					if(SecondWeapon_WARRIOR != null)
 					{
@@ -1749,24 +1734,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(SecondWeapon_WARRIOR.Name, -(PlayerPrefs.GetInt(SecondWeapon_WARRIOR.Name) - 100));
 					}
 					
-					SecondWeapon_WARRIOR = SO_ItemsDB.equipmentSecondWeapon_WARRIOR[tabNameVOne];
+					SecondWeapon_WARRIOR = SO_ItemsDB.equipmentSecondWeapon_WARRIOR[index];
 					
 					print("New body: " + (Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_WARRIOR.Name)) + 100));
 					PlayerPrefs.SetInt(SecondWeapon_WARRIOR.Name, Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_WARRIOR.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentSecondWeapon_WARRIOR[tabNameVOne] == SecondWeapon_WARRIOR)
+				} else if(SO_ItemsDB.equipmentSecondWeapon_WARRIOR[index] == SecondWeapon_WARRIOR)
 				{
 					PlayerPrefs.SetInt(SecondWeapon_WARRIOR.Name, -(PlayerPrefs.GetInt(SecondWeapon_WARRIOR.Name) - 100));
 					SecondWeapon_WARRIOR = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_WARRIOR[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_WARRIOR[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 1:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_ARCHER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_ARCHER[index].Name) < 0)
 				{
 					if(SecondWeapon_ARCHER != null)
 					{
@@ -1774,24 +1759,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(SecondWeapon_ARCHER.Name, -(PlayerPrefs.GetInt(SecondWeapon_ARCHER.Name) - 100));
 					}
 					
-					SecondWeapon_ARCHER = SO_ItemsDB.equipmentSecondWeapon_ARCHER[tabNameVOne];
+					SecondWeapon_ARCHER = SO_ItemsDB.equipmentSecondWeapon_ARCHER[index];
 					
 					print("New body: " + (Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_ARCHER.Name)) + 100));
 					PlayerPrefs.SetInt(SecondWeapon_ARCHER.Name, Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_ARCHER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentSecondWeapon_ARCHER[tabNameVOne] == SecondWeapon_ARCHER)
+				} else if(SO_ItemsDB.equipmentSecondWeapon_ARCHER[index] == SecondWeapon_ARCHER)
 				{
 					PlayerPrefs.SetInt(SecondWeapon_ARCHER.Name, -(PlayerPrefs.GetInt(SecondWeapon_ARCHER.Name) - 100));
 					SecondWeapon_ARCHER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_ARCHER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_ARCHER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 2:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_WIZARD[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_WIZARD[index].Name) < 0)
 				{
 					if(SecondWeapon_WIZARD != null)
 					{
@@ -1799,24 +1784,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(SecondWeapon_WIZARD.Name, -(PlayerPrefs.GetInt(SecondWeapon_WIZARD.Name) - 100));
 					}
 					
-					SecondWeapon_WIZARD = SO_ItemsDB.equipmentSecondWeapon_WIZARD[tabNameVOne];
+					SecondWeapon_WIZARD = SO_ItemsDB.equipmentSecondWeapon_WIZARD[index];
 					
 					print("New body: " + (Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_WIZARD.Name)) + 100));
 					PlayerPrefs.SetInt(SecondWeapon_WIZARD.Name, Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_WIZARD.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentSecondWeapon_WIZARD[tabNameVOne] == SecondWeapon_WIZARD)
+				} else if(SO_ItemsDB.equipmentSecondWeapon_WIZARD[index] == SecondWeapon_WIZARD)
 				{
 					PlayerPrefs.SetInt(SecondWeapon_WIZARD.Name, -(PlayerPrefs.GetInt(SecondWeapon_WIZARD.Name) - 100));
 					SecondWeapon_WIZARD = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_WIZARD[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_WIZARD[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 3:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_HUNTER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_HUNTER[index].Name) < 0)
 				{
 					if(SecondWeapon_HUNTER != null)
 					{
@@ -1824,24 +1809,24 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(SecondWeapon_HUNTER.Name, -(PlayerPrefs.GetInt(SecondWeapon_HUNTER.Name) - 100));
 					}
 					
-					SecondWeapon_HUNTER = SO_ItemsDB.equipmentSecondWeapon_HUNTER[tabNameVOne];
+					SecondWeapon_HUNTER = SO_ItemsDB.equipmentSecondWeapon_HUNTER[index];
 					
 					print("New body: " + (Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_HUNTER.Name)) + 100));
 					PlayerPrefs.SetInt(SecondWeapon_HUNTER.Name, Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_HUNTER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentSecondWeapon_HUNTER[tabNameVOne] == SecondWeapon_HUNTER)
+				} else if(SO_ItemsDB.equipmentSecondWeapon_HUNTER[index] == SecondWeapon_HUNTER)
 				{
 					PlayerPrefs.SetInt(SecondWeapon_HUNTER.Name, -(PlayerPrefs.GetInt(SecondWeapon_HUNTER.Name) - 100));
 					SecondWeapon_HUNTER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_HUNTER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_HUNTER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			case 5:
 			{
-				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[tabNameVOne].Name) < 0)
+				if(PlayerPrefs.GetInt(SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[index].Name) < 0)
 				{
 					if(SecondWeapon_NECROMANCER != null)
 					{
@@ -1849,19 +1834,19 @@ public class ItemsShopManager : MonoBehaviour
 						PlayerPrefs.SetInt(SecondWeapon_NECROMANCER.Name, -(PlayerPrefs.GetInt(SecondWeapon_NECROMANCER.Name) - 100));
 					}
 					
-					SecondWeapon_NECROMANCER = SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[tabNameVOne];
+					SecondWeapon_NECROMANCER = SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[index];
 					
 					print("New body: " + (Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_NECROMANCER.Name)) + 100));
 					PlayerPrefs.SetInt(SecondWeapon_NECROMANCER.Name, Mathf.Abs(PlayerPrefs.GetInt(SecondWeapon_NECROMANCER.Name)) + 100);
 					UpdateShopDisplay();
-				} else if(SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[tabNameVOne] == SecondWeapon_NECROMANCER)
+				} else if(SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[index] == SecondWeapon_NECROMANCER)
 				{
 					PlayerPrefs.SetInt(SecondWeapon_NECROMANCER.Name, -(PlayerPrefs.GetInt(SecondWeapon_NECROMANCER.Name) - 100));
 					SecondWeapon_NECROMANCER = null;
 					UpdateShopDisplay();
 				} else
 				{
-					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[tabNameVOne].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
+					ShowWarning(LanguageManager.Instance.GetTextValue("ui_buy") + " " + SO_ItemsDB.equipmentSecondWeapon_NECROMANCER[index].PriceNormal / 10 + " " + LanguageManager.Instance.GetTextValue("ui_gems") + "?");
 				}
 			}break;
 			}
