@@ -111,7 +111,7 @@ public class BaseManager : MonoBehaviour
 
     private ShopManager SM;              // shop manager script
     public bool skipBase;                // skip scene
-    private Building temp;               // temp building code
+    private Building selectedBuilding;   // building shown in the panel
     private int selectedIndex;           // selected now building
     private SFXController SFX;           // audio controller
     private int maxGoldTime = 8;         // const for gold, in hours
@@ -1462,20 +1462,20 @@ public class BaseManager : MonoBehaviour
             SFX.PlaySFX(UI_effect, SFX.transform.position);
         }
         // --
-        temp = buildingsDB[index];
+        selectedBuilding = buildingsDB[index];
         selectedIndex = index;
-        if (!temp)
+        if (!selectedBuilding)
         {
             Debug.LogWarning("Building " + index + " not found");
             return;
         }
         //NAME
-        if (LanguageManager.Instance.HasKey("bld_" + temp.nameID))
+        if (LanguageManager.Instance.HasKey("bld_" + selectedBuilding.nameID))
         {
-            nameText.text = LanguageManager.Instance.GetTextValue("bld_" + temp.nameID);
-            if (temp.lvl > 0 && temp.lvl < temp.levels.Length)
+            nameText.text = LanguageManager.Instance.GetTextValue("bld_" + selectedBuilding.nameID);
+            if (selectedBuilding.lvl > 0 && selectedBuilding.lvl < selectedBuilding.levels.Length)
             {
-                nameText.text += " (" + temp.lvl.ToString() + " " + LanguageManager.Instance.GetTextValue("main_lvl_short") + ")";
+                nameText.text += " (" + selectedBuilding.lvl.ToString() + " " + LanguageManager.Instance.GetTextValue("main_lvl_short") + ")";
             }
         }
         else
@@ -1483,48 +1483,48 @@ public class BaseManager : MonoBehaviour
             Debug.LogWarning("Name " + index + " not found");
         }
         //DESC
-        descText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID);
+        descText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID);
         //--
         //ICON
-        iconImage.sprite = temp.icon;
+        iconImage.sprite = selectedBuilding.icon;
 
         //PRICE / BUT
-        if (temp.lvl == 0)
+        if (selectedBuilding.lvl == 0)
         {
-            if (temp.updType == Building.UpdTypes.gain)
+            if (selectedBuilding.updType == Building.UpdTypes.gain)
             {
-                updText.text = " +" + 3 + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
+                updText.text = " +" + 3 + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
             }
             else
             {
-                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + temp.lvl);
+                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + selectedBuilding.lvl);
             }
             // buy
             butBuyText.transform.parent.gameObject.SetActive(true);
             butBuyText.text = LanguageManager.Instance.GetTextValue("ui_buyBut");
             // IF PAY BY GEMS
-            if (temp.FirstByGems)
+            if (selectedBuilding.FirstByGems)
             {
                 butBuyText.transform.parent.GetComponent<Button>().interactable = PlayerPrefs.GetInt("gems") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems;
-                butPriceText.text = temp.levels[temp.lvl].gems.ToString() + " " + LanguageManager.Instance.GetTextValue("ui_gemsCaps");
+                butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].gems.ToString() + " " + LanguageManager.Instance.GetTextValue("ui_gemsCaps");
             }
             else
             {
                 butBuyText.transform.parent.GetComponent<Button>().interactable = PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price;
-                butPriceText.text = temp.levels[temp.lvl].price == 0 ? "0" : string.Format("{0:0,0}", temp.levels[temp.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
+                butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].price == 0 ? "0" : string.Format("{0:0,0}", selectedBuilding.levels[selectedBuilding.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
             }
 
-            if (temp.FirstByGems && PlayerPrefs.GetInt("gems") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems)
+            if (selectedBuilding.FirstByGems && PlayerPrefs.GetInt("gems") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems)
             {
                 butBuyText.color = new Color(.8f, .8f, .8f);
                 butPriceText.color = new Color(.6f, .8f, .1f);
             }
-            else if (!temp.FirstByGems && PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price)
+            else if (!selectedBuilding.FirstByGems && PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price)
             {
                 butBuyText.color = new Color(.8f, .8f, .8f);
                 butPriceText.color = new Color(.8f, .8f, .8f);
             }
-            else if (temp.FirstByGems)
+            else if (selectedBuilding.FirstByGems)
             {
                 butBuyText.color = new Color(.4f, .4f, .4f);
                 butPriceText.color = new Color(.3f, .4f, .0f);
@@ -1535,28 +1535,28 @@ public class BaseManager : MonoBehaviour
                 butPriceText.color = new Color(.4f, .4f, .4f);
             }
         }
-        else if (temp.lvl < temp.levels.Length)
+        else if (selectedBuilding.lvl < selectedBuilding.levels.Length)
         {
-            if (temp.updType == Building.UpdTypes.gain)
+            if (selectedBuilding.updType == Building.UpdTypes.gain)
             {
-                updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ":  +" + ((temp.lvl + 1) * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
+                updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ":  +" + ((selectedBuilding.lvl + 1) * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
             }
             else
             {
-                if (temp.updType == Building.UpdTypes.manual || temp.lvl==1)
+                if (selectedBuilding.updType == Building.UpdTypes.manual || selectedBuilding.lvl==1)
                 {
-                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + temp.lvl);
+                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + selectedBuilding.lvl);
                 }
                 else
                 {
-                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_char") +" "+ (temp.lvl + 1).ToString();
+                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_char") +" "+ (selectedBuilding.lvl + 1).ToString();
                 }
             }
             // upd
             butBuyText.transform.parent.gameObject.SetActive(true);
             butBuyText.transform.parent.GetComponent<Button>().interactable = PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price;
             butBuyText.text = LanguageManager.Instance.GetTextValue("ui_updBut");
-            butPriceText.text = temp.levels[temp.lvl].price == 0 ? "0" : string.Format("{0:0,0}", temp.levels[temp.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
+            butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].price == 0 ? "0" : string.Format("{0:0,0}", selectedBuilding.levels[selectedBuilding.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
             if (PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price)
             {
                 butBuyText.color = new Color(.8f, .8f, .8f);
@@ -1571,17 +1571,17 @@ public class BaseManager : MonoBehaviour
         else
         {
             butBuyText.transform.parent.gameObject.SetActive(false);
-            if (temp.updType == Building.UpdTypes.gain)
+            if (selectedBuilding.updType == Building.UpdTypes.gain)
             {
-                updText.text = "+" + (temp.lvl * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
+                updText.text = "+" + (selectedBuilding.lvl * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
             }
             else
             {
-                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + (temp.lvl - 1).ToString());
+                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + (selectedBuilding.lvl - 1).ToString());
             }
             updText.text = LanguageManager.Instance.GetTextValue("ui_skills_max");
         }
-        temp.LoadBuilding();
+        selectedBuilding.LoadBuilding();
     }
 
     public void ButBuy()
@@ -1633,12 +1633,12 @@ public class BaseManager : MonoBehaviour
             SFX.PlaySFX(UI_effect, SFX.transform.position);
         }
         // subrang guild lvl
-        int temp = 0;
+        int guildLvl = 0;
         foreach (Building t in buildingsDB)
         {
-            temp += t.lvl;
+            guildLvl += t.lvl;
         }
-        PlayerPrefs.SetInt("guildLvl", temp);
+        PlayerPrefs.SetInt("guildLvl", guildLvl);
     }
 
     #endregion
