@@ -13,15 +13,15 @@ public class PetsDB : MonoBehaviour {
     public static PetsDB Instance { get { return _instance; } }
 
     private GameObject[][] pets;
-    private float[][] _defs;
+    private float[][] baseStats;
 
     void Awake()
     {
         _instance = this;
-        _defs = new float[AllPets.Length][];
+        baseStats = new float[AllPets.Length][];
         for (int i = 0; i < AllPets.Length; i++)
         {
-            _defs[i] = new float[3];
+            baseStats[i] = new float[3];
         }
         pets = new GameObject[6][];
         for (int i = 0; i < pets.Length; i++)
@@ -45,9 +45,9 @@ public class PetsDB : MonoBehaviour {
         if (pets[PlayerPrefs.GetInt("curChar")][(int)pet] == null)
         {
             pets[PlayerPrefs.GetInt("curChar")][(int)pet] = Instantiate<GameObject>(GetPet(pet));
-            _defs[(int)pet][0] = pets[PlayerPrefs.GetInt("curChar")][(int)pet].GetComponent<Mob>().HP_max;
-            _defs[(int)pet][1] = pets[PlayerPrefs.GetInt("curChar")][(int)pet].GetComponent<Mob>().attackDamage;
-            _defs[(int)pet][2] = pets[PlayerPrefs.GetInt("curChar")][(int)pet].GetComponent<AIController>().animSpeed;
+            baseStats[(int)pet][0] = pets[PlayerPrefs.GetInt("curChar")][(int)pet].GetComponent<Mob>().HP_max;
+            baseStats[(int)pet][1] = pets[PlayerPrefs.GetInt("curChar")][(int)pet].GetComponent<Mob>().attackDamage;
+            baseStats[(int)pet][2] = pets[PlayerPrefs.GetInt("curChar")][(int)pet].GetComponent<AIController>().animSpeed;
         }
         return pets[PlayerPrefs.GetInt("curChar")][(int)pet];
     }
@@ -102,9 +102,9 @@ public class PetsDB : MonoBehaviour {
             PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd");
         }
 
-        mob.HP_max = _defs[(int)pet][0] + _defs[(int)pet][0] * 0.07f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp");
-        mob.attackDamage = _defs[(int)pet][1] + _defs[(int)pet][1] * 0.12f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg");
-        mob.GetComponent<AIController>().animSpeed = _defs[(int)pet][2] + _defs[(int)pet][2] * 0.01f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd");
+        mob.HP_max = baseStats[(int)pet][0] + baseStats[(int)pet][0] * 0.07f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_hp");
+        mob.attackDamage = baseStats[(int)pet][1] + baseStats[(int)pet][1] * 0.12f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_dmg");
+        mob.GetComponent<AIController>().animSpeed = baseStats[(int)pet][2] + baseStats[(int)pet][2] * 0.01f * PlayerPrefs.GetInt(pet + "" + (PlayerPrefs.GetInt("curChar")) + "_spd");
 
         return go;
     }

@@ -67,16 +67,16 @@ public class QuestList : MonoBehaviour
         {
             foreach (Quest q in FindObjectOfType<QuestManager>().GetRadiantQuestsList())
             {
-                bool alreadyHave = true;
+                bool notListed = true;
                 foreach (Quest q2 in questsRadiant)
                 {
                     if(q.questID == q2.questID)
                     {
-                        alreadyHave = false;
+                        notListed = false;
                         break;
                     }
                 }
-                if(alreadyHave)
+                if(notListed)
                     questsRadiant.Add(q);
             }
         }
