@@ -65,7 +65,7 @@ public class SO_Item : ScriptableObject {
         itemOut.name = item.name;
 
 
-        itemOut.dropObj = Resources.Load("Drop/_DropItem") as GameObject; ;
+        itemOut.dropObj = Resources.Load("Drop/_DropItem") as GameObject;
 
         return itemOut;
     }
@@ -89,7 +89,7 @@ public class SO_Item : ScriptableObject {
         itemOut.DescriptionRU_short = item.DescriptionRU_short;
         itemOut.DescriptionEN_short = item.DescriptionEN_short;
         
-        itemOut.dropObj = Resources.Load("Drop/_DropItem") as GameObject; ;
+        itemOut.dropObj = Resources.Load("Drop/_DropItem") as GameObject;
 
         return itemOut;
     }

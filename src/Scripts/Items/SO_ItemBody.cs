@@ -16,7 +16,7 @@ public class SO_ItemBody : SO_ItemEquip
         {
             itemOut = CreateInstance<SO_ItemBody>();
         }
-        itemOut = (SO_ItemBody)SO_ItemEquip.Copy((SO_ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemBody)SO_ItemEquip.Copy(item, itemOut);
         itemOut.Armor = item.Armor;
         itemOut.Speed = item.Speed;
 
@@ -29,7 +29,7 @@ public class SO_ItemBody : SO_ItemEquip
         {
             itemOut = CreateInstance<SO_ItemBody>();
         }
-        itemOut = (SO_ItemBody)SO_ItemEquip.Copy((ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemBody)SO_ItemEquip.Copy(item, itemOut);
         itemOut.Armor = item.Armor;
         itemOut.Speed = item.Speed;
 

@@ -32,7 +32,7 @@ public class SO_ItemEquip : SO_Item
         {
             itemOut = CreateInstance<SO_ItemEquip>();
         }
-        itemOut = (SO_ItemEquip)SO_Item.Copy((SO_Item)item, (SO_Item)itemOut);
+        itemOut = (SO_ItemEquip)SO_Item.Copy(item, itemOut);
         itemOut.Quality = item.Quality;
         itemOut.EquipSlot = item.EquipSlot;
         itemOut.Stats = item.Stats;
@@ -48,7 +48,7 @@ public class SO_ItemEquip : SO_Item
         {
             itemOut = CreateInstance<SO_ItemEquip>();
         }
-        itemOut = (SO_ItemEquip)SO_Item.Copy((Item)item, (SO_Item)itemOut);
+        itemOut = (SO_ItemEquip)SO_Item.Copy(item, itemOut);
         itemOut.Quality = item.Quality;
         itemOut.EquipSlot = item.EquipSlot;
         itemOut.Stats = item.Stats;

@@ -14,7 +14,7 @@ public class SO_ItemHead : SO_ItemEquip
         {
             itemOut = CreateInstance<SO_ItemHead>();
         }
-        itemOut = (SO_ItemHead)SO_ItemEquip.Copy((SO_ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemHead)SO_ItemEquip.Copy(item, itemOut);
         itemOut.Armor = item.Armor;
         itemOut.FOW_main = item.FOW_main;
         itemOut.FOW_mod = item.FOW_mod;
@@ -28,7 +28,7 @@ public class SO_ItemHead : SO_ItemEquip
         {
             itemOut = CreateInstance<SO_ItemHead>();
         }
-        itemOut = (SO_ItemHead)SO_ItemEquip.Copy((ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemHead)SO_ItemEquip.Copy(item, itemOut);
         itemOut.Armor = item.Armor;
         itemOut.FOW_main = item.FOW_main;
         itemOut.FOW_mod = item.FOW_mod;

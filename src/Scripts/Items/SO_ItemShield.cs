@@ -37,7 +37,7 @@ public class SO_ItemShield : SO_ItemEquip
         {
             itemOut = CreateInstance<SO_ItemShield>();
         }
-        itemOut = (SO_ItemShield)SO_ItemEquip.Copy((SO_ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemShield)SO_ItemEquip.Copy(item, itemOut);
         itemOut.newPetsBuff = item.newPetsBuff;
         itemOut.Armor = item.Armor;
         itemOut.DamageDefence = item.DamageDefence;
@@ -53,7 +53,7 @@ public class SO_ItemShield : SO_ItemEquip
         {
             itemOut = CreateInstance<SO_ItemShield>();
         }
-        itemOut = (SO_ItemShield)SO_ItemEquip.Copy((ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemShield)SO_ItemEquip.Copy(item, itemOut);
         itemOut.newPetsBuff = item.newPetsBuff;
         itemOut.Armor = item.Armor;
         itemOut.DamageDefence = item.DamageDefence;

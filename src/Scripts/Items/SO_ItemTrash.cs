@@ -20,7 +20,7 @@ public class SO_ItemTrash : SO_Item
         {
             itemOut = CreateInstance<SO_ItemTrash>();
         }
-        itemOut = (SO_ItemTrash)SO_Item.Copy((SO_Item)item, (SO_Item)itemOut);
+        itemOut = (SO_ItemTrash)SO_Item.Copy(item, itemOut);
 
         return itemOut;
     }
@@ -31,7 +31,7 @@ public class SO_ItemTrash : SO_Item
         {
             itemOut = CreateInstance<SO_ItemTrash>();
         }
-        itemOut = (SO_ItemTrash)SO_Item.Copy((Item)item, (SO_Item)itemOut);
+        itemOut = (SO_ItemTrash)SO_Item.Copy(item, itemOut);
 
         return itemOut;
     }

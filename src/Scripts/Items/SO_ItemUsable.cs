@@ -17,7 +17,7 @@ public class SO_ItemUsable : SO_Item {
             itemOut = CreateInstance<SO_ItemUsable>();
         }
 
-        itemOut = (SO_ItemUsable)SO_Item.Copy((SO_Item)item, (SO_Item)itemOut);
+        itemOut = (SO_ItemUsable)SO_Item.Copy(item, itemOut);
         itemOut.effect = item.effect;
         itemOut.passive = item.passive;
         itemOut.destroyOnUsePassive = item.destroyOnUsePassive;
@@ -34,7 +34,7 @@ public class SO_ItemUsable : SO_Item {
             itemOut = CreateInstance<SO_ItemUsable>();
         }
 
-        itemOut = (SO_ItemUsable)SO_Item.Copy((Item)item, (SO_Item)itemOut);
+        itemOut = (SO_ItemUsable)SO_Item.Copy(item, itemOut);
         itemOut.effect = item.effect;
         itemOut.passive = item.passive;
         itemOut.destroyOnUsePassive = item.destroyOnUsePassive;

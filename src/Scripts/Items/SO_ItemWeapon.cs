@@ -52,7 +52,7 @@ public class SO_ItemWeapon : SO_ItemEquip {
         {
             itemOut = CreateInstance<SO_ItemWeapon>();
         }
-        itemOut = (SO_ItemWeapon)SO_ItemEquip.Copy((SO_ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemWeapon)SO_ItemEquip.Copy(item, itemOut);
         itemOut._damage = item._damage;
         itemOut._damageMin = item._damageMin;
         itemOut._damageMax = item._damageMax;
@@ -70,7 +70,7 @@ public class SO_ItemWeapon : SO_ItemEquip {
         {
             itemOut = CreateInstance<SO_ItemWeapon>();
         }
-        itemOut = (SO_ItemWeapon)SO_ItemEquip.Copy((ItemEquip)item, (SO_ItemEquip)itemOut);
+        itemOut = (SO_ItemWeapon)SO_ItemEquip.Copy(item, itemOut);
         itemOut._damage = item._damage;
         itemOut._damageMin = item._damageMin;
         itemOut._damageMax = item._damageMax;
