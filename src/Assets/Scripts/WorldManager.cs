@@ -180,11 +180,11 @@ public class WorldManager : MonoBehaviour {
 
     //=== ButStartGame =====================
     public void ButStartGame() {
-        if ((int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f) < 500.0f || locationsList[locationIndex].Endless) {
+        if ((int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f) < 500.0f || locationsList[locationIndex].Endless) {
             ButContinue();
         } else {
             WarningGo.SetActive(true);
-            WarningGo.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_worldWarn1") + " " + ((int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f)).ToString() + " " + LanguageManager.Instance.GetTextValue("ui_worldWarn2");
+            WarningGo.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_worldWarn1") + " " + ((int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f)).ToString() + " " + LanguageManager.Instance.GetTextValue("ui_worldWarn2");
         }
     }
 
@@ -219,8 +219,8 @@ public class WorldManager : MonoBehaviour {
         if (locationsList[locationIndex].Endless) {
             PlayerPrefs.SetInt("Endless", 1);
         } else {
-            AdManager.PlayGamesSendEvent("EVENT_POCKET_MONEY_ID", (uint)(int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f));
-            PlayerPrefs.SetInt("money", PlayerPrefs.GetInt("money") - (int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f));
+            AdManager.PlayGamesSendEvent("EVENT_POCKET_MONEY_ID", (uint)(int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f));
+            PlayerPrefs.SetInt("money", PlayerPrefs.GetInt("money") - (int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f));
         }
         PlayerPrefs.SetInt("CurLocation", locationIndex);
         GameObject.Find("ButtonNext").GetComponent<Button>().interactable = false;

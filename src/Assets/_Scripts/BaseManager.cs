@@ -150,7 +150,7 @@ public class BaseManager : MonoBehaviour
         canvasGO.SetActive(true);
         ShowSettings(false);
         LockScreen.SetActive(false);
-        SM = FindObjectOfType(typeof(ShopManager)) as ShopManager;
+        SM = FindObjectOfType<ShopManager>();
         SM.UpdateMoneyText();
         UpdateBuildStates();
         if (PlayerPrefs.GetInt("Ultimate")==1)
@@ -1269,7 +1269,7 @@ public class BaseManager : MonoBehaviour
             curGold = maxGoldTime * perHGold;
         }
         txtGold.text = (curGold > 0 ? "+" : string.Empty) + curGold.ToString();
-        imgGold.fillAmount = (float)curGold / (float)(maxGoldTime * perHGold);
+        imgGold.fillAmount = (float)curGold / (maxGoldTime * perHGold);
         btnGold.interactable = curGold > 0;
         btnGold.GetComponent<Animator>().SetBool("Ready", btnGold.interactable);
         if (btnGold.interactable)

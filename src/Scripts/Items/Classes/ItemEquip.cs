@@ -64,16 +64,16 @@ public class ItemEquip : Item
             case Qualities.COMMON:
                 break;
             case Qualities.UNCOMMON:
-                Price = (int)((float)Price * (1f + Random.Range(0.2f, 0.4f)));
+                Price = (int)(Price * (1f + Random.Range(0.2f, 0.4f)));
                 break;
             case Qualities.RARE:
-                Price = (int)((float)Price * (1f + Random.Range(0.6f, 0.8f)));
+                Price = (int)(Price * (1f + Random.Range(0.6f, 0.8f)));
                 break;
             case Qualities.EPIC:
-                Price = (int)((float)Price * (1f + Random.Range(1f, 1.5f)));
+                Price = (int)(Price * (1f + Random.Range(1f, 1.5f)));
                 break;
             case Qualities.LEGENDARY:
-                Price = (int)((float)Price * (1f + Random.Range(2f, 3f)));
+                Price = (int)(Price * (1f + Random.Range(2f, 3f)));
                 break;
             default:
                 break;

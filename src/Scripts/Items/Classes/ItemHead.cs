@@ -67,16 +67,16 @@ public class ItemHead : ItemEquip
             case Qualities.COMMON:
                 break;
             case Qualities.UNCOMMON:
-                Armor = (int)((float)Armor * (1f + Random.Range(0.2f, 0.4f)));
+                Armor = (int)(Armor * (1f + Random.Range(0.2f, 0.4f)));
                 break;
             case Qualities.RARE:
-                Armor = (int)((float)Armor * (1f + Random.Range(0.6f, 0.8f)));
+                Armor = (int)(Armor * (1f + Random.Range(0.6f, 0.8f)));
                 break;
             case Qualities.EPIC:
-                Armor = (int)((float)Armor * (1f + Random.Range(1f, 1.5f)));
+                Armor = (int)(Armor * (1f + Random.Range(1f, 1.5f)));
                 break;
             case Qualities.LEGENDARY:
-                Armor = (int)((float)Armor * (1f + Random.Range(2f, 3f)));
+                Armor = (int)(Armor * (1f + Random.Range(2f, 3f)));
                 break;
             default:
                 break;

@@ -68,18 +68,18 @@ public class ItemWeapon : ItemEquip
             case Qualities.COMMON:
                 break;
             case Qualities.UNCOMMON:
-                Damage = (int)((float)Damage * (1f + UnityEngine.Random.Range(0.2f, 0.4f)));
+                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(0.2f, 0.4f)));
                 break;
             case Qualities.RARE:
-                Damage = (int)((float)Damage * (1f + UnityEngine.Random.Range(0.6f, 0.8f)));
+                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(0.6f, 0.8f)));
                 CriticalChance++;
                 break;
             case Qualities.EPIC:
-                Damage = (int)((float)Damage * (1f + UnityEngine.Random.Range(1f, 1.5f)));
+                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(1f, 1.5f)));
                 CriticalChance += 2;
                 break;
             case Qualities.LEGENDARY:
-                Damage = (int)((float)Damage * (1f + UnityEngine.Random.Range(2f, 3f)));
+                Damage = (int)(Damage * (1f + UnityEngine.Random.Range(2f, 3f)));
                 CriticalChance += 3;
                 break;
             default:
