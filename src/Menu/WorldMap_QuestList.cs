@@ -15,7 +15,6 @@ public class WorldMap_QuestList : MonoBehaviour
 
     public void Initialize()
     {
-        quests = new List<Quest>();
         quests = FindObjectOfType<QuestManager>().GetRadiantQuestsList();
 
         if (QuestList_Parent.childCount > 0)

@@ -560,8 +560,7 @@ public class BaseManager : MonoBehaviour
     #region DAILY QUESTS FUNCTIONS
     public void CompleteQuests(bool all)
     {
-        List<Quest> list = new List<Quest>();
-        list = FindObjectOfType<QuestManager>().GetRadiantQuestsList();
+        List<Quest> list = FindObjectOfType<QuestManager>().GetRadiantQuestsList();
 
         foreach (Quest i in list)
         {
