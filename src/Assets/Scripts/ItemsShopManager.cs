@@ -1337,7 +1337,7 @@ public class ItemsShopManager : MonoBehaviour
 		{
 			Navigation pNav;
 			bool ready = false;
-			int rSel = -1, lastInteract = -1;
+			int firstSelectable = -1, lastInteract = -1;
 
 			for(int i = 0; i < ScrollContentTransform.childCount; i++)
 			{
@@ -1346,7 +1346,7 @@ public class ItemsShopManager : MonoBehaviour
 				{
 					if(!ready)
 					{
-						rSel = i;
+						firstSelectable = i;
 						ready = true;
 					}
 
@@ -1366,9 +1366,9 @@ public class ItemsShopManager : MonoBehaviour
 				}
 			}
 
-			if(rSel != -1)
+			if(firstSelectable != -1)
 			{
-				FindObjectOfType<EventSystem>().SetSelectedGameObject(ScrollContentTransform.GetChild(rSel).gameObject);
+				FindObjectOfType<EventSystem>().SetSelectedGameObject(ScrollContentTransform.GetChild(firstSelectable).gameObject);
 			} else
 			{
 				FindObjectOfType<EventSystem>().SetSelectedGameObject(null);
@@ -1382,7 +1382,7 @@ public class ItemsShopManager : MonoBehaviour
 		{
 			Navigation pNav;
 			bool ready = false;
-			int rSel = -1, lastInteract = -1;
+			int firstSelectable = -1, lastInteract = -1;
 			
 			for(int i = 0; i < CrystalsContentTransform.childCount; i++)
 			{
@@ -1396,7 +1396,7 @@ public class ItemsShopManager : MonoBehaviour
 				{
 					if(!ready)
 					{
-						rSel = i;
+						firstSelectable = i;
 						ready = true;
 					}
 					
@@ -1416,9 +1416,9 @@ public class ItemsShopManager : MonoBehaviour
 				}
 			}
 			
-			if(rSel != -1)
+			if(firstSelectable != -1)
 			{
-				FindObjectOfType<EventSystem>().SetSelectedGameObject(CrystalsContentTransform.GetChild(rSel).gameObject);
+				FindObjectOfType<EventSystem>().SetSelectedGameObject(CrystalsContentTransform.GetChild(firstSelectable).gameObject);
 			} else
 			{
 				FindObjectOfType<EventSystem>().SetSelectedGameObject(null);
