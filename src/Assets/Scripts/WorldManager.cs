@@ -35,7 +35,7 @@ public class WorldManager : MonoBehaviour {
 	public AudioClip 			ClickSFX;
 	SFXController 				SFX;
 
-	int count;
+	int openedCount;
 
 	//=== Common Awake =====================
 	void Awake () {
@@ -60,7 +60,7 @@ public class WorldManager : MonoBehaviour {
 		SFX = FindObjectOfType<SFXController>();
 		TutButton.SetActive(false);
 		TutorialWarning.SetActive(false);
-		locationsCounter.text = LanguageManager.Instance.GetTextValue("ui_locationsAll") + " " + count + " " + LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length-1);
+		locationsCounter.text = LanguageManager.Instance.GetTextValue("ui_locationsAll") + " " + openedCount + " " + LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length-1);
 	}
 
 	//=== Common Update ====================
@@ -136,7 +136,7 @@ public class WorldManager : MonoBehaviour {
 			if (locationsList[i].Opened) {
 				CreateChildImage(worldButtons[i].transform, locationsList[i].icon);
 				if (i < locationsList.Length-1) {
-					count++;
+					openedCount++;
 				}
 			} else {
 				locationsList[i].iconImage.gameObject.SetActive(false);

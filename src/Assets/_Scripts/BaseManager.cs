@@ -1297,13 +1297,13 @@ public class BaseManager : MonoBehaviour
     private void GoldPool()
     {
         Transform tempCanvas = FindObjectOfType<Canvas>().transform;
-        int t = perHGold / 2;
-        for (int i = 0; i < (curGold / t); i++)
+        int coinValue = perHGold / 2;
+        for (int i = 0; i < (curGold / coinValue); i++)
         {
             goldPool.Add(Instantiate(goldGo));
             goldPool[goldPool.Count - 1].transform.SetParent(tempCanvas);
             goldPool[goldPool.Count - 1].transform.localPosition = (coinsMainPosition + new Vector2(1, 1) * UnityEngine.Random.Range(-30, 30));
-            goldPool[goldPool.Count - 1].GetComponent<BaseCoinsUpper>().value = t;
+            goldPool[goldPool.Count - 1].GetComponent<BaseCoinsUpper>().value = coinValue;
             goldPool[goldPool.Count - 1].SetActive(false);
         }
     }
