@@ -111,7 +111,7 @@ public class BaseManager : MonoBehaviour
 
     private ShopManager SM;              // shop manager script
     public bool skipBase;                // skip scene
-    private Building temp;               // temp building code
+    private Building selectedBuilding;   // building shown in the panel
     private int selectedIndex;           // selected now building
     private SFXController SFX;           // audio controller
     private int maxGoldTime = 8;         // const for gold, in hours
@@ -150,7 +150,7 @@ public class BaseManager : MonoBehaviour
         canvasGO.SetActive(true);
         ShowSettings(false);
         LockScreen.SetActive(false);
-        SM = FindObjectOfType(typeof(ShopManager)) as ShopManager;
+        SM = FindObjectOfType<ShopManager>();
         SM.UpdateMoneyText();
         UpdateBuildStates();
         if (PlayerPrefs.GetInt("Ultimate")==1)
@@ -369,11 +369,11 @@ public class BaseManager : MonoBehaviour
         {
             // ULTIMATE EDITION
             case ScreenStates.ult:
-                if (KeyBinding.GetButtonDown(7,true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // ULTIMATE EDITION BUTTON
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // ULTIMATE EDITION BUTTON
                 {
                     GoToGooglePlayUltimate();
                     UpdateDefGamepad(ScreenStates._default);
@@ -382,18 +382,18 @@ public class BaseManager : MonoBehaviour
                 break;
             // QUESTS
             case ScreenStates.quests:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
                 break;
             // GPlay Rate
             case ScreenStates.invGP:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // RateInvite Otzovu
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // RateInvite Otzovu
                 {
                     InviteRateContinue();
                     UpdateDefGamepad(ScreenStates._default);
@@ -401,11 +401,11 @@ public class BaseManager : MonoBehaviour
                 break;
             // VK 
             case ScreenStates.invVK:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // COMMUNITY Question Otzovu !!!
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // COMMUNITY Question Otzovu !!!
                 {
                     InviteContinue();
                     UpdateDefGamepad(ScreenStates._default);
@@ -413,7 +413,7 @@ public class BaseManager : MonoBehaviour
                 break;
             // CHANGELOG
             case ScreenStates.changelog:
-                if (KeyBinding.GetButtonDown(7, true)|| KeyBinding.GetButtonDown(0, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true)|| KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))
                 {
                     UpdateDefGamepad(ScreenStates._default, true);
                 }
@@ -421,7 +421,7 @@ public class BaseManager : MonoBehaviour
                 break;
             // SETTINGS
             case ScreenStates.settings:
-                if (KeyBinding.GetButtonDown(7, true))           // CLOSE WARNING / MENU
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))           // CLOSE WARNING / MENU
                 {
                     if(SettingsManager.Instance.warningGo.activeInHierarchy)
                     {
@@ -432,14 +432,14 @@ public class BaseManager : MonoBehaviour
                         UpdateDefGamepad(ScreenStates._default);
                     }
                 }
-                else if (KeyBinding.GetButtonDown(8, true))      // RESET SETTINGS IN WARNING WINDOW
+                else if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec, true))      // RESET SETTINGS IN WARNING WINDOW
                 {
                     if (SettingsManager.Instance.warningGo.activeInHierarchy)
                     {
                         SettingsManager.Instance.ResetAllSettings();
                     }
                 }
-                else if (KeyBinding.GetButtonDown(0,true))
+                else if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))
                 {
                     if (SettingsManager.Instance.warningGo.activeInHierarchy)
                     {
@@ -449,11 +449,11 @@ public class BaseManager : MonoBehaviour
                 break;
             // COMUNITY
             case ScreenStates.comun:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
-                if (KeyBinding.GetButtonDown(0, true))         // GO TO SITE
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))         // GO TO SITE
                 {
                     ComunityConfirm(-1);
                     UpdateDefGamepad(ScreenStates._default);
@@ -461,18 +461,18 @@ public class BaseManager : MonoBehaviour
                 break;
             // HELP
             case ScreenStates.help:
-                if (KeyBinding.GetButtonDown(7, true) || KeyBinding.GetButtonDown(0, false))           // CLOSE WARNING / MENU
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true) || KeyBinding.GetButtonDown((int)AllButtons.Confirm, false))           // CLOSE WARNING / MENU
                 {
                     UpdateDefGamepad(ScreenStates._default);
                 }
                 break;
             // EXIT
             case ScreenStates.exit:
-                if (KeyBinding.GetButtonDown(7, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Str, true))
                 {
                     ExitCancel();
                 }
-                if (KeyBinding.GetButtonDown(0, true))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Confirm, true))
                 {
                     ExitButton();
                 }
@@ -480,22 +480,22 @@ public class BaseManager : MonoBehaviour
             // DEFAULT
             case ScreenStates._default:
             default:
-                if (KeyBinding.GetButtonDown(10, true)) // keyboard for testing - G
+                if (KeyBinding.GetButtonDown((int)AllButtons.Pause, true)) // keyboard for testing - G
                 {
                     ButNext();
                 }
 
-                if (KeyBinding.GetButtonDown(6, true) && butBuyText.transform.parent.gameObject.activeInHierarchy && (butBuyText.transform.parent.gameObject.GetComponent<Button>().interactable)) // X on gamepad
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spd, true) && butBuyText.transform.parent.gameObject.activeInHierarchy && (butBuyText.transform.parent.gameObject.GetComponent<Button>().interactable)) // X on gamepad
                 {
                     ButBuy();
                 }
 
-                if (KeyBinding.GetButtonDown(8, false) && btnGold.interactable)
+                if (KeyBinding.GetButtonDown((int)AllButtons.Attack_Spec, false) && btnGold.interactable)
                 {
                     GetCurGold();
                 }
 
-                if (KeyBinding.GetButtonDown(11, false))
+                if (KeyBinding.GetButtonDown((int)AllButtons.Inventory, false))
                 {
                     FindObjectOfType<BaseChangelog>().ShowChangelog();
                 }
@@ -560,8 +560,7 @@ public class BaseManager : MonoBehaviour
     #region DAILY QUESTS FUNCTIONS
     public void CompleteQuests(bool all)
     {
-        List<Quest> list = new List<Quest>();
-        list = FindObjectOfType<QuestManager>().GetRadiantQuestsList();
+        List<Quest> list = FindObjectOfType<QuestManager>().GetRadiantQuestsList();
 
         foreach (Quest i in list)
         {
@@ -1269,7 +1268,7 @@ public class BaseManager : MonoBehaviour
             curGold = maxGoldTime * perHGold;
         }
         txtGold.text = (curGold > 0 ? "+" : string.Empty) + curGold.ToString();
-        imgGold.fillAmount = (float)curGold / (float)(maxGoldTime * perHGold);
+        imgGold.fillAmount = (float)curGold / (maxGoldTime * perHGold);
         btnGold.interactable = curGold > 0;
         btnGold.GetComponent<Animator>().SetBool("Ready", btnGold.interactable);
         if (btnGold.interactable)
@@ -1298,13 +1297,13 @@ public class BaseManager : MonoBehaviour
     private void GoldPool()
     {
         Transform tempCanvas = FindObjectOfType<Canvas>().transform;
-        int t = perHGold / 2;
-        for (int i = 0; i < (curGold / t); i++)
+        int coinValue = perHGold / 2;
+        for (int i = 0; i < (curGold / coinValue); i++)
         {
             goldPool.Add(Instantiate(goldGo));
             goldPool[goldPool.Count - 1].transform.SetParent(tempCanvas);
             goldPool[goldPool.Count - 1].transform.localPosition = (coinsMainPosition + new Vector2(1, 1) * UnityEngine.Random.Range(-30, 30));
-            goldPool[goldPool.Count - 1].GetComponent<BaseCoinsUpper>().value = t;
+            goldPool[goldPool.Count - 1].GetComponent<BaseCoinsUpper>().value = coinValue;
             goldPool[goldPool.Count - 1].SetActive(false);
         }
     }
@@ -1462,20 +1461,20 @@ public class BaseManager : MonoBehaviour
             SFX.PlaySFX(UI_effect, SFX.transform.position);
         }
         // --
-        temp = buildingsDB[index];
+        selectedBuilding = buildingsDB[index];
         selectedIndex = index;
-        if (!temp)
+        if (!selectedBuilding)
         {
             Debug.LogWarning("Building " + index + " not found");
             return;
         }
         //NAME
-        if (LanguageManager.Instance.HasKey("bld_" + temp.nameID))
+        if (LanguageManager.Instance.HasKey("bld_" + selectedBuilding.nameID))
         {
-            nameText.text = LanguageManager.Instance.GetTextValue("bld_" + temp.nameID);
-            if (temp.lvl > 0 && temp.lvl < temp.levels.Length)
+            nameText.text = LanguageManager.Instance.GetTextValue("bld_" + selectedBuilding.nameID);
+            if (selectedBuilding.lvl > 0 && selectedBuilding.lvl < selectedBuilding.levels.Length)
             {
-                nameText.text += " (" + temp.lvl.ToString() + " " + LanguageManager.Instance.GetTextValue("main_lvl_short") + ")";
+                nameText.text += " (" + selectedBuilding.lvl.ToString() + " " + LanguageManager.Instance.GetTextValue("main_lvl_short") + ")";
             }
         }
         else
@@ -1483,48 +1482,48 @@ public class BaseManager : MonoBehaviour
             Debug.LogWarning("Name " + index + " not found");
         }
         //DESC
-        descText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID);
+        descText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID);
         //--
         //ICON
-        iconImage.sprite = temp.icon;
+        iconImage.sprite = selectedBuilding.icon;
 
         //PRICE / BUT
-        if (temp.lvl == 0)
+        if (selectedBuilding.lvl == 0)
         {
-            if (temp.updType == Building.UpdTypes.gain)
+            if (selectedBuilding.updType == Building.UpdTypes.gain)
             {
-                updText.text = " +" + 3 + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
+                updText.text = " +" + 3 + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
             }
             else
             {
-                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + temp.lvl);
+                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + selectedBuilding.lvl);
             }
             // buy
             butBuyText.transform.parent.gameObject.SetActive(true);
             butBuyText.text = LanguageManager.Instance.GetTextValue("ui_buyBut");
             // IF PAY BY GEMS
-            if (temp.FirstByGems)
+            if (selectedBuilding.FirstByGems)
             {
                 butBuyText.transform.parent.GetComponent<Button>().interactable = PlayerPrefs.GetInt("gems") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems;
-                butPriceText.text = temp.levels[temp.lvl].gems.ToString() + " " + LanguageManager.Instance.GetTextValue("ui_gemsCaps");
+                butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].gems.ToString() + " " + LanguageManager.Instance.GetTextValue("ui_gemsCaps");
             }
             else
             {
                 butBuyText.transform.parent.GetComponent<Button>().interactable = PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price;
-                butPriceText.text = temp.levels[temp.lvl].price == 0 ? "0" : string.Format("{0:0,0}", temp.levels[temp.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
+                butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].price == 0 ? "0" : string.Format("{0:0,0}", selectedBuilding.levels[selectedBuilding.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
             }
 
-            if (temp.FirstByGems && PlayerPrefs.GetInt("gems") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems)
+            if (selectedBuilding.FirstByGems && PlayerPrefs.GetInt("gems") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].gems)
             {
                 butBuyText.color = new Color(.8f, .8f, .8f);
                 butPriceText.color = new Color(.6f, .8f, .1f);
             }
-            else if (!temp.FirstByGems && PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price)
+            else if (!selectedBuilding.FirstByGems && PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price)
             {
                 butBuyText.color = new Color(.8f, .8f, .8f);
                 butPriceText.color = new Color(.8f, .8f, .8f);
             }
-            else if (temp.FirstByGems)
+            else if (selectedBuilding.FirstByGems)
             {
                 butBuyText.color = new Color(.4f, .4f, .4f);
                 butPriceText.color = new Color(.3f, .4f, .0f);
@@ -1535,28 +1534,28 @@ public class BaseManager : MonoBehaviour
                 butPriceText.color = new Color(.4f, .4f, .4f);
             }
         }
-        else if (temp.lvl < temp.levels.Length)
+        else if (selectedBuilding.lvl < selectedBuilding.levels.Length)
         {
-            if (temp.updType == Building.UpdTypes.gain)
+            if (selectedBuilding.updType == Building.UpdTypes.gain)
             {
-                updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ":  +" + ((temp.lvl + 1) * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
+                updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ":  +" + ((selectedBuilding.lvl + 1) * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
             }
             else
             {
-                if (temp.updType == Building.UpdTypes.manual || temp.lvl==1)
+                if (selectedBuilding.updType == Building.UpdTypes.manual || selectedBuilding.lvl==1)
                 {
-                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + temp.lvl);
+                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + selectedBuilding.lvl);
                 }
                 else
                 {
-                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_char") +" "+ (temp.lvl + 1).ToString();
+                    updText.text = LanguageManager.Instance.GetTextValue("ui_nextUpd") + ": " + LanguageManager.Instance.GetTextValue("bld_dsc_char") +" "+ (selectedBuilding.lvl + 1).ToString();
                 }
             }
             // upd
             butBuyText.transform.parent.gameObject.SetActive(true);
             butBuyText.transform.parent.GetComponent<Button>().interactable = PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price;
             butBuyText.text = LanguageManager.Instance.GetTextValue("ui_updBut");
-            butPriceText.text = temp.levels[temp.lvl].price == 0 ? "0" : string.Format("{0:0,0}", temp.levels[temp.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
+            butPriceText.text = selectedBuilding.levels[selectedBuilding.lvl].price == 0 ? "0" : string.Format("{0:0,0}", selectedBuilding.levels[selectedBuilding.lvl].price) + " " + LanguageManager.Instance.GetTextValue("ui_coinsCaps");
             if (PlayerPrefs.GetInt("money") >= buildingsDB[selectedIndex].levels[buildingsDB[selectedIndex].lvl].price)
             {
                 butBuyText.color = new Color(.8f, .8f, .8f);
@@ -1571,17 +1570,17 @@ public class BaseManager : MonoBehaviour
         else
         {
             butBuyText.transform.parent.gameObject.SetActive(false);
-            if (temp.updType == Building.UpdTypes.gain)
+            if (selectedBuilding.updType == Building.UpdTypes.gain)
             {
-                updText.text = "+" + (temp.lvl * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + "_value");
+                updText.text = "+" + (selectedBuilding.lvl * 3).ToString() + LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + "_value");
             }
             else
             {
-                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + temp.nameID + (temp.lvl - 1).ToString());
+                updText.text = LanguageManager.Instance.GetTextValue("bld_dsc_" + selectedBuilding.nameID + (selectedBuilding.lvl - 1).ToString());
             }
             updText.text = LanguageManager.Instance.GetTextValue("ui_skills_max");
         }
-        temp.LoadBuilding();
+        selectedBuilding.LoadBuilding();
     }
 
     public void ButBuy()
@@ -1633,12 +1632,12 @@ public class BaseManager : MonoBehaviour
             SFX.PlaySFX(UI_effect, SFX.transform.position);
         }
         // subrang guild lvl
-        int temp = 0;
+        int guildLvl = 0;
         foreach (Building t in buildingsDB)
         {
-            temp += t.lvl;
+            guildLvl += t.lvl;
         }
-        PlayerPrefs.SetInt("guildLvl", temp);
+        PlayerPrefs.SetInt("guildLvl", guildLvl);
     }
 
     #endregion

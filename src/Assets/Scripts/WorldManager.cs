@@ -35,7 +35,7 @@ public class WorldManager : MonoBehaviour {
 	public AudioClip 			ClickSFX;
 	SFXController 				SFX;
 
-	int count;
+	int openedCount;
 
 	//=== Common Awake =====================
 	void Awake () {
@@ -60,7 +60,7 @@ public class WorldManager : MonoBehaviour {
 		SFX = FindObjectOfType<SFXController>();
 		TutButton.SetActive(false);
 		TutorialWarning.SetActive(false);
-		locationsCounter.text = LanguageManager.Instance.GetTextValue("ui_locationsAll") + " " + count + " " + LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length-1);
+		locationsCounter.text = LanguageManager.Instance.GetTextValue("ui_locationsAll") + " " + openedCount + " " + LanguageManager.Instance.GetTextValue("_outOf") + " " + (worldButtons.Length-1);
 	}
 
 	//=== Common Update ====================
@@ -136,7 +136,7 @@ public class WorldManager : MonoBehaviour {
 			if (locationsList[i].Opened) {
 				CreateChildImage(worldButtons[i].transform, locationsList[i].icon);
 				if (i < locationsList.Length-1) {
-					count++;
+					openedCount++;
 				}
 			} else {
 				locationsList[i].iconImage.gameObject.SetActive(false);
@@ -180,11 +180,11 @@ public class WorldManager : MonoBehaviour {
 
     //=== ButStartGame =====================
     public void ButStartGame() {
-        if ((int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f) < 500.0f || locationsList[locationIndex].Endless) {
+        if ((int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f) < 500.0f || locationsList[locationIndex].Endless) {
             ButContinue();
         } else {
             WarningGo.SetActive(true);
-            WarningGo.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_worldWarn1") + " " + ((int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f)).ToString() + " " + LanguageManager.Instance.GetTextValue("ui_worldWarn2");
+            WarningGo.GetComponentInChildren<Text>().text = LanguageManager.Instance.GetTextValue("ui_worldWarn1") + " " + ((int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f)).ToString() + " " + LanguageManager.Instance.GetTextValue("ui_worldWarn2");
         }
     }
 
@@ -219,8 +219,8 @@ public class WorldManager : MonoBehaviour {
         if (locationsList[locationIndex].Endless) {
             PlayerPrefs.SetInt("Endless", 1);
         } else {
-            AdManager.PlayGamesSendEvent("EVENT_POCKET_MONEY_ID", (uint)(int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f));
-            PlayerPrefs.SetInt("money", PlayerPrefs.GetInt("money") - (int)((float)PlayerPrefs.GetInt("money") * (float)locationsList[locationIndex].pricePercents / 100.0f));
+            AdManager.PlayGamesSendEvent("EVENT_POCKET_MONEY_ID", (uint)(int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f));
+            PlayerPrefs.SetInt("money", PlayerPrefs.GetInt("money") - (int)((float)PlayerPrefs.GetInt("money") * locationsList[locationIndex].pricePercents / 100.0f));
         }
         PlayerPrefs.SetInt("CurLocation", locationIndex);
         GameObject.Find("ButtonNext").GetComponent<Button>().interactable = false;
