@@ -19,10 +19,7 @@ public static class Scenes
     static Scenes()
     {
         foreach (Locations l in Enum.GetValues(typeof(Locations)))
-        {
-            Locations location = l;
-            Table["floor_" + l] = () => FloorScenes.Build(location);
-        }
+            Table["floor_" + l] = () => FloorScenes.Build(l);
     }
 
     // Builds the named scene's objects; SceneManager calls it when a scene is loaded.
