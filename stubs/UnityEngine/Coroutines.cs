@@ -22,20 +22,9 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-    // Yielded, it runs as a nested routine that waits a frame at a time while keepWaiting.
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         internal string scene;
-        public float progress { get; internal set; }
-        public bool isDone { get; internal set; }
         public bool allowSceneActivation { get; set; } = true;
     }
 
@@ -95,7 +84,6 @@ namespace UnityEngine
                 WaitForSeconds _ => Time.now + 1e-9 >= until,
                 WaitForSecondsRealtime _ => Time.real + 1e-9 >= until,
                 Coroutine c => c.done,
-                AsyncOperation a => a.isDone,
                 _ => true
             };
         }

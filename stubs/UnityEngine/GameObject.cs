@@ -137,8 +137,6 @@ namespace UnityEngine
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {methodName} has no receiver!");
         }
 
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
         static IEnumerable<GameObject> Live => Engine.objects.Where(g => !g.destroyed && g.activeInHierarchy);
 
         // An active object by name, or by path ("Root/Child/Grandchild") from a root object.

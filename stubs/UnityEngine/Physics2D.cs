@@ -43,7 +43,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
 
         // Colliders register while enabled on an active object, as the physics world holds them.
         protected void OnEnable() { if (!Physics2D.colliders.Contains(this)) Physics2D.colliders.Add(this); }
@@ -52,25 +51,22 @@ namespace UnityEngine
         // Unity's attachedRigidbody: the body on this object or the nearest parent.
         internal Rigidbody2D Body => GetComponentInParent<Rigidbody2D>();
 
-        internal virtual Shape World(Vector2 scale) => new Shape { c = Centre(scale) };
+        internal virtual Shape World(Vector2 scale) => new Shape { c = transform.position };
 
-        // The world shape: the transform's position, the offset turned and scaled with it, sizes times the scale.
+        // The world shape: the transform's position, sizes times the scale.
         internal Shape World()
         {
             Vector2 s = Vector2.one;
             for (Transform t = transform; t != null; t = t.parent) { s.x *= t.localScale.x; s.y *= t.localScale.y; }
             return World(s);
         }
-
-        internal Vector2 Centre(Vector2 scale) => offset.x == 0 && offset.y == 0 ? transform.position
-            : transform.position + transform.rotation * new Vector3(offset.x * scale.x, offset.y * scale.y, 0);
     }
 
     public class CircleCollider2D : Collider2D
     {
         public float radius = 0.5f;
 
-        internal override Shape World(Vector2 s) => new Shape { c = Centre(s), r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)) };
+        internal override Shape World(Vector2 s) => new Shape { c = transform.position, r = radius * Math.Max(Math.Abs(s.x), Math.Abs(s.y)) };
     }
 
     public class BoxCollider2D : Collider2D
@@ -78,7 +74,7 @@ namespace UnityEngine
         public Vector2 size = Vector2.one;
 
         internal override Shape World(Vector2 s) =>
-            new Shape { c = Centre(s), h = new Vector2(size.x * Math.Abs(s.x), size.y * Math.Abs(s.y)) / 2, box = true };
+            new Shape { c = transform.position, h = new Vector2(size.x * Math.Abs(s.x), size.y * Math.Abs(s.y)) / 2, box = true };
     }
 
     public class Collision2D

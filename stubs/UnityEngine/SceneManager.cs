@@ -41,14 +41,11 @@ namespace UnityEngine.SceneManagement
                 next = null;
                 Load(n);
             }
-            else if (operation != null && !operation.allowSceneActivation) operation.progress = 0.9f;
-            else if (operation != null)
+            else if (operation != null && operation.allowSceneActivation)
             {
                 AsyncOperation op = operation;
                 operation = null;
                 Load(op.scene);
-                op.progress = 1;
-                op.isDone = true;
             }
         }
 

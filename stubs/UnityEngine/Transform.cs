@@ -72,7 +72,6 @@ namespace UnityEngine
 
         // In the object's own axes, as Unity's default Space.Self.
         public void Translate(Vector3 translation) => position += rotation * translation;
-        public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers.x, eulers.y, eulers.z);
         public void Rotate(Vector3 axis, float angle) => lr = lr * Quaternion.AngleAxis(angle, axis);
 
         // Points forward (z) at the target, up as near worldUp as it can.

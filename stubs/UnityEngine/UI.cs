@@ -83,9 +83,8 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        public UnityEvent<float> onValueChanged = new UnityEvent<float>();
         float current;
-        public float value { get => current; set { float next = Mathf.Clamp01(value); if (next == current) return; current = next; onValueChanged.Invoke(current); } }
+        public float value { get => current; set => current = Mathf.Clamp01(value); }
     }
 
     public class Dropdown : Selectable
