@@ -55,5 +55,5 @@ namespace uDestiny.Core
 }
 
 // A namespace only exists in an assembly through a type in it.
-namespace Pathfinding { class Namespace { } }
-namespace Pathfinding.RVO { class Namespace { } }
+namespace Pathfinding { class Seeker { } }
+namespace Pathfinding.RVO { class RVOController { } }
