@@ -188,8 +188,8 @@ public static class BaseScene
         Kit.Button("ButtonExitCancel", bm.ExitWindow.transform, bm.ExitCancel);
         Kit.Button("ButtonExit", canvas, bm.ButtonShowExitWarning);
 
-        Button comunity = Kit.Button("ButtonComunity", canvas, bm.Comunity);
-        bm.InviteInd = Kit.UI("InviteInd", comunity.transform);
+        Button community = Kit.Button("ButtonComunity", canvas, bm.Comunity);
+        bm.InviteInd = Kit.UI("InviteInd", community.transform);
         bm.InviteWindow = Window("InviteWindow", canvas, "Join our community: 25 gems for you!");
         Kit.Button("ButtonInviteContinue", bm.InviteWindow.transform, bm.InviteContinue);
         Kit.Button("ButtonInviteCancel", bm.InviteWindow.transform, bm.InviteCancel);
