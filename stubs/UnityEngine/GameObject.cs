@@ -11,7 +11,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> comps = new List<Component>(); // the Transform first
         internal readonly bool inScene; // false for the assets Resources loads
-        internal bool self = true, persistent;
+        internal bool activeSelfField = true, persistent;
         Transform tr;
 
         public string tag { get; set; } = "Untagged";
@@ -31,15 +31,15 @@ namespace UnityEngine
 
         public Transform transform => tr;
         public GameObject gameObject => this;
-        public bool activeSelf => self;
-        public bool activeInHierarchy => self && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
+        public bool activeSelf => activeSelfField;
+        public bool activeInHierarchy => activeSelfField && (tr.parentT == null || tr.parentT.go.activeInHierarchy);
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
-            if (self == value) return;
+            if (activeSelfField == value) return;
             bool was = activeInHierarchy;
-            self = value;
+            activeSelfField = value;
             if (was != activeInHierarchy) Engine.SetLive(this, value);
         }
 

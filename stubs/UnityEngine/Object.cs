@@ -91,7 +91,7 @@ namespace UnityEngine
         static GameObject CloneTree(GameObject source, Dictionary<object, object> map)
         {
             var g = new GameObject(source.name) { tag = source.tag, layer = source.layer, isStatic = source.isStatic };
-            g.self = source.activeSelf;
+            g.activeSelfField = source.activeSelf;
             map[source] = g;
             if (source.transform is RectTransform) g.ReplaceTransform(new RectTransform());
             g.transform.CopyFrom(source.transform);

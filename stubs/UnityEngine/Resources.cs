@@ -56,7 +56,7 @@ namespace UnityEngine
         {
             var g = new GameObject((string)j["name"] ?? "") { tag = (string)j["tag"] ?? "Untagged" };
             if (j["layer"] is JsonNode layer) g.layer = layer.GetValueKind() == JsonValueKind.String ? LayerMask.NameToLayer((string)layer) : (int)layer;
-            if (j["active"] is JsonNode active) g.self = (bool)active;
+            if (j["active"] is JsonNode active) g.activeSelfField = (bool)active;
             if (parent != null) g.transform.Attach(parent);
             if (j["position"] is JsonObject p) g.transform.localPosition = (Vector3)JsonUtility.Parse(p, typeof(Vector3), null, null);
             if (j["rotation"] is JsonNode r) g.transform.localRotation = Quaternion.Euler(0, 0, (float)r);
