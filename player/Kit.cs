@@ -1,6 +1,7 @@
 // Helpers for the scene table: objects and UI made as a Unity scene would hold them, and the filling of the references
 // a scene leaves empty: an object of that type the scene already holds, else a blank placeholder named after the field.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -11,7 +12,7 @@ using UnityEngine.UI;
 public static class Kit
 {
     static readonly Assembly game = typeof(GameManager).Assembly;
-    static readonly System.Collections.Generic.HashSet<object> kept = new System.Collections.Generic.HashSet<object>();
+    static readonly HashSet<object> kept = new HashSet<object>();
 
     public static GameObject Obj(string name, Transform parent = null, params Type[] components)
     {
@@ -144,7 +145,7 @@ public static class Kit
     // The fields Unity serializes: public or [SerializeField], not static, readonly or [NonSerialized].
     static FieldInfo[] Fields(Type type)
     {
-        var list = new System.Collections.Generic.List<FieldInfo>();
+        var list = new List<FieldInfo>();
         for (Type t = type; t != null && t.Assembly == game; t = t.BaseType)
             list.AddRange(t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
                 .Where(f => !f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField)))
