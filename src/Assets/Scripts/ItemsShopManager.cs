@@ -1889,7 +1889,7 @@ public class ItemsShopManager : MonoBehaviour
 	{
 		if (Shop.activeInHierarchy)
 		{
-			if ((int)tab == 0)
+			if (tab == shopTabs.Equipment)
 			{
 				switch(equipmentTab)
 				{	
