@@ -169,7 +169,7 @@ public class BaseTests
         Assert.Equal(5, PlayerPrefs.GetInt("gems"));
         Assert.Equal(ids[1] + "*" + ids[2] + "*", PlayerPrefs.GetString("radiantToday"));
         List<Quest> left = UnityEngine.Object.FindObjectOfType<QuestManager>().GetRadiantQuestsList();
-        Assert.Equal(left.Select(q => q.DescriptionID()), BM.QuestsContainer.GetComponentsInChildren<QuestBaseMenuButton>().Select(c => c.questDescription.text));
+        Assert.Equal(left.Select(q => q.Description()), BM.QuestsContainer.GetComponentsInChildren<QuestBaseMenuButton>().Select(c => c.questDescription.text));
     }
 
     [Fact]

@@ -10,7 +10,7 @@ public class WorldMap_QuestItem : MonoBehaviour {
     public void Set(Quest quest) {
         icon.sprite = defaultIcons[(int)quest.QType];
         title.text = LanguageManager.Instance.GetTextValue("questType_" + quest.QType.ToString());
-        description.text = quest.DescriptionID();
+        description.text = quest.Description();
         reward.text = "+" + quest.rewardValue.ToString();
     }
 }

@@ -25,7 +25,7 @@ public class Quest : ScriptableObject
 
     private string baseDescr;
 
-    public string DescriptionID()
+    public string Description()
     {
         string result = baseDescr;
 
@@ -119,7 +119,7 @@ public class Quest : ScriptableObject
     {
         if (followedListItem)
         {
-            followedListItem.GetComponentInChildren<UnityEngine.UI.Text>().text = DescriptionID();
+            followedListItem.GetComponentInChildren<UnityEngine.UI.Text>().text = Description();
             followedListItem.transform.GetChild(0).GetChild(0).gameObject.SetActive(IsReady);
         }
     }

@@ -31,7 +31,7 @@ public class QuestBaseMenuButton : MonoBehaviour
             questDescription.rectTransform.offsetMin = new Vector2(maxDescrPosition.x, questDescription.rectTransform.offsetMin.y);
             questDescription.rectTransform.sizeDelta = new Vector2(maxDescrPosition.y, questDescription.rectTransform.sizeDelta.y);
         }
-        questDescription.text = q.DescriptionID();
+        questDescription.text = q.Description();
         rewardValue.text = "+" + q.rewardValue.ToString();
         this.q = q;
     }

@@ -46,7 +46,7 @@ public class QuestButton : MonoBehaviour
             }
             else
             {
-                Description.text = quest.DescriptionID();
+                Description.text = quest.Description();
             }
         }
     }

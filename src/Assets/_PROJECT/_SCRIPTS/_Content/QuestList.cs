@@ -30,7 +30,7 @@ public class QuestList : MonoBehaviour
 
                 PlayerPrefs.SetInt(q.questID, q.conditionValue);
                 PlayerPrefs.SetInt(q.questID + "_reward", q.rewardValue);
-                FindObjectOfType<GameManager>().ShowMessage(SmartLocalization.LanguageManager.Instance.GetTextValue("questGet1") + " \"" + q.DescriptionID() + "\"", GetRadiantQuest);
+                FindObjectOfType<GameManager>().ShowMessage(SmartLocalization.LanguageManager.Instance.GetTextValue("questGet1") + " \"" + q.Description() + "\"", GetRadiantQuest);
             }
             else
             {

@@ -136,7 +136,7 @@ public class QuestManagerUI : MonoBehaviour
             questTexts[i].transform.parent.gameObject.SetActive(questItems[i] != null);
             if (questItems[i] != null)
             {
-                questTexts[i].text = questItems[i].DescriptionID();
+                questTexts[i].text = questItems[i].Description();
                 questTexts[i].transform.parent.GetChild(0).GetChild(0).gameObject.SetActive(questItems[i].IsReady);
             }
         }
@@ -176,7 +176,7 @@ public class QuestManagerUI : MonoBehaviour
             return;
         }
         QuestTitle.text = SmartLocalization.LanguageManager.Instance.GetTextValue("questType_" + q.QType.ToString());
-        QuestGoal.text = "<color=#FFB900FF>" + SmartLocalization.LanguageManager.Instance.GetTextValue("quest_GOAL") + "</color>" + q.DescriptionID();
+        QuestGoal.text = "<color=#FFB900FF>" + SmartLocalization.LanguageManager.Instance.GetTextValue("quest_GOAL") + "</color>" + q.Description();
         QuestReward.text = "<color=#FFB900FF>" + SmartLocalization.LanguageManager.Instance.GetTextValue("quest_REWARD") + "</color> +" + q.rewardValue + " " + SmartLocalization.LanguageManager.Instance.GetTextValue("ui_" + q.rewardStr);
         if (q.daily)
             QuestDescription.text = "<color=#FFB900FF>" + SmartLocalization.LanguageManager.Instance.GetTextValue("quest_DESCRIPTION") +
